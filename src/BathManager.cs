@@ -349,7 +349,7 @@ public class BathManager : GamePageManager {
                 ViewController.ShowTool (false);
                 if (!_isWashHair) {
                     PlayRandomSoundImmediately ();
-                    ViewController.PlayBothBabyAnim ("diapers_happyclean", null);
+                    ViewController.PlayBothBabyAnim ("diapers_happyclean");
                     // Waits 2.33 s before advancing, so the happy animation started above gets
                     // time to play.
                     delay = 2.33f;
@@ -460,7 +460,7 @@ public class BathManager : GamePageManager {
                 // upset_3.
                 builder.Append (Random.Range (1, 4));
                 PlayAudio (builder.ToString (), true);
-                ViewController.PlayBothBabyAnim ("diapers_stink", null);
+                ViewController.PlayBothBabyAnim ("diapers_stink");
                 break;
             case BathStep.ChangeBlanket:
                 ViewController.ShowBedRoom (true, () => {

@@ -1454,7 +1454,7 @@ public class BathViewController : MonoBehaviour {
 	public void CameraAboutKaKa()
 	{
 		string[] wakeytList = new string[5] {"home_surprise", "home_play", "select_unhappy", "select_happy", "sr_play"};        
-		int index = UnityEngine.Random.Range(0, 4);
+		int index = UnityEngine.Random.Range(0, wakeytList.Length);
 		Animator ators = m_obj.GetComponentInChildren<Animator>();
 		if(null == ators)
 		{

@@ -210,6 +210,7 @@ public class BedTimeViewController : MonoBehaviour
         BedTimeManager.Instance.uiController.ShowFirstIconBar();
         BedTimeManager.Instance.uiController.emotionObj.DOAnchorPos(BedTimeManager.Instance.uiController.m_emotionPos, 1f);
         boy.GetComponentInChildren<Animator>().Play("sleep_breath_1");
+        StartCoroutine(RandomCry(3f));
     }
     /////////////////////////////////////////////////////////////
     public IEnumerator RandomCry(float delay)
@@ -456,7 +457,7 @@ public class BedTimeViewController : MonoBehaviour
     public void CameraAboutKaKa()
     {
         string[] action = new string[5] { "home_surprise", "home_play", "select_unhappy", "select_happy", "sr_play" };
-        int index = Random.Range(0, 4);
+        int index = Random.Range(0, action.Length);
         Animator ani = m_obj.GetComponentInChildren<Animator>();
         if (null == ani)
             return;

@@ -534,7 +534,7 @@ public class CareForViewController : MonoBehaviour {
     public void CameraAboutKaKa()
     {
         string[] playState = { "home_surprise", "home_play", "select_unhappy", "select_happy", "sr_play" };
-        int playVal = Random.Range(0, 4);
+        int playVal = Random.Range(0, playState.Length);
         Animator anim = m_obj.GetComponentInChildren<Animator>();
         if (null == anim)
         {

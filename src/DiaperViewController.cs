@@ -19,6 +19,7 @@ public class DiaperViewController : MonoBehaviour
 
     Vector3 m_BoyPos;
     Vector3 m_GirlPos;
+    float m_ContainerX;
     void Awake()
     {
         // Start positions are cached once so Init can bring back whichever baby is shown after the
@@ -29,6 +30,8 @@ public class DiaperViewController : MonoBehaviour
 
     public void Init(bool boyOrGirl)
     {
+        // Init runs before StartChangeDiaper pans the room, so Back can pan it back here.
+        m_ContainerX = BedTimeManager.Instance.container.localPosition.x;
         tip.gameObject.SetActive(false);
         pant.GetComponent<Collider2D>().enabled = false;
         m_Frame = pant.GetComponent<Bone2D.SpriteFrame>();
@@ -106,5 +109,23 @@ public class DiaperViewController : MonoBehaviour
         // further triggers.
         pant.GetComponent<Collider2D>().enabled = false;
         AudioManager.Instance.PlaySoundEffect("Tools/comm_place", 1f, 0f);
+    }
+
+    /// <summary>
+    /// Undoes StartChangeDiaper and RandomCry: the cry stops, the room pans back, the bar returns
+    /// and the next cry is scheduled.
+    /// </summary>
+    void Back()
+    {
+        BedTimeViewController viewController = BedTimeManager.Instance.viewController;
+        viewController.StopCrySound();
+        pant.DOKill();
+        tip.DOKill();
+        tip.gameObject.SetActive(false);
+        BedTimeManager.Instance.container.DOLocalMoveX(m_ContainerX, 2.5f).SetEase(Ease.InOutCubic).OnComplete(() =>
+        {
+            BedTimeManager.Instance.uiController.ShowFirstIconBar();
+            viewController.StartCoroutine(viewController.RandomCry(3f));
+        });
     }
 }

@@ -305,7 +305,7 @@ public class DressupViewController : MonoBehaviour
         string[] clips = new string[]
             {"home_surprise", "home_play", "select_unhappy", "select_happy","sr_play"};
 
-        var ran = Random.Range(0, 4);
+        var ran = Random.Range(0, clips.Length);
         var anim = m_obj.GetComponentInChildren<Animator>();
         if (null == anim)
         {

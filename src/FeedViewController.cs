@@ -874,7 +874,7 @@ public class FeedViewController : MonoBehaviour
         // The copy made on a previous choice is destroyed before a new one is made.
         if (_currentVegetable != null)
         {
-            Destroy(_currentVegetable);
+            Destroy(_currentVegetable.gameObject);
         }
         HideAllArrow();
         // The copy is placed in the original's own parent space to set its pose, then moved under
@@ -3099,7 +3099,7 @@ public class FeedViewController : MonoBehaviour
     public void CameraAboutKaKa()
     {
         string[] amins = new string[] { "home_surprise", "home_play", "select_unhappy", "select_happy", "sr_play" };
-        int rammax = UnityEngine.Random.Range(0, 4);
+        int rammax = UnityEngine.Random.Range(0, amins.Length);
         Animator animtor = m_obj.GetComponentInChildren<Animator>();
         if (null == animtor)
         {
