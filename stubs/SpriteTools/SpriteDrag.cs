@@ -1,0 +1,51 @@
+// Replacement for the sprite-tool library's SpriteDrag: while enabled, a press (mouse button 0) on this object's
+// Collider2D starts a drag (the topmost draggable under the pointer wins); each pointer move puts dragTarget (or this
+// object) at the pointer in world space, z kept, and raises OnDragAction; the release ends the drag.
+using System;
+using UnityEngine;
+
+public class SpriteDrag : MonoBehaviour
+{
+    /// <summary>The transform moved by the drag; this object when null.</summary>
+    public Transform dragTarget;
+    /// <summary>The tool's acting point (e.g. a spatula's tip), read by the callers.</summary>
+    public Transform triggerPos;
+    public bool isDragging;
+
+    public event Action<SpriteDrag> OnDragAction;
+    public event Action<SpriteDrag> OnBeginDragAction;
+
+    void Update()
+    {
+        if (isDragging && !Input.GetMouseButton(0)) isDragging = false;
+        if (Camera.main == null) return;
+        Vector3 p = SpriteLayerInputManager.PointerWorld();
+        if (!isDragging)
+        {
+            if (!Input.GetMouseButtonDown(0) || !IsTopDraggableAt(p)) return;
+            isDragging = true;
+            if (OnBeginDragAction != null) OnBeginDragAction(this);
+            if (!isDragging || !enabled) return;
+        }
+        Transform t = dragTarget != null ? dragTarget : transform;
+        p.z = t.position.z;
+        if (p == t.position) return;
+        t.position = p;
+        if (OnDragAction != null) OnDragAction(this);
+    }
+
+    void OnDisable()
+    {
+        isDragging = false;
+    }
+
+    bool IsTopDraggableAt(Vector3 p)
+    {
+        Collider2D mine = GetComponent<Collider2D>();
+        if (!SpriteLayerInputManager.Contains(mine, p)) return false;
+        var cols = new System.Collections.Generic.List<Collider2D>();
+        foreach (SpriteDrag d in FindObjectsOfType<SpriteDrag>())
+            if (d.enabled && d.gameObject.activeInHierarchy) cols.Add(d.GetComponent<Collider2D>());
+        return SpriteLayerInputManager.Topmost(cols, p) == mine;
+    }
+}
