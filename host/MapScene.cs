@@ -85,6 +85,10 @@ public static class MapScene
         manager.m_lv4P = Child(lvs[4], "particle").AddComponent<ParticleSystem>();
         manager.m_lv5P = Child(lvs[5], "particle").AddComponent<ParticleSystem>();
         manager.m_lv6P = Child(lvs[6], "particle").AddComponent<ParticleSystem>();
+        // The scene is authored with the locked buildings grey; unlocking brightens them.
+        var grey = new Color(100f / 255f, 100f / 255f, 100f / 255f);
+        manager.m_lv2M.color = manager.m_lv3M.color = manager.m_lv4M.color = manager.m_lv5M.color = manager.m_lv6Ar.color = grey;
+        manager.m_lv6S.color = grey;
 
         manager.selectLvUiController = Child(canvas.transform, "SelectLvUI").AddComponent<SelectLvUIController>();
         var emotion = Child(manager.selectLvUiController.transform, "EmotionProgress").AddComponent<EmotionProgress>();

@@ -13,7 +13,14 @@ public static class World
     {
         EngineHost.Reset();
         MapScene.Register();
+        traces.Clear();
+        if (!s_tracing) EngineHost.Trace += (category, text) => traces.Add(category + ": " + text);
+        s_tracing = true;
     }
+
+    /// <summary>What the engine reported since the last Reset, as "category: text".</summary>
+    public static readonly System.Collections.Generic.List<string> traces = new System.Collections.Generic.List<string>();
+    static bool s_tracing;
 
     public static GameObject Go(string name, Transform parent = null, Vector3 position = default(Vector3))
     {

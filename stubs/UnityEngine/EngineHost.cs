@@ -10,6 +10,7 @@ namespace UnityEngine
     public static class EngineHost
     {
         const float DefaultDelta = 1f / 30f;
+        static string s_tempDir;
 
         /// <summary>Length of one frame in seconds (default 1/30).</summary>
         public static float deltaTime { get; set; } = DefaultDelta;
@@ -20,9 +21,12 @@ namespace UnityEngine
 
         internal static void Emit(string category, string text) => Trace?.Invoke(category, text);
 
-        /// <summary>Back to a blank engine: no objects, scenes, resources, prefs (not read from disk), time 0, no input.</summary>
+        /// <summary>Back to a blank engine (the scene's scripts first get OnDisable/OnDestroy): no objects, scenes, resources, prefs (not read from disk), time 0, no input.</summary>
         public static void Reset()
         {
+            // As when the player quits: the scene's scripts get OnDisable and OnDestroy first.
+            foreach (var g in Lifecycle.s_objects.ToArray())
+                if (!g.m_destroyed && !g.IsAsset && g.transform.parent == null) g.DestroyNow();
             foreach (var g in Lifecycle.s_objects)
             {
                 g.m_destroyed = true;
@@ -35,9 +39,10 @@ namespace UnityEngine
             Resources.s_assets.Clear();
             Time.s_time = 0; Time.s_frame = 0; deltaTime = DefaultDelta; Time.s_delta = DefaultDelta;
             Input.Clear();
-            Screen.s_w = 1024; Screen.s_h = 768;
+            Screen.s_w = 1024; Screen.s_h = 768; AudioListener.volume = 1f;
             Physics2DSim.Reset();
-            var dir = Path.Combine(Path.GetTempPath(), "babycare-" + Guid.NewGuid().ToString("N"));
+            if (s_tempDir != null && Directory.Exists(s_tempDir)) Directory.Delete(s_tempDir, true);
+            var dir = s_tempDir = Path.Combine(Path.GetTempPath(), "babycare-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             Application.SetPersistentDataPath(dir);
             PlayerPrefs.ResetForHost();
