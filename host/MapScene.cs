@@ -91,8 +91,22 @@ public static class MapScene
         manager.m_lv6S.color = grey;
 
         manager.selectLvUiController = Child(canvas.transform, "SelectLvUI").AddComponent<SelectLvUIController>();
-        var emotion = Child(manager.selectLvUiController.transform, "EmotionProgress").AddComponent<EmotionProgress>();
-        manager.selectLvUiController.emotionProgress = emotion;
+        manager.selectLvUiController.emotionProgress = Meter(manager.selectLvUiController.transform);
+
+        menu = Child(canvas.transform, "SelectCUI").AddComponent<SelectCUIController>();
+        menu.btnMenu = MenuButton("btnMenu", 0, menu.OnMenuClick);
+        menu.btnShop = MenuButton("btnShop", 1, menu.OnShopClick);
+        menu.btnMusic = MenuButton("btnMusic", 2, menu.OnMusicClick);
+        menu.btnMusicOff = MenuButton("btnMusicOff", 2, menu.OnMusicClick);
+        menu.btnRateus = MenuButton("btnRateus", 3, menu.OnRateusClick);
+        menu.btnReset = MenuButton("btnReset", 4, menu.OnResetClick);
+        menu.btnHome = MenuButton("btnHome", 5, menu.OnHomeClick);
+    }
+
+    /// <summary>A mood meter: a pointer and the ten marks p1..p10 stacked 20 units apart.</summary>
+    public static EmotionProgress Meter(Transform parent)
+    {
+        var emotion = Child(parent, "EmotionProgress").AddComponent<EmotionProgress>();
         emotion.pointer = Child(emotion.transform, "pointer").AddComponent<Image>();
         var marks = new RectTransform[10];
         for (int i = 0; i < 10; i++)
@@ -104,15 +118,7 @@ public static class MapScene
         }
         emotion.p1 = marks[0]; emotion.p2 = marks[1]; emotion.p3 = marks[2]; emotion.p4 = marks[3]; emotion.p5 = marks[4];
         emotion.p6 = marks[5]; emotion.p7 = marks[6]; emotion.p8 = marks[7]; emotion.p9 = marks[8]; emotion.p10 = marks[9];
-
-        menu = Child(canvas.transform, "SelectCUI").AddComponent<SelectCUIController>();
-        menu.btnMenu = MenuButton("btnMenu", 0, menu.OnMenuClick);
-        menu.btnShop = MenuButton("btnShop", 1, menu.OnShopClick);
-        menu.btnMusic = MenuButton("btnMusic", 2, menu.OnMusicClick);
-        menu.btnMusicOff = MenuButton("btnMusicOff", 2, menu.OnMusicClick);
-        menu.btnRateus = MenuButton("btnRateus", 3, menu.OnRateusClick);
-        menu.btnReset = MenuButton("btnReset", 4, menu.OnResetClick);
-        menu.btnHome = MenuButton("btnHome", 5, menu.OnHomeClick);
+        return emotion;
     }
 
     static RectTransform MenuButton(string name, int slot, UnityEngine.Events.UnityAction onClick)

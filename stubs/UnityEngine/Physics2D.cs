@@ -96,22 +96,19 @@ namespace UnityEngine
             var all = new List<Collider2D>();
             foreach (var c in Object.FindObjectsOfType<Collider2D>())
                 if (c.enabled && c.gameObject.activeInHierarchy) all.Add(c);
+            var recv = new bool[all.Count];
+            var box = new Bounds?[all.Count];
+            for (int i = 0; i < all.Count; i++) recv[i] = Receives(all[i].gameObject);
             var now = new HashSet<(Collider2D, Collider2D)>(new PairComparer());
             for (int i = 0; i < all.Count; i++)
-            {
-                bool ri = Receives(all[i].gameObject);
-                Bounds bi = default(Bounds);
-                bool haveBi = false;
                 for (int j = i + 1; j < all.Count; j++)
                 {
                     Collider2D a = all[i], b = all[j];
-                    if (!(a.isTrigger || b.isTrigger) || a.gameObject == b.gameObject || !(ri || Receives(b.gameObject))) continue;
-                    if (!haveBi) { bi = a.bounds; haveBi = true; }
-                    Bounds bj = b.bounds;
+                    if (!(a.isTrigger || b.isTrigger) || !(recv[i] || recv[j]) || a.gameObject == b.gameObject) continue;
+                    Bounds bi = (box[i] ?? (box[i] = a.bounds)).Value, bj = (box[j] ?? (box[j] = b.bounds)).Value;
                     if (bi.min.x <= bj.max.x && bj.min.x <= bi.max.x && bi.min.y <= bj.max.y && bj.min.y <= bi.max.y)
                         now.Add(Order(a, b));
                 }
-            }
             var events = new List<(Collider2D, Collider2D, string)>();
             foreach (var p in now)
                 if (!s_Touching.Contains(p)) events.Add((p.Item1, p.Item2, "OnTriggerEnter2D"));

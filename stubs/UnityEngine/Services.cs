@@ -69,11 +69,12 @@ namespace UnityEngine
         public static void Log(object message) => Write("", message);
         public static void LogWarning(object message) => Write("Warning: ", message);
         public static void LogError(object message) => Write("Error: ", message);
-        public static void LogException(Exception exception) => Write("Exception: ", exception.GetType().FullName + ": " + exception.Message);
-        static void Write(string prefix, object message)
+        /// <summary>The console gets the stack trace too; the trace only the first line.</summary>
+        public static void LogException(Exception exception) => Write("Exception: ", exception.GetType().FullName + ": " + exception.Message, exception.StackTrace);
+        static void Write(string prefix, object message, string detail = null)
         {
             string text = prefix + (message == null ? "Null" : message.ToString());
-            Console.WriteLine(text);
+            Console.WriteLine(detail == null ? text : text + "\n" + detail);
             EngineHost.Emit("log", text);
         }
     }
