@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using UnityEngine;
+using Object = UnityEngine.Object;
 
 /// <summary>
 /// The start: sets the engine stand-in going on the map scene, feeds it the taps and menu clicks
@@ -49,6 +50,8 @@ public static class Program
             }
             string before = lastScene;
             EngineHost.RunUntil(() => lastScene != before && lastScene.Contains("not available"), 5f);
+            var confirm = Object.FindObjectOfType<ConfirmPopUpController>();
+            if (confirm != null) Console.WriteLine("[popup] " + confirm.text + " (open, waiting for an answer)");
         }
         foreach (var e in EngineHost.exceptions) Console.WriteLine("exception: " + e);
         return EngineHost.exceptions.Count == 0 ? 0 : 1;

@@ -21,6 +21,7 @@ public class SpriteLayerInputManager : MonoBehaviour
     }
 
     static readonly Dictionary<KeyValuePair<Type, string>, bool> s_defines = new Dictionary<KeyValuePair<Type, string>, bool>();
+    // Receivers are the scripts whose method takes what is sent (a TouchEvent, a tool, or nothing).
 
     bool m_pressing;
     GameObject m_press;
@@ -112,21 +113,22 @@ public class SpriteLayerInputManager : MonoBehaviour
         var done = new HashSet<GameObject>();
         foreach (MonoBehaviour mb in FindObjectsOfType<MonoBehaviour>())
         {
-            if (mb == null || !mb.gameObject.activeInHierarchy || !Defines(mb.GetType(), message) || !done.Add(mb.gameObject)) continue;
+            if (mb == null || !mb.gameObject.activeInHierarchy || !Defines(mb.GetType(), message, arg) || !done.Add(mb.gameObject)) continue;
             if (arg == null) mb.gameObject.SendMessage(message, SendMessageOptions.DontRequireReceiver);
             else mb.gameObject.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
         }
     }
 
-    static bool Defines(Type type, string message)
+    static bool Defines(Type type, string message, object arg)
     {
-        var key = new KeyValuePair<Type, string>(type, message);
+        var key = new KeyValuePair<Type, string>(type, message + (arg == null ? "" : "(" + arg.GetType().Name));
         bool found;
         if (!s_defines.TryGetValue(key, out found))
         {
             for (Type t = type; t != null && t != typeof(MonoBehaviour) && !found; t = t.BaseType)
                 foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (m.Name == message) found = true;
+                    if (m.Name == message && m.GetParameters().Length == (arg == null ? 0 : 1)
+                        && (arg == null || m.GetParameters()[0].ParameterType.IsInstanceOfType(arg))) found = true;
             s_defines[key] = found;
         }
         return found;
