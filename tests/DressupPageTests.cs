@@ -1,0 +1,293 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Bone2D;
+using Xunit;
+
+/// <summary>
+/// The Dress-up page (LV3): the icon bars, clothes flying onto the baby, the mood roll of each change,
+/// the locked icons opened by the full version, and Finish saving the dressed baby and going back to the map.
+/// </summary>
+public class DressupPageTests
+{
+    static DressupManager dress;
+    static DressupViewController view;
+    static DressupUIController ui;
+    static readonly string[] Clips = { "dressup_1", "dressup_unhappy", "dressup_happy" };
+
+    static BodyPart Baby { get { return (GameManager.Instance.curBabyId % 2 == 1 ? view.boyTrans : view.girlTrans).GetChild(0).FindChild("DressUpInfo").GetComponent<BodyPart>(); } }
+    static int Mood { get { return ui.emotionbyBaby.m_curEmotionValue; } }
+    static RectTransform Ui(string path) { return (RectTransform)ui.transform.FindChild(path); }
+
+    static string Clip()
+    {
+        var state = Baby.transform.parent.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0);
+        return Clips.FirstOrDefault(c => state.IsName(c));
+    }
+
+    /// <summary>Opens the page as the map does, for the given baby, and waits until the first bar is in.</summary>
+    static void Open(int babyId = 1, System.Action before = null)
+    {
+        World.Reset();
+        if (before != null) before();
+        foreach (var baby in new[] { "blackboy", "blackgirl" }) RegisterBaby(baby);
+        foreach (var who in new[] { "Boy", "Girl" })
+            foreach (var part in new[] { "Cloth", "Onepiece", "Hip", "Shoe" }) Image("Dressup/" + who + "/" + part + "/" + part.ToLower() + "_1.png");
+        EngineHost.RegisterScene("Dressup", BuildScene);
+        GameManager.Instance.curBabyId = babyId;
+        dress = null;
+        MapScene.manager = null;
+        Loading.Create("Dressup", 0f);
+        GameTipAlertPopController alert = null;
+        World.Until(() => (alert = Object.FindObjectOfType<GameTipAlertPopController>()) != null, 5f, "task alert");
+        Assert.StartsWith("Task 3", alert.text);
+        Assert.Equal(ui.m_emotionPos + Vector2.left * 200, ui.emotionObj.anchoredPosition);
+        World.Until(() => ui.uiBar.anchoredPosition.y == 0f, 5f, "first bar in");
+        World.Until(() => ui.emotionObj.anchoredPosition == ui.m_emotionPos, 1f, "meter in");
+    }
+
+    /// <summary>Opens a category bar and taps its icon; returns the clip the baby plays.</summary>
+    static string Change(string category, string icon)
+    {
+        var cat = Ui("UIBar/FirstBar/" + category);
+        Assert.True(MapScene.Click(cat));
+        var list = ui.secondContent.GetChild(0);
+        World.Until(() => Mathf.Abs(list.localPosition.x) < 0.01f && ui.secondIconBar.localScale.x == 1f, 3f, category + " bar in");
+        Assert.True(MapScene.Click((RectTransform)list.FindChild(icon)));
+        return Clip();
+    }
+
+    static void Landed(SpriteRenderer part, string url)
+    {
+        World.Until(() => part.sprite != null && part.sprite.name == url, 1f, url + " on the baby");
+        Assert.True(part.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void ClothesFlyOnEveryThirdChangeCheersAndFinishSavesTheBabyAndGoesBack()
+    {
+        Open();
+        Assert.True(Ui("UIBar/FirstBar/bbIc01").gameObject.activeSelf && !Ui("UIBar/FirstBar/gbIc01").gameObject.activeSelf);
+        var old = new GameObject("old save");
+        Object.DontDestroyOnLoad(old);
+        GameManager.Instance.savedBoy = old;
+
+        Change("bbIc02", "Onepiece_1");
+        Assert.Single(ui.secondContent.Cast<Transform>());
+        Landed(Baby.onepiece, "Dressup/Boy/Onepiece/onepiece_1.png");
+        Assert.False(Baby.cloth.gameObject.activeSelf || Baby.hip.gameObject.activeSelf);
+        Assert.True(view.boyParticles.FindChild("OnePieceParticle").GetComponent<ParticleSystem>().isPlaying);
+        World.Until(() => ui.transform.FindChild("Icon(Clone)") == null, 1f, "flying copy gone");
+
+        // A new top takes the one-piece off; the previous category bar is parked.
+        var onepieces = ui.secondContent.GetChild(0);
+        Change("bbIc01", "Cloth_1");
+        Assert.Equal(ui.transform, onepieces.parent);
+        Assert.False(onepieces.gameObject.activeSelf);
+        Landed(Baby.cloth, "Dressup/Boy/Cloth/cloth_1.png");
+        Assert.False(Baby.onepiece.gameObject.activeSelf);
+
+        Assert.Equal("dressup_happy", Change("bbIc03", "Hip_1"));
+        Assert.True(Mood >= 5);
+        Landed(Baby.hip, "Dressup/Boy/Hip/hip_1.png");
+        World.Until(() => ui.buttonFinish.enabled, 2f, "finish shown");
+
+        Assert.True(MapScene.Click((RectTransform)ui.buttonFinish.transform));
+        Assert.Equal(3, PlayerPrefs.GetInt("MyLv", 0));
+        Assert.Equal(1, PlayerPrefs.GetInt("rateUs", 0));
+        Assert.Equal(GameManager.Instance.newEmotionValue + 1, PlayerPrefs.GetInt("emotionByNew", 0));
+        World.Until(() => ui.uiBar.anchoredPosition.y == -210f, 1.5f, "bars hidden");
+        World.Until(() => MapScene.manager != null, 5f, "map");
+        Assert.True(old == null);
+        foreach (var saved in new[] { GameManager.Instance.savedBoy, GameManager.Instance.savedGirl })
+        {
+            Assert.False(saved.activeSelf);
+            Assert.Equal(new Vector3(3000, 3000, 0), saved.transform.position);
+            Assert.True(saved.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("breath"));
+            Assert.Equal("Dressup/Boy/Hip/hip_1.png", saved.transform.FindChild("DressUpInfo").GetComponent<BodyPart>().hip.sprite.name);
+        }
+        World.NoExceptions();
+    }
+
+    /// <summary>
+    /// Each change rolls neutral, unhappy (mood down) or happy (mood up); the boy's third change is always
+    /// happy and the girl has no such count. The finish button follows the mood; a missing image changes nothing.
+    /// </summary>
+    [Fact]
+    public void MoodRollOfEachChangeForBoyAndGirlAndFinishLimits()
+    {
+        foreach (var babyId in new[] { 2, 1 })
+        {
+            Random.InitState(7);
+            Open(babyId);
+            var prefix = babyId == 1 ? "bb" : "gb";
+            var who = babyId == 1 ? "Boy" : "Girl";
+            Assert.True(Ui("UIBar/FirstBar/" + prefix + "Ic01").gameObject.activeSelf);
+            Assert.False(Ui("UIBar/FirstBar/" + (babyId == 1 ? "gb" : "bb") + "Ic01").gameObject.activeSelf);
+            var thirds = 0;
+            for (int i = 1; i <= 12; i++)
+            {
+                int before = Mood;
+                // The first icon has no image: the roll still counts, the clothes stay.
+                var clip = Change(prefix + "Ic01", i == 1 ? "Cloth_3" : "Cloth_1");
+                if (babyId == 1 && i % 3 == 0) Assert.Equal("dressup_happy", clip);
+                else if (clip == "dressup_1") Assert.Equal(before, Mood);
+                else if (clip == "dressup_unhappy") Assert.True(Mood < before || Mood == 0);
+                else Assert.True(clip == "dressup_happy" && (Mood > before || Mood == 9));
+                if (i % 3 == 0 && clip == "dressup_happy") thirds++;
+                if (Mood >= 5) World.Until(() => ui.buttonFinish.enabled, 2f, "finish shown");
+                if (i == 1) { EngineHost.RunSeconds(1f); Assert.Null(Baby.cloth.sprite); }
+            }
+            Assert.True(babyId == 1 ? thirds == 4 : thirds < 4);
+            Landed(Baby.cloth, "Dressup/" + who + "/Cloth/cloth_1.png");
+            World.NoExceptions();
+        }
+        // Finish keeps a higher level and caps the stored mood at 9.
+        PlayerPrefs.SetInt("MyLv", 5);
+        GameManager.Instance.newEmotionValue = 9;
+        Assert.True(MapScene.Click((RectTransform)ui.buttonFinish.transform));
+        Assert.Equal(5, PlayerPrefs.GetInt("MyLv", 0));
+        Assert.Equal(9, PlayerPrefs.GetInt("emotionByNew", 0));
+    }
+
+    [Fact]
+    public void LockedIconsOpenOnlyWhenTheFullVersionIsBought()
+    {
+        Open();
+        var shoes = Ui("UIBar/FirstBar/bbIc04");
+        MapScene.Click(shoes);
+        Assert.Equal(0, ui.secondContent.childCount);
+        Change("bbIc01", "Cloth_2");
+        EngineHost.RunSeconds(1f);
+        Assert.Null(Baby.cloth.sprite);
+        Assert.Null(Clip());
+
+        var shop = Object.Instantiate(Resources.Load<IapPopUp>("IapPopUp"));
+        shop.OnClickBuy();
+        EngineHost.Step();
+        Assert.Equal(1, PluginManager.Instance.purchaseCount);
+        Assert.True(shop != null && shoes.FindChild("lock").gameObject.activeSelf);
+        PluginManager.Instance.purchaseSucceeds = true;
+        shop.OnClickBuy();
+        EngineHost.Step();
+        Assert.True(shop == null && UnlockManager.instance.IsFullVersion());
+        Assert.False(shoes.FindChild("lock").gameObject.activeSelf);
+        Assert.True(ui.GetComponentsInChildren<ToolIconButton>(true).All(b => !b.isLocked));
+        Change("bbIc01", "Cloth_2");
+        Assert.NotNull(Clip());
+        Change("bbIc04", "Shoe_1");
+        Landed(Baby.shoes[1], "Dressup/Boy/Shoe/shoe_1.png");
+
+        // Bought before the page opens: the icons start unlocked.
+        Open(1, () =>
+        {
+            PluginManager.Instance.purchaseSucceeds = true;
+            Object.Instantiate(Resources.Load<IapPopUp>("IapPopUp")).OnClickBuy();
+        });
+        Assert.True(ui.GetComponentsInChildren<ToolIconButton>(true).All(b => !b.isLocked));
+        World.NoExceptions();
+    }
+
+    /// <summary>Writes a stand-in image under the streaming assets when the build has none.</summary>
+    static void Image(string path)
+    {
+        var file = Path.Combine(Application.streamingAssetsPath, path);
+        if (File.Exists(file)) return;
+        Directory.CreateDirectory(Path.GetDirectoryName(file));
+        File.Copy(Path.Combine(Application.streamingAssetsPath, "Bath/bathtub_dirty.png"), file);
+    }
+
+    /// <summary>A baby prefab with the clothes renderers on "DressUpInfo"; the one-piece starts off.</summary>
+    static void RegisterBaby(string name)
+    {
+        EngineHost.RegisterResource(name, MapScene.Prefab(name, go =>
+        {
+            go.AddComponent<Armature>();
+            go.AddComponent<Animator>();
+            var info = World.Go("DressUpInfo", go.transform).AddComponent<BodyPart>();
+            info.cloth = World.Go("cloth", info.transform).AddComponent<SpriteRenderer>();
+            info.hip = World.Go("hip", info.transform).AddComponent<SpriteRenderer>();
+            info.onepiece = World.Go("onepiece", info.transform).AddComponent<SpriteRenderer>();
+            info.onepiece.gameObject.SetActive(false);
+            info.shoes = new[] { World.Go("shoeL", info.transform).AddComponent<SpriteRenderer>(), World.Go("shoeR", info.transform).AddComponent<SpriteRenderer>() };
+        }));
+    }
+
+    /// <summary>An icon as the editor wires it: its Button calls ToolIconButton.OnClick, which calls click.</summary>
+    static RectTransform Icon(Transform parent, string name, System.Action<GameObject> click, bool locked = false)
+    {
+        var b = World.Go(name, parent).AddComponent<Image>().gameObject.AddComponent<Button>();
+        var icon = b.gameObject.AddComponent<ToolIconButton>();
+        b.onClick.AddListener(icon.OnClick);
+        icon.onClick.AddListener(() => click(b.gameObject));
+        World.Go("Icon", b.transform).AddComponent<Image>();
+        icon.isLocked = locked;
+        if (locked) World.Go("lock", b.transform);
+        return (RectTransform)b.transform;
+    }
+
+    static RectTransform Icons(string name, string part, System.Action<GameObject> change)
+    {
+        var list = (RectTransform)World.Go(name, ui.transform).AddComponent<Image>().transform;
+        list.sizeDelta = new Vector2(900, 100);
+        for (int i = 1; i <= 3; i++) Icon(list, part + "_" + i, change, i == 2);
+        return list;
+    }
+
+    static Transform Spot(string name, float x, float y) { return World.Go(name, null, new Vector3(x, y, 0)).transform; }
+
+    static Transform Particles(string name)
+    {
+        var t = World.Go(name).transform;
+        foreach (var p in new[] { "ClothParticle", "ShoeParticle", "OnePieceParticle", "PantParticle" }) World.Go(p, t).AddComponent<ParticleSystem>();
+        return t;
+    }
+
+    /// <summary>Plays the editor's part for the scene "Dressup": the objects its page looks up.</summary>
+    static void BuildScene()
+    {
+        var canvas = MapScene.Basics().transform;
+        dress = World.Go("DressupManager").AddComponent<DressupManager>();
+        view = dress.viewController = World.Go("DressupView").AddComponent<DressupViewController>();
+        view.boyTrans = Spot("BoyPos", -2, 0);
+        view.girlTrans = Spot("GirlPos", 2, 0);
+        view.boyClothPos = Spot("BoyClothPos", -2, 0.5f);
+        view.boyHipPos = Spot("BoyHipPos", -2, -0.5f);
+        view.boyShoePos = Spot("BoyShoePos", -2, -1.5f);
+        view.girlClothPos = Spot("GirlClothPos", 2, 0.5f);
+        view.girlHipPos = Spot("GirlHipPos", 2, -0.5f);
+        view.girlShoePos = Spot("GirlShoePos", 2, -1.5f);
+        view.boyParticles = Particles("BoyParticles");
+        view.girlParticls = Particles("GirlParticles");
+
+        ui = dress.uiController = World.Go("DressupUI", canvas).AddComponent<Image>().gameObject.AddComponent<DressupUIController>();
+        ui.boyAboutCloth = World.Go("BoyToggles", ui.transform);
+        ui.girlAboutCloth = World.Go("GirlToggles", ui.transform);
+        ui.secondIconBar = (RectTransform)World.Go("SecondBar", ui.transform).AddComponent<Image>().transform;
+        ui.secondContent = (RectTransform)World.Go("Content", ui.secondIconBar).AddComponent<Image>().transform;
+        ui.boyBodyIcons = Icons("BoyBody", "Cloth", view.ChangeBoyCoth);
+        ui.boyDressIcons = Icons("BoyDress", "Onepiece", view.ChangeBoyOnepiece);
+        ui.boyHipIcons = Icons("BoyHip", "Hip", view.ChangeBoyHip);
+        ui.boyShoeIcons = Icons("BoyShoe", "Shoe", view.ChangeBoyShoe);
+        ui.girlBodyIcons = Icons("GirlBody", "Cloth", view.ChangeGirlCoth);
+        ui.girlDressIcons = Icons("GirlDress", "Onepiece", view.ChangeGirlOnepiece);
+        ui.girlHipIcons = Icons("GirlHip", "Hip", view.ChangeGirlHip);
+        ui.girlShoeIcons = Icons("GirlShoe", "Shoe", view.ChangeGirlShoe);
+
+        ui.uiBar = (RectTransform)World.Go("UIBar", ui.transform).AddComponent<Image>().transform;
+        ui.uiBar.anchoredPosition = new Vector2(0, -210);
+        ui.firstIconBar = (RectTransform)World.Go("FirstBar", ui.uiBar).AddComponent<Image>().transform;
+        var cats = new[] { ui.boyBodyIcons, ui.boyDressIcons, ui.boyHipIcons, ui.boyShoeIcons, ui.girlBodyIcons, ui.girlDressIcons, ui.girlHipIcons, ui.girlShoeIcons };
+        var ic = cats.Select((bar, i) => Icon(ui.firstIconBar, (i < 4 ? "bb" : "gb") + "Ic0" + (i % 4 + 1), go => ui.ShowSecondIconBar(bar), i % 4 == 3)).ToArray();
+        ui.bbIc01 = ic[0]; ui.bbIc02 = ic[1]; ui.bbIc03 = ic[2]; ui.bbIc04 = ic[3];
+        ui.gbIc01 = ic[4]; ui.gbIc02 = ic[5]; ui.gbIc03 = ic[6]; ui.gbIc04 = ic[7];
+
+        ui.buttonFinish = World.Go("Finish", ui.transform).AddComponent<Image>().gameObject.AddComponent<Button>();
+        ui.buttonFinish.onClick.AddListener(ui.OnClickFinish);
+        ui.buttonFinish.enabled = false;
+        ((RectTransform)ui.buttonFinish.transform).anchoredPosition = new Vector2(60, 0);
+        ui.emotionbyBaby = ToysPageTests.Meter(ui.transform);
+        ui.emotionObj = (RectTransform)ui.emotionbyBaby.transform;
+    }
+}
