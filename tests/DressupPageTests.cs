@@ -11,8 +11,8 @@ using Xunit;
 /// </summary>
 public class DressupPageTests
 {
-    static DressupManager dress;
-    static DressupViewController view;
+    internal static DressupManager dress;
+    internal static DressupViewController view;
     static DressupUIController ui;
     static readonly string[] Clips = { "dressup_1", "dressup_unhappy", "dressup_happy" };
 
@@ -27,7 +27,7 @@ public class DressupPageTests
     }
 
     /// <summary>Opens the page as the map does, for the given baby, and waits until the first bar is in.</summary>
-    static void Open(int babyId = 1, System.Action before = null)
+    internal static void Open(int babyId = 1, System.Action before = null)
     {
         World.Reset();
         if (before != null) before();
