@@ -206,6 +206,22 @@ public class BathPageTests
         World.NoExceptions();
     }
 
+    [Fact]
+    public void DurkToysStayLockedUntilTheVideoIsWatched()
+    {
+        Open();
+        Assert.True(ui.LockDurk.activeSelf);
+        for (int granted = 0; granted < 2; granted++)
+        {
+            PluginManager.Instance.rewardVideoGranted = granted == 1;
+            ui.LockDurk.GetComponent<Button>().onClick.Invoke();
+            Object.FindObjectOfType<IapPopUp>().OnClickVideo();
+            Assert.Equal(granted == 1, UnlockManager.instance.GetFoodContentUnlockStatus("DurkContent"));
+            Assert.Equal(granted == 0, ui.LockDurk.activeSelf);
+            EngineHost.Step();
+        }
+    }
+
     /// <summary>Finds or creates each object along path under root.</summary>
     static Transform P(Transform root, string path)
     {

@@ -173,7 +173,6 @@ public class FeedPageTests
     {
         World.Reset();
         EngineHost.RegisterScene("Feed", BuildScene);
-        EngineHost.RegisterResource("MiniIapPopup", MapScene.Prefab("MiniIapPopup", go => go.AddComponent<IapPopUp>()));
         // The baby's mouth prop and the feeding spot the view looks up.
         var baby = Resources.Load<GameObject>("blackboy").transform;
         P(baby, "root/hip/body/face/mouth_1/mouth_1/bottle_2");

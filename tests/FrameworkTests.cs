@@ -9,7 +9,6 @@ public class FrameworkTests
     static GamePageManager OpenPage()
     {
         World.Reset();
-        EngineHost.RegisterResource("MiniIapPopup", MapScene.Prefab("MiniIapPopup", go => go.AddComponent<IapPopUp>()));
         EngineHost.RegisterResource("ScenLockedController", MapScene.Prefab("ScenLockedController", go =>
         {
             var lockUi = go.AddComponent<ScenLockedController>();

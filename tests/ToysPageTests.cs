@@ -34,7 +34,6 @@ public class ToysPageTests
     {
         World.Reset();
         EngineHost.RegisterScene("Toy", BuildScene);
-        EngineHost.RegisterResource("MiniIapPopup", MapScene.Prefab("MiniIapPopup", go => go.AddComponent<IapPopUp>()));
         UnlockManager.instance.SaveMapSceneUnlocked("PlayToys");
         toys = null;
         MapScene.manager = null;

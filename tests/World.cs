@@ -8,11 +8,12 @@ using Xunit;
 /// <summary>Test helpers: a clean engine and the objects a path looks up.</summary>
 public static class World
 {
-    /// <summary>Clean scene, empty prefs, the map's prefabs and a camera, canvas and input manager.</summary>
+    /// <summary>Clean engine and empty prefs, with the map scene, its prefabs and the unlock popup registered.</summary>
     public static void Reset()
     {
         EngineHost.Reset();
         MapScene.Register();
+        EngineHost.RegisterResource("MiniIapPopup", MapScene.Prefab("MiniIapPopup", go => go.AddComponent<IapPopUp>()));
         traces.Clear();
         if (!s_tracing) EngineHost.Trace += (category, text) => traces.Add(category + ": " + text);
         s_tracing = true;
