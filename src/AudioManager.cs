@@ -58,9 +58,8 @@ public class AudioManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Without forceLoopAll a path has one source: it is restarted unless it is still playing (a
-    /// fading one restarts).
-    /// With forceLoopAll another copy of the same path may play alongside.
+    /// Without forceLoopAll a path has one source, restarted unless still playing (a fading one
+    /// restarts); with it another copy of the same path may play alongside.
     /// </summary>
     public void PlayMusic(string path, float volume = 1f, bool loop = false, bool forceLoopAll = false)
     {
@@ -68,18 +67,8 @@ public class AudioManager : MonoBehaviour
         var clip = Resources.Load<AudioClip>(path);
         if (clip == null) return;
         List<AudioSource> sources;
-        if (!m_musics.TryGetValue(path, out sources))
-        {
-            sources = new List<AudioSource>();
-            m_musics[path] = sources;
-        }
-        AudioSource source = null;
-        foreach (var s in sources)
-        {
-            if (forceLoopAll && s.isPlaying) continue;
-            source = s;
-            break;
-        }
+        if (!m_musics.TryGetValue(path, out sources)) m_musics[path] = sources = new List<AudioSource>();
+        AudioSource source = sources.Find(s => !forceLoopAll || !s.isPlaying);
         if (source != null && source.isPlaying && !m_fades.ContainsKey(source))
         {
             source.volume = volume;
@@ -105,9 +94,7 @@ public class AudioManager : MonoBehaviour
         return sources.Exists(s => s.isPlaying);
     }
 
-    /// <summary>
-    /// Stops every source of the path, at once or by lowering the volume over fade seconds.
-    /// </summary>
+    /// <summary>Stops every source of the path, at once or fading out over fade seconds.</summary>
     public void StopMusicByPath(string path, float fade = 0f)
     {
         List<AudioSource> sources;

@@ -5,7 +5,7 @@ using System.Collections;
 /// The baby's clothes renderers (on the prefab's "DressUpInfo" child). Each change loads
 /// "Dressup/&lt;Boy|Girl&gt;/&lt;Part&gt;/&lt;part&gt;_&lt;index&gt;.png" from the streaming assets into that part;
 /// a missing image keeps the current sprite. A one-piece hides the top and pants, and a new top or
-/// pants takes the one-piece off.
+/// pants takes the one-piece off (for the girl only when takeOffOnepiece).
 /// </summary>
 public class BodyPart : MonoBehaviour
 {
@@ -21,7 +21,7 @@ public class BodyPart : MonoBehaviour
 
     public void ChangeBoyShoe(string index)
     {
-        ChangeShoe("Boy", index);
+        StartCoroutine(LoadSprite(Url("Boy", "Shoe", index), shoes, null));
     }
 
     public void ChangeBoyOnepiece(string index)
@@ -34,7 +34,6 @@ public class BodyPart : MonoBehaviour
         ChangePart("Boy", "Hip", index, hip, true);
     }
 
-    /// <param name="takeOffOnepiece">true also hides the one-piece.</param>
     public void ChangeGirlCloth(string index, bool takeOffOnepiece)
     {
         ChangePart("Girl", "Cloth", index, cloth, takeOffOnepiece);
@@ -42,7 +41,7 @@ public class BodyPart : MonoBehaviour
 
     public void ChangeGirlShoe(string index)
     {
-        ChangeShoe("Girl", index);
+        StartCoroutine(LoadSprite(Url("Girl", "Shoe", index), shoes, null));
     }
 
     public void ChangeGirlOnepiece(string index)
@@ -50,7 +49,6 @@ public class BodyPart : MonoBehaviour
         ChangeOnepiece("Girl", index);
     }
 
-    /// <param name="takeOffOnepiece">true also hides the one-piece.</param>
     public void ChangeGirlHip(string index, bool takeOffOnepiece)
     {
         ChangePart("Girl", "Hip", index, hip, takeOffOnepiece);
@@ -62,11 +60,6 @@ public class BodyPart : MonoBehaviour
         {
             if (takeOffOnepiece) Show(onepiece, false);
         }));
-    }
-
-    void ChangeShoe(string who, string index)
-    {
-        StartCoroutine(LoadSprite(Url(who, "Shoe", index), shoes, null));
     }
 
     void ChangeOnepiece(string who, string index)

@@ -14,10 +14,7 @@ public class ConfirmPopUpController : MonoBehaviour
     {
         var go = new GameObject("ConfirmPopUp");
         var canvas = GameObject.FindGameObjectWithTag("Canvas");
-        if (canvas != null)
-        {
-            go.transform.SetParent(canvas.transform, false);
-        }
+        if (canvas != null) go.transform.SetParent(canvas.transform, false);
         return go.AddComponent<ConfirmPopUpController>();
     }
 

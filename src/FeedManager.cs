@@ -49,7 +49,7 @@ public class FeedManager : GamePageManager {
     const float SHAKE_TIME = 2f;
     const float BOIL_TIME = 3f;
     const float COOK_TIME = 4f;
-    // Matches the 5 s the view gives the juice top and the gruel's Normal layer.
+    // The 5 s the view gives the juice top and the gruel's Normal layer.
     const float MIX_TIME = 5f;
 
     FeedStep _currentStep = FeedStep.None;
@@ -61,8 +61,8 @@ public class FeedManager : GamePageManager {
         get { return _currentType; }
     }
     bool _canChoose;
-    bool _tapped;                   // one-shot tap of the current step used
-    bool _isOn;                     // switch of the current step turned on
+    bool _tapped;
+    bool _isOn;
     int _shakeState;                // 0 bottle moving, 1 waiting for the pick, 2 growing, 3 ready
     bool _isShaking;
     float _shakeTime;
@@ -73,9 +73,7 @@ public class FeedManager : GamePageManager {
     }
 
     protected override void Init () {
-        Instance = this;
         ViewController.Init ();
-        _currentStep = FeedStep.None;
     }
 
     protected override void OnLoadingRemoved () {
@@ -91,8 +89,7 @@ public class FeedManager : GamePageManager {
     }
 
     /// <summary>
-    /// The view calls this when a step is finished. cb runs after delay, then the next step
-    /// starts.
+    /// The view calls this when a step is finished: cb runs after delay, then the next step starts.
     /// </summary>
     public void CurrentStepDone (float delay = 0f, System.Action cb = null) {
         if (_currentStep != FeedStep.ChooseFood)
@@ -100,32 +97,23 @@ public class FeedManager : GamePageManager {
         StartCoroutine (GetToNextStep (delay, cb));
     }
 
-    /// <summary>
-    /// The bottle sits in the hot water; it may be taken out after BOIL_TIME.
-    /// </summary>
+    /// <summary>The bottle may be taken out of the hot water after BOIL_TIME.</summary>
     public void PreBoilMilk () {
         StartCoroutine (DelayCall (BOIL_TIME, ViewController.PromptGetBottleOutOfHotWater));
     }
 
-    /// <summary>
-    /// The bottle is lifted out of the bowl, so the bowl flies out.
-    /// </summary>
     public void AfterBoilMilk () {
         ViewController.ShowBowl (false);
     }
 
-    /// <summary>
-    /// The juice mixer runs for MIX_TIME, filling the juice, and then waits to be switched off.
-    /// </summary>
+    /// <summary>The juice mixer fills the juice over MIX_TIME, then waits to be switched off.</summary>
     public void BeginMixJuice () {
         StartCoroutine (Progress (MIX_TIME, ViewController.MakingJuice, ViewController.AfterMixingDone));
     }
 
     IEnumerator GetToNextStep (float delay, System.Action cb) {
         yield return new WaitForSeconds (delay);
-        if (cb != null) {
-            cb ();
-        }
+        if (cb != null) cb ();
         switch (_currentStep) {
             case FeedStep.ScoopPowder:
                 ViewController.ShowMilkPowderCan (false);
@@ -148,18 +136,14 @@ public class FeedManager : GamePageManager {
         _isOn = false;
         switch (_currentStep) {
             case FeedStep.ChooseFood:
-                ViewController.PreChooseFood (() => {
-                    _canChoose = true;
-                });
+                ViewController.PreChooseFood (() => _canChoose = true);
                 break;
             case FeedStep.OpenBottleCap:
                 ViewController.ShowMilkBottle (true, ViewController.ShowMilkBottleArrow);
                 break;
             case FeedStep.ScoopPowder:
                 ViewController.MoveMilkBottleToSide (true);
-                ViewController.ShowMilkPowderCan (true, () => {
-                    ViewController.PreScoopPowder ();
-                });
+                ViewController.ShowMilkPowderCan (true, () => ViewController.PreScoopPowder ());
                 break;
             case FeedStep.PourWater:
                 ViewController.ShowWaterBottle (true, ViewController.PrePourWater);
@@ -216,9 +200,7 @@ public class FeedManager : GamePageManager {
         cb ();
     }
 
-    /// <summary>
-    /// Reports progress 0..1 every frame for duration seconds, then calls done.
-    /// </summary>
+    /// <summary>Reports progress 0..1 every frame for duration seconds, then calls done.</summary>
     IEnumerator Progress (float duration, System.Action<float> progress, System.Action done) {
         float time = 0f;
         while (time < duration) {
@@ -229,13 +211,9 @@ public class FeedManager : GamePageManager {
         done ();
     }
 
-    /// <summary>
-    /// Taps by object name. One-shot taps use _tapped; the view's colliders gate the rest.
-    /// </summary>
+    /// <summary>Taps by object name. One-shot taps use _tapped; the view's colliders gate the rest.</summary>
     void OnDown (SpriteLayerInputManager.TouchEvent evt) {
-        if (evt.pressObject == null) {
-            return;
-        }
+        if (evt.pressObject == null) return;
         Transform trans = evt.pressObject.transform;
         string curName = trans.name;
         switch (_currentStep) {
@@ -257,9 +235,7 @@ public class FeedManager : GamePageManager {
                 }
                 if (_shakeState == 1) {
                     _shakeState = 2;
-                    ViewController.ChooseBottle (trans, () => {
-                        _shakeState = 3;
-                    });
+                    ViewController.ChooseBottle (trans, () => _shakeState = 3);
                 } else if (_shakeState == 3 && !_isShaking) {
                     _isShaking = true;
                     _shakeTime = 0f;
@@ -279,8 +255,7 @@ public class FeedManager : GamePageManager {
                 }
                 break;
             case FeedStep.AddFruit:
-                // The lid takes taps once the first fruit is in. A fruit drag hint left showing
-                // would make PrePutLidBack return early, so it is cleared first.
+                // A fruit drag hint left showing would make PrePutLidBack return early.
                 if (curName == "lid" && !_tapped) {
                     _tapped = true;
                     ViewController.StopGestureAnim ();
@@ -289,12 +264,7 @@ public class FeedManager : GamePageManager {
                 break;
             case FeedStep.MixJuice:
                 if (curName == "Switch") {
-                    if (!_isOn) {
-                        _isOn = true;
-                        ViewController.TurnOnJucieMixer ();
-                    } else {
-                        ViewController.TurnOffJucieMixer ();
-                    }
+                    Switch (ViewController.TurnOnJucieMixer, ViewController.TurnOffJucieMixer);
                 }
                 break;
             case FeedStep.ChooseVegetable:
@@ -306,13 +276,10 @@ public class FeedManager : GamePageManager {
                 break;
             case FeedStep.CookVegetable:
                 if (curName == "HeaterSwitch") {
-                    if (!_isOn) {
-                        _isOn = true;
+                    Switch (() => {
                         ViewController.TurnOnHeater ();
                         StartCoroutine (DelayCall (COOK_TIME, ViewController.PreTurnOffHeater));
-                    } else {
-                        ViewController.TurnOffHeater ();
-                    }
+                    }, ViewController.TurnOffHeater);
                 }
                 break;
             case FeedStep.FillGruelMixer:
@@ -323,15 +290,22 @@ public class FeedManager : GamePageManager {
                 break;
             case FeedStep.MixGruel:
                 if (curName == "MixerSwitch") {
-                    if (!_isOn) {
-                        _isOn = true;
+                    Switch (() => {
                         ViewController.TurnOnGruelMixer ();
                         StartCoroutine (Progress (MIX_TIME, ViewController.MixingSauce, ViewController.PreTurnOffMixer));
-                    } else {
-                        ViewController.TurnOffGruelMixer ();
-                    }
+                    }, ViewController.TurnOffGruelMixer);
                 }
                 break;
+        }
+    }
+
+    /// <summary>The first tap on the step's switch turns it on, later taps turn it off.</summary>
+    void Switch (System.Action on, System.Action off) {
+        if (_isOn) {
+            off ();
+        } else {
+            _isOn = true;
+            on ();
         }
     }
 
@@ -340,9 +314,7 @@ public class FeedManager : GamePageManager {
         return trans.name == "Boy" && trans.parent != null && trans.parent.name == "Bottle";
     }
 
-    /// <summary>
-    /// Letting go before SHAKE_TIME stops the shake; the bottle must be held again from the start.
-    /// </summary>
+    /// <summary>Letting go before SHAKE_TIME stops the shake; it must be held again from the start.</summary>
     void OnUp (SpriteLayerInputManager.TouchEvent evt) {
         if (_isShaking) {
             _isShaking = false;
@@ -361,9 +333,8 @@ public class FeedManager : GamePageManager {
     }
 
     /// <summary>
-    /// The foods are the children of the view's "Choice" panel; the tapped object may be the food
-    /// or something inside it. Names containing "Milk", "Juice" or "Gruel" pick the food. While
-    /// the juice's "lock" child shows, a tap on the juice opens the video unlock instead.
+    /// The foods are the children of the view's "Choice" panel, picked by "Milk", "Juice" or
+    /// "Gruel" in the name. While the juice's "lock" child shows, a tap opens the video unlock.
     /// </summary>
     void ChooseFood (Transform trans) {
         while (trans.parent != null && trans.parent.name != "Choice") {
@@ -377,7 +348,6 @@ public class FeedManager : GamePageManager {
             type = FoodType.MilkPowder;
         } else if (trans.name.Contains ("Juice")) {
             type = FoodType.FruitJuice;
-            // The lock shows while "JuiceContent" is locked (FeedViewController.CheckLockState).
             Transform juiceLock = trans.FindChild ("lock");
             if (juiceLock != null && juiceLock.gameObject.activeSelf) {
                 ShowVideoAlert (JUICE_CONTENT, () => {
@@ -393,17 +363,12 @@ public class FeedManager : GamePageManager {
         }
         _currentType = type;
         _canChoose = false;
-        ViewController.AfterChooseFood (trans, () => {
-            CurrentStepDone ();
-        });
+        ViewController.AfterChooseFood (trans, () => CurrentStepDone ());
     }
 
     void ShowVideoAlert (string id, System.Action cb) {
-        var popup = Instantiate (Resources.Load<Transform> ("MiniIapPopup"));
-        popup.SetParent (GameObject.FindGameObjectWithTag ("Canvas").transform);
-        popup.localScale = Vector3.one;
-        popup.localPosition = Vector3.zero;
-        var iap = popup.GetComponent<IapPopUp> ();
+        var iap = Instantiate (Resources.Load<IapPopUp> ("MiniIapPopup"));
+        PlaceOnCanvas (iap.transform);
         iap.shopType = IapPopUp.IapShopType.Full_Level;
         iap.SetVideoUnlockCallback (id, cb);
     }

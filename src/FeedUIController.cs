@@ -8,14 +8,10 @@ using DG.Tweening;
 public class FeedUIController : MonoBehaviour
 {
     public Transform AnchorTopRight;
-
-    //情绪
     public EmotionProgress emotionbyBaby;
     public RectTransform emotionObj;
 
     private Vector2 m_emotionPos;
-
-    //完成按钮
     Transform _doneBtn;
     Transform _doneShowPos;
     Transform _doneHidePos;
@@ -23,8 +19,7 @@ public class FeedUIController : MonoBehaviour
 
     void Awake()
     {
-        // The resting position is saved before the meter is pushed 200 units left;
-        // FlyEmotionCotroller slides it back there.
+        // FlyEmotionCotroller slides the meter back from 200 units left.
         m_emotionPos = emotionObj.anchoredPosition;
         emotionObj.anchoredPosition += Vector2.left * 200;
 
@@ -34,21 +29,16 @@ public class FeedUIController : MonoBehaviour
         _doneBtn.localPosition = _doneHidePos.localPosition;
     }
 
-    //表情
     public void FlyEmotionCotroller()
     {
         emotionObj.DOAnchorPos(m_emotionPos, 1);
     }
 
-    /// <summary>
-    /// 显示done按钮
-    /// </summary>
     public void ShowDoneBtn(bool isShow)
     {
         _doneBtn.DOKill();
         if (isShow)
         {
-            // The Done button counts as clickable only once it has fully arrived.
             _doneBtn.DOLocalMove(_doneShowPos.localPosition, 0.75f).SetEase(Ease.OutCubic).OnComplete(() =>
             {
                 _canClickDoneBtn = true;
@@ -62,35 +52,20 @@ public class FeedUIController : MonoBehaviour
     }
 
     /// <summary>
-    /// Done button target. Saves the result and goes back to the map.
+    /// Done button target. A mood of 5 or more raises the stored mood by 1 (up to 9) and counts a
+    /// win in "rateUs"; the saved level becomes at least 2. Then it goes back to the map.
     /// </summary>
     public void OnClickDone()
     {
-        if (!_canClickDoneBtn)
-        {
-            return;
-        }
+        if (!_canClickDoneBtn) return;
         _canClickDoneBtn = false;
         AudioManager.Instance.PlaySoundEffect("UI/menu_close");
-        // A mood of 5 or more raises the stored mood by 1, capped at 9, and counts the win in
-        // "rateUs".
         if (emotionbyBaby.m_curEmotionValue >= 5)
         {
-            int emotionV = GameManager.Instance.newEmotionValue + 1;
-            if (emotionV > 9)
-            {
-                emotionV = 9;
-            }
-            int tempN = PlayerPrefs.GetInt("rateUs", 0);
-            PlayerPrefs.SetInt("rateUs", tempN + 1);
-            PlayerPrefs.SetInt("emotionByNew", emotionV);
+            PlayerPrefs.SetInt("rateUs", PlayerPrefs.GetInt("rateUs", 0) + 1);
+            PlayerPrefs.SetInt("emotionByNew", Mathf.Min(GameManager.Instance.newEmotionValue + 1, 9));
         }
-        // Raises the saved level to at least 2 and never lowers a higher one.
-        int level = PlayerPrefs.GetInt("MyLv", 0);
-        if (level <= 2)
-        {
-            PlayerPrefs.SetInt("MyLv", 2);
-        }
+        if (PlayerPrefs.GetInt("MyLv", 0) < 2) PlayerPrefs.SetInt("MyLv", 2);
         _doneBtn.DOLocalMove(_doneHidePos.localPosition, 1);
         Loading.Create("SelectLv", 1.5f);
     }

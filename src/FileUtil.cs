@@ -1,11 +1,10 @@
 using UnityEngine;
 
 /// <summary>
-/// Paths for loading files with WWW.
+/// Paths for loading files with WWW: streamingAssetPath is the StreamingAssets folder's file:// URL.
 /// </summary>
 public static class FileUtil
 {
-    /// <summary>file:// URL of the StreamingAssets folder, ending in "/".</summary>
     public static string streamingAssetPath
     {
         get { return "file://" + Application.streamingAssetsPath + "/"; }

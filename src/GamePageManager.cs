@@ -13,9 +13,7 @@ public class GamePageManager : BasePageManager
 {
     public static GamePageManager gamePageInstance;
 
-    /// <summary>
-    /// Streaming-asset images each page reads from the caches, by page class name.
-    /// </summary>
+    /// <summary>Streaming-asset images each page reads from the caches, by page class name.</summary>
     static readonly Dictionary<string, string[]> s_pageImages = new Dictionary<string, string[]>
     {
         { "BathManager", new string[] { "Bath/bathtub_dirty.png" } },
@@ -26,25 +24,16 @@ public class GamePageManager : BasePageManager
             "BedTime/Blanket/blanket1_1.png" } },
     };
 
-    /// <summary>
-    /// Voice clips for the random sounds, under Resources/Voices.
-    /// </summary>
+    /// <summary>Voice clips under Resources/Voices.</summary>
     public string[] sounds = new string[] { "common 1", "common 2", "common 3", "common 4", "common 5" };
-    /// <summary>
-    /// Praise lines for an item landing.
-    /// </summary>
     public string[] soundEffects = new string[] { "VO/dress/4 - Perfect", "VO/dress/5 - wow", "VO/dress/6 - Good Job", "VO/dress/7 - Great Job" };
 
     [NonSerialized]
     public Dictionary<string, Texture2D> cacheTexture2D = new Dictionary<string, Texture2D>();
 
-    bool m_ready;
     string m_voicePath;
 
-    internal bool IsReady
-    {
-        get { return m_ready; }
-    }
+    internal bool IsReady { get; private set; }
 
     protected IEnumerator Start()
     {
@@ -72,7 +61,7 @@ public class GamePageManager : BasePageManager
         }
 
         Init();
-        m_ready = true;
+        IsReady = true;
         if (UnlockManager.instance.IsFullVersion())
         {
             OnUnlockContents();
@@ -96,9 +85,7 @@ public class GamePageManager : BasePageManager
         OnUnlockLevels();
     }
 
-    /// <summary>
-    /// Called by Loading when it has removed itself.
-    /// </summary>
+    /// <summary>Called by Loading when it has removed itself.</summary>
     internal void LoadingRemoved()
     {
         OnLoadingRemoved();
@@ -126,9 +113,6 @@ public class GamePageManager : BasePageManager
         locked.removed = cb;
     }
 
-    /// <summary>
-    /// The page's camera button: tells the views and opens the photo popup.
-    /// </summary>
     public void OnClickCamera()
     {
         Messenger.DispatchEvent("CAMERA_ABOUT");
@@ -136,49 +120,38 @@ public class GamePageManager : BasePageManager
         PlaceOnCanvas(photo.transform);
     }
 
-    void PlaceOnCanvas(Transform t)
+    protected void PlaceOnCanvas(Transform t)
     {
         t.SetParent(GameObject.FindGameObjectWithTag("Canvas").transform);
         t.localScale = Vector3.one;
         t.localPosition = Vector3.zero;
     }
 
-    /// <summary>
-    /// Plays a random voice from sounds unless a voice is still playing.
-    /// </summary>
+    /// <summary>Plays a random voice from sounds unless a voice is still playing.</summary>
     public void PlayRandomSound()
     {
         if (AudioManager.Instance.IsPlaying(m_voicePath)) return;
         PlayAudio(VoiceOf(RandomOf(sounds)), false);
     }
 
-    /// <summary>
-    /// Plays a random voice from sounds now, cutting off the one playing.
-    /// </summary>
+    /// <summary>Plays a random voice from sounds now, cutting off the one playing.</summary>
     public void PlayRandomSoundImmediately()
     {
         PlayAudio(VoiceOf(RandomOf(sounds)), true);
     }
 
-    /// <summary>
-    /// Plays a random praise line, used when an item lands.
-    /// </summary>
+    /// <summary>Plays a random praise line, used when an item lands.</summary>
     public void PlayRandomSoundEffect()
     {
         string path = RandomOf(soundEffects);
         if (path != null) AudioManager.Instance.PlaySoundEffect(path);
     }
 
-    /// <summary>
-    /// Plays a voice clip by Resources path; stopCurrent first stops the voice still playing.
-    /// </summary>
+    /// <summary>Plays a voice clip by Resources path; stopCurrent first stops the one playing.</summary>
     public void PlayAudio(string path, bool stopCurrent)
     {
         if (path == null) return;
-        if (stopCurrent && m_voicePath != null)
-        {
-            AudioManager.Instance.StopMusicByPath(m_voicePath);
-        }
+        if (stopCurrent && m_voicePath != null) AudioManager.Instance.StopMusicByPath(m_voicePath);
         m_voicePath = path;
         AudioManager.Instance.PlayMusic(path);
     }

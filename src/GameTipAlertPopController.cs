@@ -16,10 +16,7 @@ public class GameTipAlertPopController : MonoBehaviour
     {
         var go = new GameObject("GameTipAlertPop");
         var canvas = GameObject.FindGameObjectWithTag("Canvas");
-        if (canvas != null)
-        {
-            go.transform.SetParent(canvas.transform, false);
-        }
+        if (canvas != null) go.transform.SetParent(canvas.transform, false);
         return go.AddComponent<GameTipAlertPopController>();
     }
 

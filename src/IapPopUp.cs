@@ -15,7 +15,6 @@ public class IapPopUp : MonoBehaviour
 
     public IapShopType shopType;
 
-    string m_unlockId;
     Action m_videoCallback;
 
     void Start()
@@ -25,7 +24,6 @@ public class IapPopUp : MonoBehaviour
 
     public void SetVideoUnlockCallback(string id, Action cb)
     {
-        m_unlockId = id;
         m_videoCallback = cb;
     }
 
@@ -35,9 +33,8 @@ public class IapPopUp : MonoBehaviour
         AudioManager.Instance.PlaySoundEffect("UI/button_common");
         PluginManager.Instance.ShowRewardVideo((rewarded) =>
         {
-            // Only a granted reward unlocks; a refused or skipped video leaves the popup open.
+            // A refused or skipped video leaves the popup open.
             if (!rewarded || !enabled) return;
-            Debug.Log("IapPopUp: video reward for " + m_unlockId);
             var cb = m_videoCallback;
             Close();
             cb();

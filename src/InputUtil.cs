@@ -3,14 +3,10 @@ using UnityEngine.UI;
 
 namespace JigsawPuzzle
 {
-    /// <summary>
-    /// Pointer tests against the uGUI controls.
-    /// </summary>
+    /// <summary>Pointer tests against the uGUI controls.</summary>
     public static class InputUtil
     {
-        /// <summary>
-        /// True when the mouse is over an active, interactable button or toggle.
-        /// </summary>
+        /// <summary>True when the mouse is over an active, interactable button or toggle.</summary>
         public static bool CheckMouseOnUI()
         {
             foreach (var s in Object.FindObjectsOfType<Selectable>())
@@ -22,8 +18,8 @@ namespace JigsawPuzzle
         }
 
         /// <summary>
-        /// Whether the mouse lies in the rect's screen area, taking the rect as centred on its
-        /// position. World points go through the main camera when there is one.
+        /// Whether the mouse is in the rect's screen area, taking the rect as centred on its position
+        /// (through the main camera when there is one).
         /// </summary>
         public static bool IsMouseOver(RectTransform rt)
         {

@@ -29,8 +29,7 @@ public class Loading : MonoBehaviour
         var oldPage = GamePageManager.gamePageInstance;
         SceneManager.LoadScene(nextScene);
 
-        // A scene that never brings a new page (for instance one that cannot be loaded) gives up
-        // after MAX_WAIT seconds and just removes the cover.
+        // A scene that brings no new page (say, one that cannot be loaded) just removes the cover.
         GamePageManager page = null;
         for (float t = 0f; t < MAX_WAIT; t += Time.deltaTime)
         {

@@ -63,9 +63,7 @@ public static class Messenger
         else s_events[eventName] = d;
     }
 
-    /// <summary>
-    /// A copy of the handlers, so a handler may add or remove listeners while the event runs.
-    /// </summary>
+    /// <summary>A copy, so a handler may add or remove listeners while the event runs.</summary>
     static List<Delegate> Listeners(string eventName)
     {
         var list = new List<Delegate>();
@@ -74,8 +72,7 @@ public static class Messenger
         foreach (var h in d.GetInvocationList())
         {
             var target = h.Target as UnityEngine.Object;
-            if (h.Target is UnityEngine.Object && target == null) continue;
-            list.Add(h);
+            if (ReferenceEquals(target, null) || target != null) list.Add(h);
         }
         return list;
     }

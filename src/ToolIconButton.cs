@@ -3,13 +3,11 @@ using UnityEngine.Events;
 
 /// <summary>
 /// Item icon. Its Button calls OnClick, which passes the click on to onClick only while this
-/// component is enabled and the icon is not locked. Unlock clears the lock and hides the lock
-/// object (by default the child "lock").
+/// component is enabled and the icon is not locked. Unlock clears the lock and hides the child "lock".
 /// </summary>
 public class ToolIconButton : MonoBehaviour
 {
     public bool isLocked;
-    public GameObject lockObj;
     public UnityEvent onClick = new UnityEvent();
 
     public void OnClick()
@@ -21,11 +19,7 @@ public class ToolIconButton : MonoBehaviour
     public void Unlock()
     {
         isLocked = false;
-        if (lockObj == null)
-        {
-            var t = transform.FindChild("lock");
-            if (t != null) lockObj = t.gameObject;
-        }
-        if (lockObj != null) lockObj.SetActive(false);
+        var t = transform.FindChild("lock");
+        if (t != null) t.gameObject.SetActive(false);
     }
 }

@@ -2,9 +2,9 @@ using UnityEngine;
 using DG.Tweening;
 
 /// <summary>
-/// Runs the toy scene for ToysManager: the camera move, the toys flying in, the chosen toy's play
-/// and its ending. games holds Toys (Toy01..Toy04), Blocks (bt01..bt03, shown once the box is picked),
-/// Tools (Tool01..Tool05, hidden) and PlayPos; a copy kept in Init gives a fresh set for each restart.
+/// Runs the toy scene for ToysManager: camera move, toys flying in, the chosen toy's play and its
+/// ending. games holds Toys (Toy01..04), Blocks (bt01..03), Tools (Tool01..05) and PlayPos; a copy
+/// kept in Init gives a fresh set for each restart.
 /// </summary>
 public class ToysViewController : MonoBehaviour
 {
@@ -13,7 +13,7 @@ public class ToysViewController : MonoBehaviour
     /// </summary>
     private const float RUB_LENGTH = 8f;
     private const float RUB_RANGE = 1.5f;
-    // Tool01 is the ash brush and Tool03 the fur comb, the names ToysUIController keeps bar widths for.
+    private static readonly string[] BABIES = { "blackboy", "blackgirl", "bcg002_whiteboy", "bcg002_whitegirl" };
     private static readonly string[] BEAR_TOOLS = { "Tool01", "Tool02", "Tool03" };
     private static readonly ScenarioState[] BEAR_STATES = { ScenarioState.BearClearAsh, ScenarioState.BearClearGarbage, ScenarioState.BearCarding };
     private static readonly string[] BALL_TOOLS = { "Tool04", "Tool05" };
@@ -54,21 +54,9 @@ public class ToysViewController : MonoBehaviour
 
     void CreateBabyById()
     {
-        switch (GameManager.Instance.curBabyId)
-        {
-            case 1:
-                m_obj = Instantiate(Resources.Load<GameObject>("blackboy"));
-                break;
-            case 2:
-                m_obj = Instantiate(Resources.Load<GameObject>("blackgirl"));
-                break;
-            case 3:
-                m_obj = Instantiate(Resources.Load<GameObject>("bcg002_whiteboy"));
-                break;
-            case 4:
-                m_obj = Instantiate(Resources.Load<GameObject>("bcg002_whitegirl"));
-                break;
-        }
+        int id = GameManager.Instance.curBabyId;
+        if (id >= 1 && id <= BABIES.Length)
+            m_obj = Instantiate(Resources.Load<GameObject>(BABIES[id - 1]));
         if (null != m_obj)
         {
             m_obj.transform.parent = parentTrans;
@@ -122,12 +110,11 @@ public class ToysViewController : MonoBehaviour
     {
         Vector3 pos = closePos.position;
         pos.z = cameraTrans.position.z;
-        cameraTrans.DOMove(pos, 1f).SetEase(Ease.InOutCubic).OnComplete(() => cb());
+        cameraTrans.DOMove(pos, 1f).SetEase(Ease.InOutCubic).OnComplete(cb);
     }
 
     /// <summary>
-    /// Each child of toys (the four toys when null) drops in from 10 units above, 0.15 s apart;
-    /// cb runs when the last one lands.
+    /// Each child of toys (the four toys when null) drops in, 0.15 s apart; cb runs when the last lands.
     /// </summary>
     public void DoToysFlyIn(Transform toys, System.Action cb)
     {
@@ -140,15 +127,14 @@ public class ToysViewController : MonoBehaviour
             Vector3 pos = t.localPosition;
             t.localPosition = pos + Vector3.up * 10;
             var tw = t.DOLocalMove(pos, 0.5f).SetDelay(0.15f * i).SetEase(Ease.OutCubic);
-            if (cb != null && i == toys.childCount - 1)
-                tw.OnComplete(() => cb());
+            if (i == toys.childCount - 1)
+                tw.OnComplete(cb);
         }
     }
 
     /// <summary>
-    /// The chosen toy moves to PlayPos and its siblings (and the box picked before a block) hide.
-    /// After cb, the bear and balloon get their first tool, the box shows its blocks, and the
-    /// music toy and a block play for a moment and end.
+    /// The chosen toy moves to PlayPos and the rest hide. Then the bear and balloon get their first
+    /// tool, the box shows its blocks, and the music toy and a block play for a moment and end.
     /// </summary>
     public void DoSelect(Transform toy, System.Action cb)
     {
@@ -157,10 +143,8 @@ public class ToysViewController : MonoBehaviour
             m_toy.gameObject.SetActive(false);
         m_toy = toy;
         for (int i = 0; i < toy.parent.childCount; i++)
-        {
             if (toy.parent.GetChild(i) != toy)
                 toy.parent.GetChild(i).gameObject.SetActive(false);
-        }
         toy.DOKill();
         toy.DOMove(m_playPos.position, 0.5f).OnComplete(() =>
         {
@@ -182,7 +166,7 @@ public class ToysViewController : MonoBehaviour
                     PlaySquash(toy, 4, ToysManager.Instance.DoMusicAbout);
                     break;
                 default:
-                    // bt01..bt03 end as block types 4..6, after the 1 to 3 of bear, balloon and music.
+                    // bt01..bt03 end as types 4..6.
                     ToysManager.Instance.SetCurState(ScenarioState.CombinBuildingBlock);
                     PlaySquash(toy, 2, () => ToysManager.Instance.DoBulidAbout(3 + int.Parse(toy.name.Substring(2))));
                     break;
@@ -210,13 +194,12 @@ public class ToysViewController : MonoBehaviour
     }
 
     /// <summary>
-    /// Movement within RUB_RANGE of the toy fills the bar in tenths, so 1 is sent once and the
-    /// bar reports full once. The drag stops there.
+    /// A move that starts and ends within RUB_RANGE of the toy fills the bar in tenths, so 1 is
+    /// sent once; the drag stops there.
     /// </summary>
     void OnToolDrag(SpriteDrag drag)
     {
         Vector3 pos = drag.transform.position;
-        // Only a move that starts and ends near the toy counts as rubbing.
         if ((pos - m_toy.position).magnitude < RUB_RANGE && (m_lastPos - m_toy.position).magnitude < RUB_RANGE)
         {
             m_rub += (pos - m_lastPos).magnitude;
@@ -243,8 +226,8 @@ public class ToysViewController : MonoBehaviour
     }
 
     /// <summary>
-    /// The state moves on only after the tool shrinks away, so ToysUIController still stores the
-    /// full bar under the finished tool's state.
+    /// The state moves on only after the tool shrinks away, so ToysUIController stores the full
+    /// bar under the finished tool's state.
     /// </summary>
     void NextTool(string[] tools, ScenarioState[] states, System.Action cb)
     {
@@ -269,14 +252,12 @@ public class ToysViewController : MonoBehaviour
         seq.Append(t.DOScale(new Vector3(s.x * 1.1f, s.y * 0.9f, s.z), 0.2f));
         seq.Append(t.DOScale(new Vector3(s.x * 0.9f, s.y * 1.1f, s.z), 0.2f));
         seq.Append(t.DOScale(s, 0.2f));
-        seq.SetLoops(loops);
-        seq.OnComplete(() => cb());
-        seq.Play();
+        seq.SetLoops(loops).OnComplete(cb);
     }
 
     /// <summary>
-    /// overType 1 bear, 2 balloon (it also floats up), 3 music, 4..6 a block. The baby cheers,
-    /// then the finish and close buttons show.
+    /// overType 1 bear, 2 balloon (it floats up), 3 music, 4..6 a block. The baby cheers, then the
+    /// finish and close buttons show.
     /// </summary>
     public void PlayOverAni(int overType)
     {

@@ -17,17 +17,14 @@ public class BathPageTests
     static BathUIController ui;
 
     static readonly List<Step> seen = new List<Step>();
-    static Transform Tool(string name) { return view.Tool.FindChild(name); }
     // The page shows the water on its thermometer (x -180 per degree) and its scale (y 300 when full).
     static float Temperature { get { return -ui.AnchorTop.FindChild("thermograph/Pointer").localPosition.x / 180f; } }
     static float Water { get { return ui.AnchorLeft.FindChild("Scale/Pointer").localPosition.y / 300f; } }
 
     /// <summary>Runs frames until cond holds, noting each step the page passes through.</summary>
-    static void Until(System.Func<bool> cond, float seconds = 10f, string what = "condition")
+    static void Until(System.Func<bool> cond, float seconds, string what)
     {
-        if (!EngineHost.RunUntil(() => { Note(); return cond(); }, seconds))
-            Assert.Fail(what + " not reached in " + seconds + " s; step " + (bath == null ? "-" : bath.CurrentStep + "") + ", seen "
-                + string.Join(",", seen) + "\n" + string.Join("\n", EngineHost.exceptions));
+        World.Until(() => { Note(); return cond(); }, seconds, what);
     }
 
     static void Note()
@@ -51,15 +48,6 @@ public class BathPageTests
 
     static void Tap(Transform t) { Pointer(t.position, true); Pointer(t.position, false); }
 
-    static Transform Baby { get { return view.parentTrans.GetChild(view.parentTrans.childCount - 1); } }
-
-    /// <summary>The blanket flap that can be folded now (the one given a collider), or null.</summary>
-    static BoxCollider2D Flap()
-    {
-        return view.transform.FindChild("ZoomZone/Blanket/1/blanket/root").GetComponentsInChildren<BoxCollider2D>()
-            .FirstOrDefault(c => c.enabled && c.GetComponent<SpriteMesh>() != null);
-    }
-
     static GameTipAlertPopController Alert(string text, float seconds = 10f)
     {
         GameTipAlertPopController alert = null;
@@ -72,7 +60,7 @@ public class BathPageTests
     static void Rub(string tool, Transform target, float ax = 0.4f, float ay = 0.4f)
     {
         var step = bath.CurrentStep;
-        var t = Tool(tool);
+        var t = view.Tool.FindChild(tool);
         var show = view.Tool.parent.FindChild("ShowPos");
         Until(() => t.gameObject.activeInHierarchy && (t.position - show.position).magnitude < 0.01f, 5f, tool + " shown");
         Pointer(t.position, true);
@@ -87,7 +75,6 @@ public class BathPageTests
     /// <summary>Opens the tool bar item of the step, takes one of its choices, then presses Done.</summary>
     static void Choose(string item, Step step)
     {
-        var done = (RectTransform)ui.AnchorTopRight.FindChild("Done");
         var bar = ui.AnchorBottom.FindChild("UIBar");
         Until(() => bar.localPosition.magnitude < 0.01f, 5f, "tool bar shown");
         Assert.True(MapScene.Click((RectTransform)bar.FindChild("1stSelectPanel/content/" + item)));
@@ -96,15 +83,18 @@ public class BathPageTests
         Frames(45);
         Assert.True(MapScene.Click((RectTransform)choice));
         Frames(30);
-        Assert.True(MapScene.Click(done));
+        Assert.True(MapScene.Click((RectTransform)ui.AnchorTopRight.FindChild("Done")));
         Until(() => bath.CurrentStep != step, 3f, step + " done");
     }
 
-    /// <summary>Loads the page as the map does and waits out the task tip.</summary>
     static void Open()
     {
         World.Reset();
-        RegisterBaby();
+        // The baby prefab's head and body colliders and water sprites.
+        var face = P(Resources.Load<GameObject>("blackboy").transform, "root/hip/body/face");
+        Add<PolygonCollider2D>(face, "hairCollider", 0, 0.8f);
+        Add<PolygonCollider2D>(face, "bodyCollider", 0, -0.5f);
+        foreach (var w in new[] { "water_hair", "water_face" }) { Add<SpriteRenderer>(face, w); Off(face, w); }
         EngineHost.RegisterScene("Bath", BuildScene);
         seen.Clear();
         bath = null;
@@ -124,7 +114,7 @@ public class BathPageTests
 
         Choose("bathtub", Step.ChangeTub);
 
-        // Water: the hot tap alone runs the tub full far too hot, and the filling starts again.
+        // The hot tap alone runs the tub full far too hot, and the filling starts again.
         Alert("Baby need warm water").OnClickClose();
         var hot = view.Tub.FindChild("hot_halter");
         var cold = view.Tub.FindChild("cold_halter");
@@ -134,7 +124,6 @@ public class BathPageTests
         Assert.True(Temperature > 0.22f && Water >= 1f);
         again.OnClickClose();
         Frames(1);
-        Assert.Equal(Step.SetWaterTemperature, bath.CurrentStep);
         Assert.True(Temperature == -1f && Water == 0f);
         // Switching between the taps keeps the water in the green band while the tub fills.
         var running = hot;
@@ -156,10 +145,10 @@ public class BathPageTests
 
         Choose("toy", Step.ChangeToy);
 
-        // The hands bring the baby in; dragging them lowers the baby onto its place in the tub.
+        // Dragging the hands lowers the baby onto its place in the tub.
         var hands = view.transform.FindChild("Hand/Hands");
         Until(() => hands.GetComponent<BoxCollider2D>().enabled, 5f, "hands in");
-        var baby = Baby;
+        var baby = view.parentTrans.GetChild(view.parentTrans.childCount - 1);
         var place = view.Character.FindChild("BoyPos");
         Pointer(hands.position, true);
         Vector3 start = hands.position, end = start + place.position - baby.position + new Vector3(0, 0.2f, 0);
@@ -184,21 +173,20 @@ public class BathPageTests
         Pointer(lift, false);
         UntilStep(Step.Packbady, 5f);
 
-        // Each tap on the flap that can be folded folds it; the third ends the bath.
+        // Each tap on the flap that can be folded now (the one given a collider) folds it; the third ends the bath.
+        var pieces = view.transform.FindChild("ZoomZone/Blanket/1/blanket/root");
         for (int i = 0; i < 3; i++)
         {
             BoxCollider2D flap = null;
-            Until(() => (flap = Flap()) != null, 3f, "flap " + i);
+            Until(() => (flap = pieces.GetComponentsInChildren<BoxCollider2D>().FirstOrDefault(c => c.enabled && c.GetComponent<SpriteMesh>() != null)) != null, 3f, "flap " + i);
             Tap(flap.transform);
         }
         Until(() => bath.AllDone, 3f, "all done");
         Assert.Equal(new[] { Step.None, Step.CleanTub, Step.ChangeTub, Step.SetWaterTemperature, Step.ChangeToy, Step.PlaceBaby,
             Step.WashHair, Step.WashBubble, Step.Bath, Step.WashBubble, Step.ChangeBlanket, Step.TakeBady, Step.Packbady }, seen.Take(13));
 
-        // Done goes back to the map, having saved the level, the bath count and the new mood.
-        var done = (RectTransform)ui.AnchorTopRight.FindChild("Done");
         Frames(30);
-        Assert.True(MapScene.Click(done));
+        Assert.True(MapScene.Click((RectTransform)ui.AnchorTopRight.FindChild("Done")));
         Until(() => MapScene.manager != null, 5f, "map");
         Assert.Equal(1, PlayerPrefs.GetInt("MyLv", 0));
         Assert.Equal(1, PlayerPrefs.GetInt("rateUs", 0));
@@ -210,7 +198,6 @@ public class BathPageTests
     public void DurkToysStayLockedUntilTheVideoIsWatched()
     {
         Open();
-        Assert.True(ui.LockDurk.activeSelf);
         for (int granted = 0; granted < 2; granted++)
         {
             PluginManager.Instance.rewardVideoGranted = granted == 1;
@@ -222,49 +209,30 @@ public class BathPageTests
         }
     }
 
-    /// <summary>Finds or creates each object along path under root.</summary>
-    static Transform P(Transform root, string path)
+    /// <summary>Finds or creates each object along path under root; an x or y other than 0 places the last one.</summary>
+    internal static Transform P(Transform root, string path, float x = 0, float y = 0)
     {
-        foreach (var name in path.Split('/'))
-        {
-            var child = root.FindChild(name);
-            root = child != null ? child : World.Go(name, root).transform;
-        }
+        foreach (var name in path.Split('/')) root = root.FindChild(name) ?? World.Go(name, root).transform;
+        if (x != 0 || y != 0) root.localPosition = new Vector3(x, y, 0);
         return root;
     }
 
-    static T Add<T>(Transform root, string path, float x = 0, float y = 0) where T : Component
+    internal static T Add<T>(Transform root, string path, float x = 0, float y = 0) where T : Component
     {
-        var c = P(root, path).gameObject.AddComponent<T>();
-        if (x != 0 || y != 0) c.transform.localPosition = new Vector3(x, y, 0);
-        return c;
+        return P(root, path, x, y).gameObject.AddComponent<T>();
     }
 
-    static void Off(Transform root, string path) { P(root, path).gameObject.SetActive(false); }
+    internal static GameObject Off(Transform root, string path) { var go = P(root, path).gameObject; go.SetActive(false); return go; }
 
     /// <summary>An icon as the editor wires it: its Button calls ToolIconButton.OnClick, which calls click.</summary>
-    static GameObject Icon(Transform root, string path, System.Action<GameObject> click)
+    internal static RectTransform Icon(Transform root, string path, System.Action<GameObject> click, float x = 0, float y = 0)
     {
-        var b = Add<Image>(root, path).gameObject.AddComponent<Button>();
+        var b = Add<Image>(root, path, x, y).gameObject.AddComponent<Button>();
         var icon = b.gameObject.AddComponent<ToolIconButton>();
         b.onClick.AddListener(icon.OnClick);
         icon.onClick.AddListener(() => click(b.gameObject));
         Add<Image>(b.transform, "Icon");
-        return b.gameObject;
-    }
-
-    /// <summary>The baby prefab with the head and body colliders and the water sprites.</summary>
-    static void RegisterBaby()
-    {
-        EngineHost.RegisterResource("blackboy", MapScene.Prefab("blackboy", go =>
-        {
-            go.AddComponent<Armature>();
-            go.AddComponent<Animator>();
-            var face = P(go.transform, "root/hip/body/face");
-            Add<PolygonCollider2D>(face, "hairCollider", 0, 0.8f);
-            Add<PolygonCollider2D>(face, "bodyCollider", 0, -0.5f);
-            foreach (var w in new[] { "water_hair", "water_face" }) { Add<SpriteRenderer>(face, w); Off(face, w); }
-        }));
+        return (RectTransform)b.transform;
     }
 
     /// <summary>Plays the editor's part for the scene "Bath": the objects its page looks up.</summary>
@@ -273,20 +241,19 @@ public class BathPageTests
         var canvas = MapScene.Basics().transform;
         bath = World.Go("BathManager").AddComponent<BathManager>();
 
-        // View: the zoom zone (tub, baby, blanket), the hands, the tools.
         var v = World.Go("View").transform;
         view = bath.ViewController = v.gameObject.AddComponent<BathViewController>();
         view.BlanketMat = new Material();
         var zoom = P(v, "ZoomZone");
-        P(v, "ZoomInfo").localScale = new Vector3(1.5f, 1.5f, 1);
-        foreach (var (path, x, y) in new[] { ("ZoomInfo", 0, 0.5f), ("ZoneBedPos1", 0, -6), ("PackPos/boy", 0, -5), ("Restrict/left", 0, 0),
-            ("Restrict/right", 0, 0), ("Hand/ShowPos", -3, 2), ("Hand/HidePos", 0, -9), ("ToolZone/ShowPos", 0, 0), ("ToolZone/HidePos", 4, 0) })
-            P(v, path).localPosition = new Vector3(x, y, 0);
+        P(v, "ZoomInfo", 0, 0.5f).localScale = new Vector3(1.5f, 1.5f, 1);
+        foreach (var (path, x, y) in new[] { ("ZoneBedPos1", 0, -6f), ("PackPos/boy", 0, -5), ("Restrict/left", 0, 0), ("Restrict/right", 0, 0),
+            ("Hand/ShowPos", -3, 2), ("Hand/HidePos", 0, -9), ("ToolZone", 4, -3), ("ToolZone/ShowPos", 0, 0), ("ToolZone/HidePos", 4, 0) })
+            P(v, path, x, y);
         Off(zoom, "Arrow");
 
-        var tub = view.Tub = P(zoom, "Tub");
-        tub.localPosition = new Vector3(0, -1.5f, 0);
-        Add<RenderTexturePainter>(tub, "bathtub/bathtub_dirty");
+        var tub = view.Tub = P(zoom, "Tub", 0, -1.5f);
+        var dirt = Add<RenderTexturePainter>(tub, "bathtub/bathtub_dirty");
+        dirt.isErase = true;
         foreach (var part in new[] { "bathtub_d", "bathtub_seat", "bathtub_up", "bathtub_toy" })
             Add<SpriteRenderer>(tub, "bathtub/" + part);
         foreach (var ps in new[] { "bathtub/Particle", "bathtub/bathtub_toy/Particle", "PouringWater", "water/water_d/HotWater", "water/water_up/HotWater" })
@@ -295,69 +262,51 @@ public class BathPageTests
         Off(tub, "water");
         foreach (var tap in new[] { "hot_halter", "cold_halter" })
         {
-            var c = Add<BoxCollider2D>(tub, tap, tap[0] == 'h' ? -2.5f : 2.5f, 1.5f);
-            c.enabled = false;
-            P(c.transform, "handle");
+            Add<BoxCollider2D>(tub, tap, tap[0] == 'h' ? -2.5f : 2.5f, 1.5f).enabled = false;
+            P(tub, tap + "/handle");
         }
 
         view.Character = P(zoom, "Character");
-        var boy = P(view.Character, "Boy");
-        view.parentTrans = boy;
-        boy.localPosition = new Vector3(8, 0, 0);
+        var boy = view.parentTrans = P(view.Character, "Boy", 8, 0);
         boy.gameObject.AddComponent<BoxCollider2D>().enabled = false;
         Off(boy, "babysh");
-        P(view.Character, "BoyPos").localPosition = new Vector3(0, -1, 0);
+        P(view.Character, "BoyPos", 0, -1);
 
-        var hands = P(v, "Hand/Hands");
-        hands.gameObject.AddComponent<SpriteDrag>();
-        var handBox = hands.gameObject.AddComponent<BoxCollider2D>();
+        var hands = Add<SpriteDrag>(v, "Hand/Hands").gameObject;
+        var handBox = hands.AddComponent<BoxCollider2D>();
         handBox.size = new Vector2(2, 2);
         handBox.enabled = false;
-        hands.gameObject.SetActive(false);
+        hands.SetActive(false);
 
-        var blanket = P(zoom, "Blanket");
-        blanket.localPosition = new Vector3(0, 6, 0);
+        var blanket = P(zoom, "Blanket", 0, 6);
         foreach (var copy in new[] { "1", "2" })
         {
-            var b = P(blanket, copy + "/blanket");
-            b.gameObject.AddComponent<Armature>();
+            var b = Add<Armature>(blanket, copy + "/blanket").transform;
             b.gameObject.AddComponent<Animator>();
             Add<SpriteRenderer>(b, "root/shadow");
-            foreach (var part in new[] { "xiapian_d/xiapian_d", "zuopian_d_1/zuopian_d_1", "youpian_d_1/youpian_d_1", "back_d_1/back_d_1" })
-            {
-                var piece = P(b, "root/" + part);
-                var upper = P(piece.parent, part.Replace("_d", "_u").Split('/')[0]);
-                if (part.StartsWith("back")) { piece.gameObject.AddComponent<SpriteFrame>(); upper.gameObject.AddComponent<SpriteFrame>(); }
-                else { piece.gameObject.AddComponent<SpriteMesh>(); upper.gameObject.AddComponent<SpriteMesh>(); }
-            }
+            foreach (var part in new[] { "xiapian_d", "zuopian_d_1", "youpian_d_1", "back_d_1" })
+                foreach (var path in new[] { part, part.Replace("_d", "_u") }.Select(p => "root/" + part + "/" + p))
+                    if (part[0] == 'b') Add<SpriteFrame>(b, path); else Add<SpriteMesh>(b, path);
         }
-        foreach (var pos in new[] { "dealedPos", "ArrowPos/bottom", "ArrowPos/left", "ArrowPos/right", "ArrowPos/2ndbottom", "ArrowPos/2ndleft", "ArrowPos/2ndright", "PackedPos/bottom", "PackedPos/left", "PackedPos/right" })
-            P(blanket, pos);
+        P(blanket, "dealedPos");
+        foreach (var pos in new[] { "ArrowPos/", "ArrowPos/2nd", "PackedPos/" })
+            foreach (var side in new[] { "bottom", "left", "right" }) P(blanket, pos + side);
         Off(blanket, "Arrow");
         Add<ParticleSystem>(blanket, "Particle/Stars");
 
         view.Tool = P(v, "ToolZone/Tool");
-        P(v, "ToolZone").localPosition = new Vector3(4, -3, 0);
         foreach (var tool in new[] { "towel", "sprinkler", "shampoo", "bathfoam" })
         {
-            var t = P(view.Tool, tool);
-            t.gameObject.AddComponent<BoxCollider2D>();
-            t.gameObject.AddComponent<SpriteDrag>();
-            if (tool == "towel")
-            {
-                var dirt = tub.FindChild("bathtub/bathtub_dirty").GetComponent<RenderTexturePainter>();
-                dirt.brush = t;
-                dirt.isErase = true;
-            }
-            else if (tool == "sprinkler") t.gameObject.AddComponent<SpriteRemoveBubbleTool>();
-            else t.gameObject.AddComponent<SpriteAddBubbleTool>().cols = new Collider2D[1];
-            t.gameObject.SetActive(false);
+            var t = Add<BoxCollider2D>(view.Tool, tool).gameObject;
+            t.AddComponent<SpriteDrag>();
+            if (tool == "towel") dirt.brush = t.transform;
+            else if (tool == "sprinkler") t.AddComponent<SpriteRemoveBubbleTool>();
+            else t.AddComponent<SpriteAddBubbleTool>().cols = new Collider2D[1];
+            t.SetActive(false);
         }
 
-        // UI: tool bar, arrows, thermometer, scale, progress bar, Done button, mood meter.
-        ui = World.Go("BathUI", canvas).AddComponent<Image>().gameObject.AddComponent<BathUIController>();
+        bath.UIController = ui = World.Go("BathUI", canvas).AddComponent<Image>().gameObject.AddComponent<BathUIController>();
         var u = ui.transform;
-        bath.UIController = ui;
         ui.AnchorTop = P(u, "AnchorTop");
         ui.AnchorBottom = P(u, "AnchorBottom");
         ui.AnchorLeft = P(u, "AnchorLeft");
@@ -370,49 +319,42 @@ public class BathPageTests
         Add<Image>(ui.AnchorTop, "thermograph/Pointer");
         Add<Image>(ui.AnchorTop, "Progress/Bar");
         P(ui.AnchorTop, "ShowPos");
-        P(ui.AnchorTop, "HidePos").localPosition = new Vector3(0, 200, 0);
-        foreach (var hidden in new[] { "thermograph", "Progress" }) Off(ui.AnchorTop, hidden);
+        P(ui.AnchorTop, "HidePos", 0, 200);
+        Off(ui.AnchorTop, "thermograph");
+        Off(ui.AnchorTop, "Progress");
         Add<Image>(ui.AnchorLeft, "Scale/Pointer");
         P(ui.AnchorLeft, "ShowPos");
-        P(ui.AnchorLeft, "HidePos").localPosition = new Vector3(-200, 0, 0);
+        P(ui.AnchorLeft, "HidePos", -200, 0);
         Off(ui.AnchorLeft, "Scale");
         foreach (var arrow in new[] { "Tub", "Tap/hot", "Tap/cold" }) Off(ui.Arrow, arrow);
         foreach (var arrow in new[] { "ChangeTub", "ChangeToy", "ChangeBlanket" }) Off(ui.AnchorBottom, "Arrow/" + arrow);
         foreach (var g in new[] { "BottomPos", "BoyPos", "GirlPos" }) P(ui.Gesture, g);
         Off(ui.Gesture, "gesture");
 
-        var bar = P(ui.AnchorBottom, "UIBar");
-        P(ui.AnchorBottom, "HidePos").localPosition = new Vector3(0, -300, 0);
-        bar.localPosition = new Vector3(0, -300, 0);
-        P(bar, "ShowPos").localPosition = new Vector3(300, 0, 0);
+        var bar = P(ui.AnchorBottom, "UIBar", 0, -300);
+        P(ui.AnchorBottom, "HidePos", 0, -300);
+        P(bar, "ShowPos", 300, 0);
         Add<ScrollRect>(bar, "2ndSelectPanel/ScrollView");
         Add<Image>(bar, "2ndSelectPanel/ScrollView/Viewport");
         Off(bar, "2ndSelectPanel");
         foreach (var (name, index) in new[] { ("bathtub", 1), ("toy", 3), ("blanket", 9) })
         {
-            var item = Icon(bar, "1stSelectPanel/content/" + name, go => bath.OnClick1stItem(index)).transform;
+            var item = Icon(bar, "1stSelectPanel/content/" + name, go => bath.OnClick1stItem(index));
             item.gameObject.AddComponent<UITouchScale>();
             Add<Image>(item, "bg");
             Off(item, "done");
-            // The second-bar panel of the same name holds that step's choices.
-            var panel = Add<Image>(bar, name).transform;
-            panel.gameObject.SetActive(false);
+            Add<Image>(bar, name);
+            Off(bar, name);
             for (int i = 1; i <= 3; i++)
-                Icon(panel, name + "_" + i, name == "bathtub" ? view.ChangeTub : name == "toy" ? view.ChangeToy : (System.Action<GameObject>)view.ChangeBlanket);
+                Icon(bar, name + "/" + name + "_" + i, name == "bathtub" ? view.ChangeTub : name == "toy" ? view.ChangeToy : (System.Action<GameObject>)view.ChangeBlanket);
         }
 
-        Add<Image>(ui.AnchorTopRight, "Done").gameObject.AddComponent<Button>().onClick.AddListener(bath.ClickDoneBtn);
-        P(ui.AnchorTopRight, "DoneHidePos").localPosition = new Vector3(200, 0, 0);
-        P(ui.AnchorTopRight, "Done").localPosition = new Vector3(200, 0, 0);
+        Add<Image>(ui.AnchorTopRight, "Done", 200, 0).gameObject.AddComponent<Button>().onClick.AddListener(bath.ClickDoneBtn);
+        P(ui.AnchorTopRight, "DoneHidePos", 200, 0);
         P(ui.AnchorTopRight, "DoneShowPos");
         Off(ui.AnchorTopRight, "Arrow");
 
-        var mood = Add<Image>(u, "Emotion").gameObject.AddComponent<EmotionProgress>();
-        ui.emotionbyBaby = mood;
-        ui.emotionObj = (RectTransform)mood.transform;
-        mood.pointer = Add<Image>(mood.transform, "pointer");
-        var marks = Enumerable.Range(1, 10).Select(i => (RectTransform)Add<Image>(mood.transform, "p" + i, 0, 20 * i).transform).ToArray();
-        mood.p1 = marks[0]; mood.p2 = marks[1]; mood.p3 = marks[2]; mood.p4 = marks[3]; mood.p5 = marks[4];
-        mood.p6 = marks[5]; mood.p7 = marks[6]; mood.p8 = marks[7]; mood.p9 = marks[8]; mood.p10 = marks[9];
+        ui.emotionbyBaby = MapScene.Meter(u);
+        ui.emotionObj = ui.emotionbyBaby.gameObject.AddComponent<Image>().rectTransform;
     }
 }

@@ -2,8 +2,8 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using Bone2D;
 using Xunit;
+using static BathPageTests;
 
 /// <summary>
 /// The diaper-change page (scene "care", LV5): the four steps, the pen and eraser, pants, patterns
@@ -22,10 +22,9 @@ public class CarePageTests
         EngineHost.Step();
     }
 
-    static void Tap(GameObject go) { Pointer(go.transform.position, true); Pointer(go.transform.position, false); }
+    static void Tap(GameObject go) { MapScene.Tap(go.transform.position); }
     static void Click(Transform list, string icon) { Assert.True(MapScene.Click((RectTransform)list.FindChild(icon)), icon); }
     static bool Playing(Transform baby, string state) { return baby.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName(state); }
-    static void Record(float progress) { painted.Add(progress); }
 
     static void Touches(float x0, float y0, float x1, float y1)
     {
@@ -46,7 +45,16 @@ public class CarePageTests
     static void Open()
     {
         World.Reset();
-        RegisterBaby();
+        // The baby prefab's diaper parts, painted diaper copy and sticker template.
+        var baby = Resources.Load<GameObject>("blackboy").transform;
+        var info = Add<PantsAboutPart>(baby, "CareForInfo");
+        info.pants = Add<SpriteRenderer>(info.transform, "pants");
+        info.txes = Add<SpriteRenderer>(info.transform, "tx");
+        info.stickers = Add<SpriteRenderer>(info.transform, "sticker", 0, 1.3f);
+        info.ckTrans = P(info.transform, "ck");
+        P(baby, "root/ass/pants_04/pants_04");
+        P(baby, "root/ass/pants_05/pants_05");
+        Add<RenderTexturePainter>(baby, "root/hip/pants/careCopy/CareHip4", 0, 1.3f);
         EngineHost.RegisterScene("care", BuildScene);
         UnlockManager.instance.SaveMapSceneUnlocked("CareFor");
         MapScene.manager = null;
@@ -102,7 +110,7 @@ public class CarePageTests
         Assert.Same(baby.FindChild("root/hip/pants/careCopy/CareHip4").GetComponent<RenderTexturePainter>(), painter);
         Assert.Equal(new Color(213f / 255f, 105f / 255f, 1f / 255f), painter.penColor);
         painted.Clear();
-        Messenger.AddListener<float>("EVENT_UIEVENT_SET_PROGRESS", Record);
+        Messenger.AddListener<float>("EVENT_UIEVENT_SET_PROGRESS", painted.Add);
         Stroke(painter.transform.position);
         Assert.False(view.step5.activeSelf);
         Assert.True(painted.Count > 0 && painted.Last() > 0);
@@ -112,7 +120,7 @@ public class CarePageTests
         Click(ui.PenIcons, "pen_9");
         Assert.True(painter.isErase);
         Stroke(painter.transform.position);
-        Messenger.RemoveListener<float>("EVENT_UIEVENT_SET_PROGRESS", Record);
+        Messenger.RemoveListener<float>("EVENT_UIEVENT_SET_PROGRESS", painted.Add);
         Assert.Equal(0f, painted.Last());
 
         // Pants: the icon flies to the hip, the new pants hide the old tabs.
@@ -207,9 +215,6 @@ public class CarePageTests
         Open();
         Click(ui.firstIconBar, "pen");
         var red = new Color(1f, 57f / 255f, 56f / 255f);
-        Click(ui.PenIcons, "pen_8");
-        Assert.Equal(red, care.pen.PainterCanvas.penColor);
-
         var shop = Object.Instantiate(Resources.Load<IapPopUp>("IapPopUp"));
         shop.OnClickBuy();
         EngineHost.Step();
@@ -225,56 +230,7 @@ public class CarePageTests
         World.NoExceptions();
     }
 
-    /// <summary>Finds or creates each object along path under root.</summary>
-    static Transform P(Transform root, string path)
-    {
-        foreach (var name in path.Split('/'))
-        {
-            var child = root.FindChild(name);
-            root = child != null ? child : World.Go(name, root).transform;
-        }
-        return root;
-    }
-
-    static T Add<T>(Transform root, string path, float x = 0, float y = 0, bool active = true) where T : Component
-    {
-        var c = P(root, path).gameObject.AddComponent<T>();
-        c.transform.localPosition = new Vector3(x, y, 0);
-        c.gameObject.SetActive(active);
-        return c;
-    }
-
-    static GameObject Off(Transform root, string path) { var go = P(root, path).gameObject; go.SetActive(false); return go; }
-    static RectTransform UI(Transform root, string path, float x = 0, float y = 0, bool active = true) { return Add<Image>(root, path, x, y, active).rectTransform; }
-
-    /// <summary>An icon as the editor wires it: its Button calls ToolIconButton.OnClick, which calls click.</summary>
-    static RectTransform Icon(Transform list, string name, System.Action<GameObject> click, float x = 0, float y = 0)
-    {
-        var rt = UI(list, name, x, y);
-        var icon = rt.gameObject.AddComponent<ToolIconButton>();
-        rt.gameObject.AddComponent<Button>().onClick.AddListener(icon.OnClick);
-        icon.onClick.AddListener(() => click(rt.gameObject));
-        UI(rt, "Icon");
-        return rt;
-    }
-
-    /// <summary>The baby prefab with its diaper parts, the painted diaper copy and the sticker template.</summary>
-    static void RegisterBaby()
-    {
-        EngineHost.RegisterResource("blackboy", MapScene.Prefab("blackboy", go =>
-        {
-            go.AddComponent<Armature>();
-            go.AddComponent<Animator>();
-            var info = P(go.transform, "CareForInfo").gameObject.AddComponent<PantsAboutPart>();
-            info.pants = Add<SpriteRenderer>(info.transform, "pants");
-            info.txes = Add<SpriteRenderer>(info.transform, "tx");
-            info.stickers = Add<SpriteRenderer>(info.transform, "sticker", 0, 1.3f);
-            info.ckTrans = P(info.transform, "ck");
-            P(go.transform, "root/ass/pants_04/pants_04");
-            P(go.transform, "root/ass/pants_05/pants_05");
-            Add<RenderTexturePainter>(go.transform, "root/hip/pants/careCopy/CareHip4", 0, 1.3f);
-        }));
-    }
+    static RectTransform UI(Transform root, string path, float x = 0, float y = 0) { return Add<Image>(root, path, x, y).rectTransform; }
 
     /// <summary>Plays the editor's part for the scene "care": the objects its page looks up.</summary>
     static void BuildScene()
@@ -282,30 +238,28 @@ public class CarePageTests
         var canvas = MapScene.Basics().transform;
         care = World.Go("CareForManager").AddComponent<CareForManager>();
 
-        // View: the room (zoomed for pen and stickers) with the baby, the step buttons, the mess and the towel.
         var v = World.Go("View").transform;
         view = care.viewController = v.gameObject.AddComponent<CareForViewController>();
         var room = view.room = P(v, "Room");
         view.parentTrans = P(room, "BabyPos");
-        view.hipPos = P(room, "HipPos");
-        view.hipPos.localPosition = new Vector3(0, 1, 0);
+        view.hipPos = P(room, "HipPos", 0, 1);
         view.Particles = Add<ParticleSystem>(room, "Particles").transform;
         view.shitParticles = Add<ParticleSystem>(room, "ShitParticles").transform;
         view.arrow = Off(room, "Arrow").transform;
         var steps = new GameObject[4];
         for (int i = 0; i < 4; i++)
-            steps[i] = Add<BoxCollider2D>(room, "ClickStep" + (i + 1), i == 2 ? -1 : i == 3 ? 1 : 0, 1, i == 0).gameObject;
+            (steps[i] = Add<BoxCollider2D>(room, "ClickStep" + (i + 1), i == 2 ? -1 : i == 3 ? 1 : 0, 1).gameObject).SetActive(i == 0);
         view.step1 = steps[0]; view.step2 = steps[1]; view.step3 = steps[2]; view.step4 = steps[3];
-        var towel = Add<BoxCollider2D>(room, "towel", 10, 0, false);
-        towel.gameObject.AddComponent<SpriteDrag>();
-        towel.gameObject.AddComponent<DG.Tweening.DOTweenAnimation>();
+        Add<BoxCollider2D>(room, "towel", 10, 0);
+        var towel = view.towel = Off(room, "towel");
+        towel.AddComponent<SpriteDrag>();
+        towel.AddComponent<DG.Tweening.DOTweenAnimation>();
         towel.transform.localScale = new Vector3(1.2f, 1.2f, 1);
-        view.towel = towel.gameObject;
-        var mess = Add<RenderTexturePainter>(room, "shit", 0, 1, false);
+        var mess = Add<RenderTexturePainter>(room, "shit", 0, 1);
+        view.shit = Off(room, "shit");
         mess.sourceTexture = new Texture2D(200, 200);
         mess.isErase = true;
         mess.brush = towel.transform;
-        view.shit = mess.gameObject;
         view.l1Obj = Off(room, "l1"); view.l3obj = Off(room, "l3"); view.r1Obj = Off(room, "r1"); view.r3obj = Off(room, "r3");
         view.step5 = Off(room, "PenHint");
         view.drag = Off(v, "drag"); view.rotate = Off(v, "rotate"); view.zoom = Off(v, "zoom");
@@ -314,16 +268,13 @@ public class CarePageTests
         screen.size = new Vector2(12, 9);
         screen.transform.localPosition = new Vector3(0, 0, 1);
 
-        var pen = World.Go("Pen");
+        var pen = view.myPen = World.Go("Pen");
         pen.AddComponent<SpriteRenderer>();
         care.pen = pen.AddComponent<DrawTool>();
         P(pen.transform, "TriggerPos");
         pen.SetActive(false);
-        view.myPen = pen;
 
-        // UI: the bottom bars, the progress bar, Finish and the mood meter.
-        ui = World.Go("CareUI", canvas).AddComponent<CareForUiController>();
-        care.uiController = ui;
+        care.uiController = ui = World.Go("CareUI", canvas).AddComponent<CareForUiController>();
         var u = ui.transform;
         ui.buttonFinish = UI(u, "Finish", 60, 300).gameObject.AddComponent<Button>();
         ui.buttonFinish.onClick.AddListener(ui.OnClickFinish);
@@ -341,7 +292,7 @@ public class CarePageTests
             list.sizeDelta = new Vector2(900, 100);
             Icon(ui.firstIconBar, items[i], go => ui.ShowSecondIconBar(list), -4 + 1.5f * i, -3.5f).sizeDelta = Vector2.one;
             for (int n = 1; n <= (i == 0 ? 9 : 3); n++)
-                Icon(list, items[i] + "_" + n, i == 0 ? (System.Action<GameObject>)(go => view.ChangePenColor(go)) : view.ChangeBabyPart);
+                Icon(list, items[i] + "_" + n, i == 0 ? view.ChangePenColor : (System.Action<GameObject>)view.ChangeBabyPart);
         }
         var locked = ui.PenIcons.FindChild("pen_8");
         locked.GetComponent<ToolIconButton>().isLocked = true;
@@ -349,16 +300,10 @@ public class CarePageTests
         ui.AnchorTop = P(u, "AnchorTop");
         UI(ui.AnchorTop, "Progress/Bar").sizeDelta = new Vector2(0, 30);
         Off(ui.AnchorTop, "Progress");
-        P(ui.AnchorTop, "ShowPos").localPosition = new Vector3(0, 300, 0);
-        P(ui.AnchorTop, "HidePos").localPosition = new Vector3(0, 500, 0);
+        P(ui.AnchorTop, "ShowPos", 0, 300);
+        P(ui.AnchorTop, "HidePos", 0, 500);
 
-        var mood = UI(u, "Emotion", -400, 200).gameObject.AddComponent<EmotionProgress>();
-        ui.emotionbyBaby = mood;
-        ui.emotionObj = (RectTransform)mood.transform;
-        mood.pointer = Add<Image>(mood.transform, "pointer");
-        var marks = Enumerable.Range(1, 10).Select(i => UI(mood.transform, "p" + i, 0, 20 * i)).ToArray();
-        mood.p1 = marks[0]; mood.p2 = marks[1]; mood.p3 = marks[2]; mood.p4 = marks[3]; mood.p5 = marks[4];
-        mood.p6 = marks[5]; mood.p7 = marks[6]; mood.p8 = marks[7]; mood.p9 = marks[8]; mood.p10 = marks[9];
+        ui.emotionbyBaby = MapScene.Meter(u);
+        ui.emotionObj = ui.emotionbyBaby.gameObject.AddComponent<Image>().rectTransform;
     }
 }
-

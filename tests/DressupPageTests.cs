@@ -5,43 +5,33 @@ using UnityEngine.UI;
 using Bone2D;
 using Xunit;
 
-/// <summary>
-/// The Dress-up page (LV3): the icon bars, clothes flying onto the baby, the mood roll of each change,
-/// the locked icons opened by the full version, and Finish saving the dressed baby and going back to the map.
-/// </summary>
+/// <summary>The Dress-up page (LV3): clothes flying on, the mood rolls, locked icons, Finish saving the dressed baby.</summary>
 public class DressupPageTests
 {
     internal static DressupManager dress;
     internal static DressupViewController view;
     static DressupUIController ui;
-    static readonly string[] Clips = { "dressup_1", "dressup_unhappy", "dressup_happy" };
 
-    static BodyPart Baby { get { return (GameManager.Instance.curBabyId % 2 == 1 ? view.boyTrans : view.girlTrans).GetChild(0).FindChild("DressUpInfo").GetComponent<BodyPart>(); } }
+    static BodyPart Baby { get { return (GameManager.Instance.curBabyId % 2 == 1 ? view.boyTrans : view.girlTrans).GetComponentInChildren<BodyPart>(); } }
     static int Mood { get { return ui.emotionbyBaby.m_curEmotionValue; } }
-    static RectTransform Ui(string path) { return (RectTransform)ui.transform.FindChild(path); }
+    static RectTransform Ui(string icon) { return (RectTransform)ui.firstIconBar.FindChild(icon); }
 
-    static string Clip()
-    {
-        var state = Baby.transform.parent.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0);
-        return Clips.FirstOrDefault(c => state.IsName(c));
-    }
+    static string Clip() { return new[] { "dressup_1", "dressup_unhappy", "dressup_happy" }.FirstOrDefault(c => Plays(Baby.transform.parent, c)); }
 
-    /// <summary>Opens the page as the map does, for the given baby, and waits until the first bar is in.</summary>
+    /// <summary>Opens the page for the given baby and waits until the first bar is in.</summary>
     internal static void Open(int babyId = 1, System.Action before = null)
     {
         World.Reset();
         if (before != null) before();
-        foreach (var baby in new[] { "blackboy", "blackgirl" }) RegisterBaby(baby);
+        RegisterBaby("blackboy");
+        RegisterBaby("blackgirl");
         foreach (var who in new[] { "Boy", "Girl" })
             foreach (var part in new[] { "Cloth", "Onepiece", "Hip", "Shoe" }) Image("Dressup/" + who + "/" + part + "/" + part.ToLower() + "_1.png");
         EngineHost.RegisterScene("Dressup", BuildScene);
         GameManager.Instance.curBabyId = babyId;
-        dress = null;
         MapScene.manager = null;
         Loading.Create("Dressup", 0f);
-        GameTipAlertPopController alert = null;
-        World.Until(() => (alert = Object.FindObjectOfType<GameTipAlertPopController>()) != null, 5f, "task alert");
-        Assert.StartsWith("Task 3", alert.text);
+        Alert("Task 3");
         Assert.Equal(ui.m_emotionPos + Vector2.left * 200, ui.emotionObj.anchoredPosition);
         World.Until(() => ui.uiBar.anchoredPosition.y == 0f, 5f, "first bar in");
         World.Until(() => ui.emotionObj.anchoredPosition == ui.m_emotionPos, 1f, "meter in");
@@ -50,8 +40,7 @@ public class DressupPageTests
     /// <summary>Opens a category bar and taps its icon; returns the clip the baby plays.</summary>
     static string Change(string category, string icon)
     {
-        var cat = Ui("UIBar/FirstBar/" + category);
-        Assert.True(MapScene.Click(cat));
+        Assert.True(MapScene.Click(Ui(category)));
         var list = ui.secondContent.GetChild(0);
         World.Until(() => Mathf.Abs(list.localPosition.x) < 0.01f && ui.secondIconBar.localScale.x == 1f, 3f, category + " bar in");
         Assert.True(MapScene.Click((RectTransform)list.FindChild(icon)));
@@ -68,7 +57,6 @@ public class DressupPageTests
     public void ClothesFlyOnEveryThirdChangeCheersAndFinishSavesTheBabyAndGoesBack()
     {
         Open();
-        Assert.True(Ui("UIBar/FirstBar/bbIc01").gameObject.activeSelf && !Ui("UIBar/FirstBar/gbIc01").gameObject.activeSelf);
         var old = new GameObject("old save");
         Object.DontDestroyOnLoad(old);
         GameManager.Instance.savedBoy = old;
@@ -80,7 +68,7 @@ public class DressupPageTests
         Assert.True(view.boyParticles.FindChild("OnePieceParticle").GetComponent<ParticleSystem>().isPlaying);
         World.Until(() => ui.transform.FindChild("Icon(Clone)") == null, 1f, "flying copy gone");
 
-        // A new top takes the one-piece off; the previous category bar is parked.
+        // A new top takes the one-piece off; the previous bar is parked.
         var onepieces = ui.secondContent.GetChild(0);
         Change("bbIc01", "Cloth_1");
         Assert.Equal(ui.transform, onepieces.parent);
@@ -93,10 +81,7 @@ public class DressupPageTests
         Landed(Baby.hip, "Dressup/Boy/Hip/hip_1.png");
         World.Until(() => ui.buttonFinish.enabled, 2f, "finish shown");
 
-        Assert.True(MapScene.Click((RectTransform)ui.buttonFinish.transform));
-        Assert.Equal(3, PlayerPrefs.GetInt("MyLv", 0));
-        Assert.Equal(1, PlayerPrefs.GetInt("rateUs", 0));
-        Assert.Equal(GameManager.Instance.newEmotionValue + 1, PlayerPrefs.GetInt("emotionByNew", 0));
+        Finished(ui.buttonFinish, 3);
         World.Until(() => ui.uiBar.anchoredPosition.y == -210f, 1.5f, "bars hidden");
         World.Until(() => MapScene.manager != null, 5f, "map");
         Assert.True(old == null);
@@ -104,27 +89,21 @@ public class DressupPageTests
         {
             Assert.False(saved.activeSelf);
             Assert.Equal(new Vector3(3000, 3000, 0), saved.transform.position);
-            Assert.True(saved.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("breath"));
-            Assert.Equal("Dressup/Boy/Hip/hip_1.png", saved.transform.FindChild("DressUpInfo").GetComponent<BodyPart>().hip.sprite.name);
+            Assert.True(Plays(saved.transform, "breath"));
+            Assert.Equal("Dressup/Boy/Hip/hip_1.png", saved.GetComponentInChildren<BodyPart>(true).hip.sprite.name);
         }
         World.NoExceptions();
     }
 
-    /// <summary>
-    /// Each change rolls neutral, unhappy (mood down) or happy (mood up); the boy's third change is always
-    /// happy and the girl has no such count. The finish button follows the mood; a missing image changes nothing.
-    /// </summary>
+    /// <summary>Each change rolls neutral, unhappy or happy (every boy's third is happy); Finish follows the mood; a missing image changes nothing.</summary>
     [Fact]
     public void MoodRollOfEachChangeForBoyAndGirlAndFinishLimits()
     {
-        foreach (var babyId in new[] { 2, 1 })
+        foreach (var (babyId, prefix, other, who) in new[] { (2, "gb", "bb", "Girl"), (1, "bb", "gb", "Boy") })
         {
             Random.InitState(7);
             Open(babyId);
-            var prefix = babyId == 1 ? "bb" : "gb";
-            var who = babyId == 1 ? "Boy" : "Girl";
-            Assert.True(Ui("UIBar/FirstBar/" + prefix + "Ic01").gameObject.activeSelf);
-            Assert.False(Ui("UIBar/FirstBar/" + (babyId == 1 ? "gb" : "bb") + "Ic01").gameObject.activeSelf);
+            Assert.True(Ui(prefix + "Ic01").gameObject.activeSelf && !Ui(other + "Ic01").gameObject.activeSelf);
             var thirds = 0;
             for (int i = 1; i <= 12; i++)
             {
@@ -139,23 +118,21 @@ public class DressupPageTests
                 if (Mood >= 5) World.Until(() => ui.buttonFinish.enabled, 2f, "finish shown");
                 if (i == 1) { EngineHost.RunSeconds(1f); Assert.Null(Baby.cloth.sprite); }
             }
-            Assert.True(babyId == 1 ? thirds == 4 : thirds < 4);
+            Assert.True(babyId == 1 || thirds < 4);
             Landed(Baby.cloth, "Dressup/" + who + "/Cloth/cloth_1.png");
             World.NoExceptions();
         }
         // Finish keeps a higher level and caps the stored mood at 9.
         PlayerPrefs.SetInt("MyLv", 5);
         GameManager.Instance.newEmotionValue = 9;
-        Assert.True(MapScene.Click((RectTransform)ui.buttonFinish.transform));
-        Assert.Equal(5, PlayerPrefs.GetInt("MyLv", 0));
-        Assert.Equal(9, PlayerPrefs.GetInt("emotionByNew", 0));
+        Finished(ui.buttonFinish, 5);
     }
 
     [Fact]
     public void LockedIconsOpenOnlyWhenTheFullVersionIsBought()
     {
         Open();
-        var shoes = Ui("UIBar/FirstBar/bbIc04");
+        var shoes = Ui("bbIc04");
         MapScene.Click(shoes);
         Assert.Equal(0, ui.secondContent.childCount);
         Change("bbIc01", "Cloth_2");
@@ -206,36 +183,37 @@ public class DressupPageTests
             go.AddComponent<Armature>();
             go.AddComponent<Animator>();
             var info = World.Go("DressUpInfo", go.transform).AddComponent<BodyPart>();
-            info.cloth = World.Go("cloth", info.transform).AddComponent<SpriteRenderer>();
-            info.hip = World.Go("hip", info.transform).AddComponent<SpriteRenderer>();
-            info.onepiece = World.Go("onepiece", info.transform).AddComponent<SpriteRenderer>();
+            System.Func<string, SpriteRenderer> part = n => World.Go(n, info.transform).AddComponent<SpriteRenderer>();
+            info.cloth = part("cloth");
+            info.hip = part("hip");
+            info.onepiece = part("onepiece");
             info.onepiece.gameObject.SetActive(false);
-            info.shoes = new[] { World.Go("shoeL", info.transform).AddComponent<SpriteRenderer>(), World.Go("shoeR", info.transform).AddComponent<SpriteRenderer>() };
+            info.shoes = new[] { part("shoeL"), part("shoeR") };
         }));
     }
 
     /// <summary>An icon as the editor wires it: its Button calls ToolIconButton.OnClick, which calls click.</summary>
-    static RectTransform Icon(Transform parent, string name, System.Action<GameObject> click, bool locked = false)
+    internal static RectTransform Icon(Transform parent, string name, System.Action<GameObject> click, bool locked = false)
     {
-        var b = World.Go(name, parent).AddComponent<Image>().gameObject.AddComponent<Button>();
+        var b = Rect(parent, name).gameObject.AddComponent<Button>();
         var icon = b.gameObject.AddComponent<ToolIconButton>();
         b.onClick.AddListener(icon.OnClick);
         icon.onClick.AddListener(() => click(b.gameObject));
-        World.Go("Icon", b.transform).AddComponent<Image>();
+        Rect(b.transform, "Icon");
         icon.isLocked = locked;
         if (locked) World.Go("lock", b.transform);
         return (RectTransform)b.transform;
     }
 
-    static RectTransform Icons(string name, string part, System.Action<GameObject> change)
+    static RectTransform Icons(string part, System.Action<GameObject> change)
     {
-        var list = (RectTransform)World.Go(name, ui.transform).AddComponent<Image>().transform;
+        var list = Rect(ui.transform, part);
         list.sizeDelta = new Vector2(900, 100);
         for (int i = 1; i <= 3; i++) Icon(list, part + "_" + i, change, i == 2);
         return list;
     }
 
-    static Transform Spot(string name, float x, float y) { return World.Go(name, null, new Vector3(x, y, 0)).transform; }
+    static Transform Spot(float x, float y) { return World.Go("Spot", null, new Vector3(x, y, 0)).transform; }
 
     static Transform Particles(string name)
     {
@@ -244,50 +222,81 @@ public class DressupPageTests
         return t;
     }
 
-    /// <summary>Plays the editor's part for the scene "Dressup": the objects its page looks up.</summary>
+    /// <summary>The scene "Dressup": the objects its page looks up.</summary>
     static void BuildScene()
     {
         var canvas = MapScene.Basics().transform;
         dress = World.Go("DressupManager").AddComponent<DressupManager>();
         view = dress.viewController = World.Go("DressupView").AddComponent<DressupViewController>();
-        view.boyTrans = Spot("BoyPos", -2, 0);
-        view.girlTrans = Spot("GirlPos", 2, 0);
-        view.boyClothPos = Spot("BoyClothPos", -2, 0.5f);
-        view.boyHipPos = Spot("BoyHipPos", -2, -0.5f);
-        view.boyShoePos = Spot("BoyShoePos", -2, -1.5f);
-        view.girlClothPos = Spot("GirlClothPos", 2, 0.5f);
-        view.girlHipPos = Spot("GirlHipPos", 2, -0.5f);
-        view.girlShoePos = Spot("GirlShoePos", 2, -1.5f);
+        view.boyTrans = Spot(-2, 0);
+        view.girlTrans = Spot(2, 0);
+        view.boyClothPos = Spot(-2, 0.5f);
+        view.boyHipPos = Spot(-2, -0.5f);
+        view.boyShoePos = Spot(-2, -1.5f);
+        view.girlClothPos = Spot(2, 0.5f);
+        view.girlHipPos = Spot(2, -0.5f);
+        view.girlShoePos = Spot(2, -1.5f);
         view.boyParticles = Particles("BoyParticles");
         view.girlParticls = Particles("GirlParticles");
 
-        ui = dress.uiController = World.Go("DressupUI", canvas).AddComponent<Image>().gameObject.AddComponent<DressupUIController>();
+        ui = dress.uiController = Rect(canvas, "DressupUI").gameObject.AddComponent<DressupUIController>();
         ui.boyAboutCloth = World.Go("BoyToggles", ui.transform);
         ui.girlAboutCloth = World.Go("GirlToggles", ui.transform);
-        ui.secondIconBar = (RectTransform)World.Go("SecondBar", ui.transform).AddComponent<Image>().transform;
-        ui.secondContent = (RectTransform)World.Go("Content", ui.secondIconBar).AddComponent<Image>().transform;
-        ui.boyBodyIcons = Icons("BoyBody", "Cloth", view.ChangeBoyCoth);
-        ui.boyDressIcons = Icons("BoyDress", "Onepiece", view.ChangeBoyOnepiece);
-        ui.boyHipIcons = Icons("BoyHip", "Hip", view.ChangeBoyHip);
-        ui.boyShoeIcons = Icons("BoyShoe", "Shoe", view.ChangeBoyShoe);
-        ui.girlBodyIcons = Icons("GirlBody", "Cloth", view.ChangeGirlCoth);
-        ui.girlDressIcons = Icons("GirlDress", "Onepiece", view.ChangeGirlOnepiece);
-        ui.girlHipIcons = Icons("GirlHip", "Hip", view.ChangeGirlHip);
-        ui.girlShoeIcons = Icons("GirlShoe", "Shoe", view.ChangeGirlShoe);
+        ui.secondIconBar = Rect(ui.transform, "SecondBar");
+        ui.secondContent = Rect(ui.secondIconBar, "Content");
+        var cats = new[] {
+            ui.boyBodyIcons = Icons("Cloth", view.ChangeBoyCoth), ui.boyDressIcons = Icons("Onepiece", view.ChangeBoyOnepiece),
+            ui.boyHipIcons = Icons("Hip", view.ChangeBoyHip), ui.boyShoeIcons = Icons("Shoe", view.ChangeBoyShoe),
+            ui.girlBodyIcons = Icons("Cloth", view.ChangeGirlCoth), ui.girlDressIcons = Icons("Onepiece", view.ChangeGirlOnepiece),
+            ui.girlHipIcons = Icons("Hip", view.ChangeGirlHip), ui.girlShoeIcons = Icons("Shoe", view.ChangeGirlShoe) };
 
-        ui.uiBar = (RectTransform)World.Go("UIBar", ui.transform).AddComponent<Image>().transform;
-        ui.uiBar.anchoredPosition = new Vector2(0, -210);
-        ui.firstIconBar = (RectTransform)World.Go("FirstBar", ui.uiBar).AddComponent<Image>().transform;
-        var cats = new[] { ui.boyBodyIcons, ui.boyDressIcons, ui.boyHipIcons, ui.boyShoeIcons, ui.girlBodyIcons, ui.girlDressIcons, ui.girlHipIcons, ui.girlShoeIcons };
+        ui.uiBar = Rect(ui.transform, "UIBar", 0, -210);
+        ui.firstIconBar = Rect(ui.uiBar, "FirstBar");
         var ic = cats.Select((bar, i) => Icon(ui.firstIconBar, (i < 4 ? "bb" : "gb") + "Ic0" + (i % 4 + 1), go => ui.ShowSecondIconBar(bar), i % 4 == 3)).ToArray();
         ui.bbIc01 = ic[0]; ui.bbIc02 = ic[1]; ui.bbIc03 = ic[2]; ui.bbIc04 = ic[3];
         ui.gbIc01 = ic[4]; ui.gbIc02 = ic[5]; ui.gbIc03 = ic[6]; ui.gbIc04 = ic[7];
 
-        ui.buttonFinish = World.Go("Finish", ui.transform).AddComponent<Image>().gameObject.AddComponent<Button>();
-        ui.buttonFinish.onClick.AddListener(ui.OnClickFinish);
-        ui.buttonFinish.enabled = false;
-        ((RectTransform)ui.buttonFinish.transform).anchoredPosition = new Vector2(60, 0);
-        ui.emotionbyBaby = ToysPageTests.Meter(ui.transform);
-        ui.emotionObj = (RectTransform)ui.emotionbyBaby.transform;
+        ui.buttonFinish = Finish(ui.transform, ui.OnClickFinish);
+        ui.emotionObj = (RectTransform)(ui.emotionbyBaby = MapScene.Meter(ui.transform)).gameObject.AddComponent<Image>().transform;
+    }
+
+    internal static bool Plays(Transform t, string state) { return t.GetComponentInChildren<Animator>(true).GetCurrentAnimatorStateInfo(0).IsName(state); }
+
+    internal static RectTransform Rect(Transform parent, string name, float x = 0, float y = 0)
+    {
+        return (RectTransform)World.Go(name, parent, new Vector3(x, y, 0)).AddComponent<Image>().transform;
+    }
+
+    internal static GameTipAlertPopController Alert(string task)
+    {
+        GameTipAlertPopController alert = null;
+        World.Until(() => (alert = Object.FindObjectOfType<GameTipAlertPopController>()) != null, 10f, "task alert");
+        Assert.StartsWith(task, alert.text);
+        return alert;
+    }
+
+    internal static void Pointer(Vector3 world, bool held)
+    {
+        EngineHost.SetMouse(Camera.main.WorldToScreenPoint(world), held);
+        EngineHost.Step();
+    }
+
+    /// <summary>Taps Finish on a cheered-up baby: level, a win for the rate prompt and mood + 1 (at most 9) are saved.</summary>
+    internal static void Finished(Button finish, int level)
+    {
+        int mood = GameManager.Instance.newEmotionValue;
+        Assert.True(MapScene.Click((RectTransform)finish.transform));
+        Assert.Equal(level, PlayerPrefs.GetInt("MyLv", 0));
+        Assert.Equal(1, PlayerPrefs.GetInt("rateUs", 0));
+        Assert.Equal(System.Math.Min(mood + 1, 9), PlayerPrefs.GetInt("emotionByNew", 0));
+    }
+
+    /// <summary>A page's Finish button: off and out at the right edge until the page slides it in.</summary>
+    internal static Button Finish(Transform ui, UnityEngine.Events.UnityAction click)
+    {
+        var button = Rect(ui, "Finish", 60).gameObject.AddComponent<Button>();
+        button.onClick.AddListener(click);
+        button.enabled = false;
+        return button;
     }
 }

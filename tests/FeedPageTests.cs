@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using UnityEngine;
@@ -21,32 +20,27 @@ public class FeedPageTests
     /// <summary>
     /// The view's hierarchy under "FeedView": "path[@x,y] tokens", where bW,H / BW,H is a box collider
     /// (off / on), d a SpriteDrag (off), sN a SpriteRenderer with order N, p a particle system,
-    /// m a SpriteMask and off deactivates the object; ~M, ~J and ~G stand for the three food tool sets.
+    /// m a SpriteMask and off deactivates the object; ~M, ~J and ~G stand for the three food tool sets, ~B for the milk bottle.
     /// </summary>
     static readonly string[] ViewSpec = {
         "Arrow off", "hand off", "ZoomInfo", "BabyPos@0,3", "Tools/HidePos@20,0",
         "ZoomZone/Choice/MilkPowder@-3,0 B2,2 s30", "ZoomZone/Choice/Juice B2,2 s30", "ZoomZone/Choice/Gruel@3,0 B2,2 s30",
         "ZoomZone/Choice/Juice/lock",
-        // Milk powder
-        "~M/Bottle/Boy@0,-2 b1,2 d s11", "~M/Bottle/BoyPos@0,-2", "~M/Bottle/Boy/Cap@0,1 b.6,.4 d s12", "~M/Bottle/Boy/CapPos@1,.5",
-        "~M/Bottle/Boy/CapPos2@0,1", "~M/Bottle/Boy/SpoonPos@0,1.5", "~M/Bottle/Boy/WaterBottlePos@.5,2", "~M/Bottle/Boy/water",
-        "~M/Bottle/Boy/Powder s off", "~M/Bottle/Boy/milk s", "~M/Bottle/Boy/milk/0 s", "~M/Bottle/Boy/milk/1 s", "~M/Bottle/Boy/milk/2 s",
-        "~M/Bottle/Boy/milk/3 s", "~M/Bottle/Boy/naipin_d s", "~M/Bottle/Boy/shadow", "~M/BottleShowPos@-3,0", "~M/BottleShowPos2@-5,0",
+        "~B@0,-2 b1,2 d s11", "~M/Bottle/BoyPos@0,-2", "~B/Cap@0,1 b.6,.4 d s12", "~B/CapPos@1,.5",
+        "~B/CapPos2@0,1", "~B/SpoonPos@0,1.5", "~B/WaterBottlePos@.5,2", "~B/water",
+        "~B/Powder s off", "~B/milk s", "~B/milk/0 s", "~B/milk/1 s", "~B/milk/2 s",
+        "~B/milk/3 s", "~B/naipin_d s", "~B/shadow", "~M/BottleShowPos@-3,0", "~M/BottleShowPos2@-5,0",
         "~M/MilkPowderCan@20,0", "~M/MilkPowderCan/Spoon B.5,.5 d s13", "~M/MilkPowderCan/Spoon/Powder s off", "~M/MilkPowderCan/Spoon/BeginPos",
         "~M/MilkPowderCan/SpoonInitPos@0,.5", "~M/MilkPowderCan/SpoonPos@0,1.5",
         "~M/WaterBottle@20,0 B1,1 d s13", "~M/WaterBottle/Pouring p", "~M/WaterBottle/Slope s", "~M/WaterBottle/Horizontal s",
         "~M/Kettle@20,0 b1,1 d s13", "~M/Kettle/Pouring p", "~M/Bowl@20,0", "~M/Bowl/PourPos@1.5,1", "~M/Bowl/FinalPos",
         "~M/Bowl/ShowPart2Pos@0,-.3", "~M/Bowl/Water/water_1", "~M/Bowl/Water/steam p", "~M/Bowl/part2 s", "~M/Bowl/BottlePos@0,.5",
         "~M/CanShowPos@3,0", "~M/BowlShowPos@1,-2", "~M/MilkPowderCan off", "~M/WaterBottle off", "~M/Kettle off", "~M/Bowl off", "~M/Bottle off",
-        // Fruit juice
         "~J@20,0", "~J/Mixer/lidUpPos@0,2", "~J/Mixer/lidDownPos@2,0", "~J/Mixer/Switch@0,-1.5 b.5,.5 s10", "~J/Mixer/Juice/Juice s5 m",
         "~J/Mixer/Juice/juiceTop", "~J/Mixer/Juice/TopPos", "~J/Mixer/Juice/JuicePos", "~J/Mixer/PouringJuice p", "~J/Mixer/lid@0,1 b1,.4 d s10",
         "~J/WaterBottle b1,1 d s10", "~J/WaterBottle/juice", "~J/WaterBottle/juice2", "~J/WaterBottle/pour p", "~J/WaterBottle/juiceInfo",
         "~J/Cup/Boy b1,1 d s10", "~J/Cup/Boy/PourPos@0,1", "~J/Cup/Boy/juice", "~J/Cup/BoyPos@0,-2",
         "~J/MixerPos", "~J/FruitPos@-3,0", "~J/CupShowPos@3,0", "~J/BottlePos@4,-2",
-        "~J/Fruit/f0/fruit b.5,.5 d s10", "~J/Fruit/f0/InitPos", "~J/Fruit/f0/Chosed", "~J/Fruit/f1/fruit b.5,.5 d s10",
-        "~J/Fruit/f1/InitPos@0,1", "~J/Fruit/f1/Chosed", "~J/Fruit/f2/fruit b.5,.5 d s10", "~J/Fruit/f2/InitPos@0,2", "~J/Fruit/f2/Chosed",
-        // Gruel
         "~G/Mixer@20,0 b1,1 d", "~G/Mixer/DragPart", "~G/Mixer/MixerSwitch@1,-.5 b.4,.4", "~G/Mixer/lidUpPos@0,1", "~G/Mixer/SpatulaPos@0,1.5",
         "~G/Mixer/VegetablePos", "~G/Mixer/lidDownPos@1,0", "~G/Mixer/lid b1,.3 d s10", "~G/Mixer/MixBase s", "~G/Mixer/MixBase/On s",
         "~G/Mixer/MixBase/Off s", "~G/Mixer/DragPartPos", "~G/vegetable@20,0",
@@ -60,7 +54,7 @@ public class FeedPageTests
     /// <summary>Finds or makes each part of path under root and gives the last one the spec's pose and parts.</summary>
     static Transform P(Transform root, string spec)
     {
-        var tokens = spec.Replace("~M", "Tools/MilkPowder").Replace("~J", "Tools/FruitJuice").Replace("~G", "Tools/Gruel").Split(' ');
+        var tokens = Full(spec).Split(' ');
         var at = tokens[0].Split('@');
         Transform t = root;
         foreach (var part in at[0].Split('/'))
@@ -84,22 +78,20 @@ public class FeedPageTests
     }
 
     static float F(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
+    static string Full(string path) { return path.Replace("~B", "~M/Bottle/Boy").Replace("~M", "Tools/MilkPowder").Replace("~J", "Tools/FruitJuice").Replace("~G", "Tools/Gruel"); }
 
     static void BuildScene()
     {
-        var canvas = MapScene.Basics();
-        var uiGo = MapScene.Child(canvas.transform, "FeedUI");
-        var topRight = MapScene.Child(uiGo.transform, "AnchorTopRight").transform;
-        var done = MapScene.Child(topRight, "Done");
+        var uiGo = MapScene.Child(MapScene.Basics().transform, "FeedUI");
+        var done = P(uiGo.transform, "AnchorTopRight/Done").gameObject;
         done.AddComponent<Image>();
-        MapScene.Child(topRight, "DoneShowPos");
-        MapScene.Child(topRight, "DoneHidePos").transform.localPosition = new Vector3(200, 0, 0);
+        P(uiGo.transform, "AnchorTopRight/DoneShowPos");
+        P(uiGo.transform, "AnchorTopRight/DoneHidePos@200,0");
         var meter = MapScene.Meter(uiGo.transform);
-        meter.gameObject.AddComponent<Image>();
         ui = uiGo.AddComponent<FeedUIController>();
-        ui.AnchorTopRight = topRight;
+        ui.AnchorTopRight = done.transform.parent;
         ui.emotionbyBaby = meter;
-        ui.emotionObj = (RectTransform)meter.transform;
+        ui.emotionObj = meter.gameObject.AddComponent<Image>().rectTransform;
         done.AddComponent<Button>().onClick.AddListener(ui.OnClickDone);
 
         var root = new GameObject("FeedView").transform;
@@ -109,30 +101,30 @@ public class FeedPageTests
             string food = "ZoomZone/Choice/" + new[] { "MilkPowder", "Juice", "Gruel" }[i];
             P(root, food + "/ArrowPos@0,1");
             P(root, food + "/particle p");
-            string v = "~G/vegetable/v" + i;
-            foreach (var spec in new[] { v + "@" + (2 * i - 2) + ",0", v + "/a s", v + "/SpatulaPos", v + "/CookPart b1,1 s8", v + "/CookPart/Normal s",
-                v + "/CookPart/sauce s m", v + "/CookPart/sauce/left s", v + "/CookPart/sauce/right s", v + "/CookPart/sauce/final s", v + "/CookPart/sauce/spoon s" })
-                P(root, spec);
+            foreach (var spec in new[] { "fruit b.5,.5 d s10", "InitPos@0," + i, "Chosed" }) P(root, "~J/Fruit/f" + i + "/" + spec);
+            foreach (var spec in new[] { "@" + (2 * i - 2) + ",0", "/a s", "/SpatulaPos", "/CookPart b1,1 s8", "/CookPart/Normal s",
+                "/CookPart/sauce s m", "/CookPart/sauce/left s", "/CookPart/sauce/right s", "/CookPart/sauce/final s", "/CookPart/sauce/spoon s" })
+                P(root, "~G/vegetable/v" + i + spec);
         }
         P(root, "ZoomZone/Choice off");
         P(root, "~J off");
         tools = root.FindChild("Tools");
-        T("Gruel/Mixer").GetComponent<SpriteDrag>().dragTarget = T("Gruel/Mixer/DragPart");
-        T("Gruel/Spatula").GetComponent<SpriteDrag>().triggerPos = T("Gruel/Spatula/tip");
+        T("~G/Mixer").GetComponent<SpriteDrag>().dragTarget = T("~G/Mixer/DragPart");
+        T("~G/Spatula").GetComponent<SpriteDrag>().triggerPos = T("~G/Spatula/tip");
 
         view = root.gameObject.AddComponent<FeedViewController>();
-        view.MilkPowder = T("MilkPowder");
-        view.FruitJuice = T("FruitJuice");
-        view.Gruel = T("Gruel");
+        view.MilkPowder = T("~M");
+        view.FruitJuice = T("~J");
+        view.Gruel = T("~G");
         view.parentTrans = root.FindChild("BabyPos");
-        view._fruits = new List<Transform> { T("FruitJuice/Fruit/f0/fruit"), T("FruitJuice/Fruit/f1/fruit"), T("FruitJuice/Fruit/f2/fruit") };
+        view._fruits = Enumerable.Range(0, 3).Select(i => T("~J/Fruit/f" + i + "/fruit")).ToList();
         feed = new GameObject("FeedManager").AddComponent<FeedManager>();
         feed.ViewController = view;
         feed.UIController = ui;
     }
 
-    static Transform T(string path) { return tools.FindChild(path); }
-    static Transform Choice(string food) { return view.transform.FindChild("ZoomZone/Choice/" + food); }
+    static Transform T(string path) { return tools.parent.FindChild(Full(path)); }
+    static Transform Choice(string food) { return T("ZoomZone/Choice/" + food); }
     static bool Col(string path) { return T(path).GetComponent<Collider2D>().enabled; }
     static bool Drag(string path) { return T(path).GetComponent<SpriteDrag>().enabled; }
     static bool At(string path, string pos) { return T(path).localPosition == T(pos).localPosition; }
@@ -148,6 +140,15 @@ public class FeedPageTests
     }
 
     static void Tap(string path) { MapScene.Tap(T(path).position); }
+
+    /// <summary>Switches a machine on at step and, once it may be, off again.</summary>
+    static void OnOff(Step step, string path)
+    {
+        Wait(step, () => Col(path), path + " on-able");
+        Tap(path);
+        Wait(() => Col(path), path + " off-able", 10f);
+        Tap(path);
+    }
 
     static void Hold(string path, float seconds)
     {
@@ -177,7 +178,6 @@ public class FeedPageTests
         var baby = Resources.Load<GameObject>("blackboy").transform;
         P(baby, "root/hip/body/face/mouth_1/mouth_1/bottle_2");
         P(baby, "MousePos");
-        feed = null;
         Loading.Create("Feed", 0f);
         GameTipAlertPopController alert = null;
         World.Until(() => (alert = UnityEngine.Object.FindObjectOfType<GameTipAlertPopController>()) != null, 5f, "task alert");
@@ -192,7 +192,7 @@ public class FeedPageTests
 
     static void WaitChoice()
     {
-        var choice = view.transform.FindChild("ZoomZone/Choice");
+        var choice = T("ZoomZone/Choice");
         Wait(Step.ChooseFood, () => choice.gameObject.activeSelf && choice.localPosition == Vector3.zero, "choice shown");
     }
 
@@ -201,40 +201,40 @@ public class FeedPageTests
     {
         Open();
         MapScene.Tap(Choice("MilkPowder").position);
-        Wait(Step.OpenBottleCap, () => Col("MilkPowder/Bottle/Boy/Cap"), "cap tappable");
-        Tap("MilkPowder/Bottle/Boy/Cap");
-        Wait(Step.ScoopPowder, () => Drag("MilkPowder/MilkPowderCan/Spoon"), "spoon draggable");
-        DragTo("MilkPowder/MilkPowderCan/Spoon", "MilkPowder/MilkPowderCan/SpoonPos");
-        Wait(() => Drag("MilkPowder/MilkPowderCan/Spoon"), "spoon scooped");
-        Assert.True(T("MilkPowder/MilkPowderCan/Spoon/Powder").gameObject.activeSelf);
-        DragTo("MilkPowder/MilkPowderCan/Spoon", "MilkPowder/Bottle/Boy/SpoonPos");
-        Wait(Step.PourWater, () => Drag("MilkPowder/WaterBottle") && At("MilkPowder/WaterBottle", "MilkPowder/CanShowPos"), "water bottle ready");
-        Assert.False(T("MilkPowder/MilkPowderCan").gameObject.activeSelf);
-        DragTo("MilkPowder/WaterBottle", "MilkPowder/Bottle/Boy/WaterBottlePos");
-        Wait(() => Drag("MilkPowder/Bottle/Boy/Cap") && Col("MilkPowder/Bottle/Boy/Cap"), "cap draggable");
-        DragTo("MilkPowder/Bottle/Boy/Cap", "MilkPowder/Bottle/Boy/CapPos2");
-        Wait(Step.ShakeBottle, () => Col("MilkPowder/Bottle/Boy") && At("MilkPowder/Bottle", "MilkPowder/BottleShowPos"), "bottle pickable");
-        Tap("MilkPowder/Bottle/Boy");
+        Wait(Step.OpenBottleCap, () => Col("~B/Cap"), "cap tappable");
+        Tap("~B/Cap");
+        Wait(Step.ScoopPowder, () => Drag("~M/MilkPowderCan/Spoon"), "spoon draggable");
+        DragTo("~M/MilkPowderCan/Spoon", "~M/MilkPowderCan/SpoonPos");
+        Wait(() => Drag("~M/MilkPowderCan/Spoon"), "spoon scooped");
+        Assert.True(T("~M/MilkPowderCan/Spoon/Powder").gameObject.activeSelf);
+        DragTo("~M/MilkPowderCan/Spoon", "~B/SpoonPos");
+        Wait(Step.PourWater, () => Drag("~M/WaterBottle") && At("~M/WaterBottle", "~M/CanShowPos"), "water bottle ready");
+        Assert.False(T("~M/MilkPowderCan").gameObject.activeSelf);
+        DragTo("~M/WaterBottle", "~B/WaterBottlePos");
+        Wait(() => Drag("~B/Cap") && Col("~B/Cap"), "cap draggable");
+        DragTo("~B/Cap", "~B/CapPos2");
+        Wait(Step.ShakeBottle, () => Col("~B") && At("~M/Bottle", "~M/BottleShowPos"), "bottle pickable");
+        Tap("~B");
         EngineHost.RunSeconds(0.7f);
         // Letting go before two seconds of shaking stops it; the bottle has to be held again.
-        Hold("MilkPowder/Bottle/Boy", 1.5f);
+        Hold("~B", 1.5f);
         EngineHost.RunSeconds(1.5f);
         Assert.Equal(Step.ShakeBottle, feed.CurrentStep);
-        Hold("MilkPowder/Bottle/Boy", 2.2f);
-        Wait(Step.BoilMilk, () => Drag("MilkPowder/Kettle") && At("MilkPowder/Kettle", "MilkPowder/CanShowPos"), "kettle draggable");
-        DragTo("MilkPowder/Kettle", "MilkPowder/Bowl/PourPos");
-        Wait(() => Drag("MilkPowder/Bottle/Boy"), "bottle draggable to the bowl");
-        DragTo("MilkPowder/Bottle/Boy", "MilkPowder/Bowl");
-        Wait(() => view.transform.FindChild("hand").gameObject.activeSelf, "take-out prompt", 10f);
-        Tap("MilkPowder/Bottle/Boy");
-        Wait(() => Drag("MilkPowder/Bottle/Boy"), "bottle draggable back");
-        DragTo("MilkPowder/Bottle/Boy", "MilkPowder/Bottle/BoyPos");
-        Wait(Step.DrinkMilk, () => Drag("MilkPowder/Bottle/Boy"), "bottle feedable");
+        Hold("~B", 2.2f);
+        Wait(Step.BoilMilk, () => Drag("~M/Kettle") && At("~M/Kettle", "~M/CanShowPos"), "kettle draggable");
+        DragTo("~M/Kettle", "~M/Bowl/PourPos");
+        Wait(() => Drag("~B"), "bottle draggable to the bowl");
+        DragTo("~B", "~M/Bowl");
+        Wait(() => T("hand").gameObject.activeSelf, "take-out prompt", 10f);
+        Tap("~B");
+        Wait(() => Drag("~B"), "bottle draggable back");
+        DragTo("~B", "~M/Bottle/BoyPos");
+        Wait(Step.DrinkMilk, () => Drag("~B"), "bottle feedable");
         World.traces.Clear();
-        DragTo("MilkPowder/Bottle/Boy", Mouth);
+        DragTo("~B", Mouth);
         Assert.Contains(World.traces, t => t == "anim: blackboy(Clone): eat_bottle" || t == "anim: blackboy(Clone): eat_2");
         WaitChoice();
-        Assert.False(T("MilkPowder/Bottle").gameObject.activeSelf);
+        Assert.False(T("~M/Bottle").gameObject.activeSelf);
         // One feed leaves the mood below 5, so Done has not come and does nothing.
         Assert.InRange(ui.emotionbyBaby.m_curEmotionValue, 0, 4);
         Assert.True(MapScene.Click((RectTransform)ui.AnchorTopRight.FindChild("Done")));
@@ -243,35 +243,29 @@ public class FeedPageTests
 
         // The second feed always pleases the baby: the gruel chain ends with the mood at 5 or more.
         MapScene.Tap(Choice("Gruel").position);
-        Wait(Step.ChooseVegetable, () => Col("Gruel/vegetable/v0/CookPart") && At("Gruel/vegetable", "Gruel/VegetablePos"), "vegetables tappable");
-        Tap("Gruel/vegetable/v0/CookPart");
-        Wait(Step.CookVegetable, () => T("Gruel/v0(Clone)") != null && T("Gruel/v0(Clone)").position == T("Gruel/chosedPos").position
-            && Drag("Gruel/Spatula") && Col("Gruel/Spatula"), "spatula draggable");
-        DragTo("Gruel/Spatula", () => T("Gruel/v0(Clone)").position);
-        Wait(() => Drag("Gruel/Spatula") && T("Gruel/Spatula").childCount == 2, "spatula loaded");
-        DragTo("Gruel/Spatula", "Gruel/PotAndHeater/SpatulaPos");
-        Wait(() => Col("Gruel/PotAndHeater/Heater/HeaterSwitch"), "heater on-able");
-        Tap("Gruel/PotAndHeater/Heater/HeaterSwitch");
-        Wait(() => Col("Gruel/PotAndHeater/Heater/HeaterSwitch"), "heater off-able", 10f);
-        Tap("Gruel/PotAndHeater/Heater/HeaterSwitch");
-        Wait(Step.FillGruelMixer, () => Col("Gruel/Mixer/lid"), "gruel lid tappable");
-        Tap("Gruel/Mixer/lid");
-        Wait(() => Drag("Gruel/Spatula") && Col("Gruel/Spatula") && At("Gruel/Spatula", "Gruel/SpatulaPos"), "spatula draggable to the pot");
-        DragTo("Gruel/Spatula", "Gruel/PotAndHeater/SpatulaPos2");
-        Wait(() => Drag("Gruel/Spatula") && T("Gruel/Spatula").childCount == 2, "spatula loaded from the pot");
-        DragTo("Gruel/Spatula", "Gruel/Mixer/SpatulaPos");
-        Wait(() => Drag("Gruel/Mixer/lid"), "gruel lid draggable");
-        DragTo("Gruel/Mixer/lid", "Gruel/Mixer/lidUpPos");
-        Wait(Step.MixGruel, () => Col("Gruel/Mixer/MixerSwitch"), "mixer on-able");
-        Tap("Gruel/Mixer/MixerSwitch");
-        Wait(() => Col("Gruel/Mixer/MixerSwitch"), "mixer off-able", 10f);
-        Tap("Gruel/Mixer/MixerSwitch");
-        Wait(Step.PourGruel, () => Drag("Gruel/Mixer"), "mixer draggable");
-        DragTo("Gruel/Mixer", "Gruel/Bowl/MixerPos");
-        Wait(Step.EatGruel, () => Drag("Gruel/Spoon"), "spoon draggable");
-        DragTo("Gruel/Spoon", "Gruel/Bowl/SpoonPos");
-        Wait(() => Drag("Gruel/Spoon"), "spoon loaded");
-        DragTo("Gruel/Spoon", Mouth);
+        Wait(Step.ChooseVegetable, () => Col("~G/vegetable/v0/CookPart") && At("~G/vegetable", "~G/VegetablePos"), "vegetables tappable");
+        Tap("~G/vegetable/v0/CookPart");
+        Wait(Step.CookVegetable, () => T("~G/v0(Clone)") != null && T("~G/v0(Clone)").position == T("~G/chosedPos").position
+            && Drag("~G/Spatula") && Col("~G/Spatula"), "spatula draggable");
+        DragTo("~G/Spatula", () => T("~G/v0(Clone)").position);
+        Wait(() => Drag("~G/Spatula") && T("~G/Spatula").childCount == 2, "spatula loaded");
+        DragTo("~G/Spatula", "~G/PotAndHeater/SpatulaPos");
+        OnOff(Step.CookVegetable, "~G/PotAndHeater/Heater/HeaterSwitch");
+        Wait(Step.FillGruelMixer, () => Col("~G/Mixer/lid"), "gruel lid tappable");
+        Tap("~G/Mixer/lid");
+        Wait(() => Drag("~G/Spatula") && Col("~G/Spatula") && At("~G/Spatula", "~G/SpatulaPos"), "spatula draggable to the pot");
+        DragTo("~G/Spatula", "~G/PotAndHeater/SpatulaPos2");
+        Wait(() => Drag("~G/Spatula") && T("~G/Spatula").childCount == 2, "spatula loaded from the pot");
+        DragTo("~G/Spatula", "~G/Mixer/SpatulaPos");
+        Wait(() => Drag("~G/Mixer/lid"), "gruel lid draggable");
+        DragTo("~G/Mixer/lid", "~G/Mixer/lidUpPos");
+        OnOff(Step.MixGruel, "~G/Mixer/MixerSwitch");
+        Wait(Step.PourGruel, () => Drag("~G/Mixer"), "mixer draggable");
+        DragTo("~G/Mixer", "~G/Bowl/MixerPos");
+        Wait(Step.EatGruel, () => Drag("~G/Spoon"), "spoon draggable");
+        DragTo("~G/Spoon", "~G/Bowl/SpoonPos");
+        Wait(() => Drag("~G/Spoon"), "spoon loaded");
+        DragTo("~G/Spoon", Mouth);
         Assert.InRange(ui.emotionbyBaby.m_curEmotionValue, 5, 8);
         WaitChoice();
 
@@ -290,9 +284,7 @@ public class FeedPageTests
     {
         Open();
         var juiceLock = Choice("Juice").FindChild("lock").gameObject;
-        Assert.True(juiceLock.activeSelf);
         MapScene.Tap(Choice("Juice").position);
-        Assert.NotNull(Popup);
         Assert.Equal("Canvas", Popup.transform.parent.name);
         Popup.OnClickVideo();
         EngineHost.RunSeconds(1f);
@@ -313,26 +305,23 @@ public class FeedPageTests
         Assert.True(UnlockManager.instance.GetFoodContentUnlockStatus(FeedManager.JUICE_CONTENT));
 
         MapScene.Tap(Choice("Juice").position);
-        Wait(Step.OpenJuiceLid, () => Col("FruitJuice/Mixer/lid"), "juice lid tappable");
-        Tap("FruitJuice/Mixer/lid");
-        Wait(Step.AddFruit, () => Col("FruitJuice/Fruit/f0/fruit"), "fruits draggable");
-        DragTo("FruitJuice/Fruit/f0/fruit", "FruitJuice/Mixer/lidUpPos");
+        Wait(Step.OpenJuiceLid, () => Col("~J/Mixer/lid"), "juice lid tappable");
+        Tap("~J/Mixer/lid");
+        Wait(Step.AddFruit, () => Col("~J/Fruit/f0/fruit"), "fruits draggable");
+        DragTo("~J/Fruit/f0/fruit", "~J/Mixer/lidUpPos");
         EngineHost.RunSeconds(1f);
-        DragTo("FruitJuice/Fruit/f1/fruit", "FruitJuice/Mixer/lidUpPos");
-        Wait(() => Col("FruitJuice/Mixer/lid"), "lid tappable again");
-        Tap("FruitJuice/Mixer/lid");
-        Wait(() => Drag("FruitJuice/Mixer/lid"), "lid draggable");
-        DragTo("FruitJuice/Mixer/lid", "FruitJuice/Mixer/lidUpPos");
-        Wait(Step.MixJuice, () => Col("FruitJuice/Mixer/Switch"), "switch on-able");
-        Tap("FruitJuice/Mixer/Switch");
-        Wait(() => Col("FruitJuice/Mixer/Switch"), "switch off-able", 10f);
-        Tap("FruitJuice/Mixer/Switch");
-        Wait(Step.PourJuice, () => Drag("FruitJuice/WaterBottle") && At("FruitJuice/Cup", "FruitJuice/CupShowPos"), "juice bottle draggable");
-        DragTo("FruitJuice/WaterBottle", "FruitJuice/Cup/Boy/PourPos");
-        Wait(Step.DrinkJuice, () => Drag("FruitJuice/Cup/Boy"), "cup feedable");
-        DragTo("FruitJuice/Cup/Boy", Mouth);
+        DragTo("~J/Fruit/f1/fruit", "~J/Mixer/lidUpPos");
+        Wait(() => Col("~J/Mixer/lid"), "lid tappable again");
+        Tap("~J/Mixer/lid");
+        Wait(() => Drag("~J/Mixer/lid"), "lid draggable");
+        DragTo("~J/Mixer/lid", "~J/Mixer/lidUpPos");
+        OnOff(Step.MixJuice, "~J/Mixer/Switch");
+        Wait(Step.PourJuice, () => Drag("~J/WaterBottle") && At("~J/Cup", "~J/CupShowPos"), "juice bottle draggable");
+        DragTo("~J/WaterBottle", "~J/Cup/Boy/PourPos");
+        Wait(Step.DrinkJuice, () => Drag("~J/Cup/Boy"), "cup feedable");
+        DragTo("~J/Cup/Boy", Mouth);
         WaitChoice();
-        Assert.False(T("FruitJuice").gameObject.activeSelf);
+        Assert.False(T("~J").gameObject.activeSelf);
         World.NoExceptions();
     }
 }

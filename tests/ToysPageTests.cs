@@ -2,13 +2,10 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static DressupPageTests;
 using State = ScenarioState;
 
-/// <summary>
-/// The Toys page (LV6): the camera close-up and the toys flying in, each toy's play (bear and balloon
-/// rubbed with their tools while the bar fills, the music toy, the blocks) and its ending, the locked
-/// toys and their unlocks, the close button that deals a fresh set, and Finish back to the map.
-/// </summary>
+/// <summary>The Toys page (LV6): each toy's play and ending, the locked toys' unlocks, a fresh set on close, Finish.</summary>
 public class ToysPageTests
 {
     static ToysManager toys;
@@ -21,28 +18,20 @@ public class ToysPageTests
     static State Cur { get { return toys.SceneState.CurState; } }
     static IapPopUp Popup { get { return Object.FindObjectOfType<IapPopUp>(); } }
 
-    static void Pointer(Vector3 world, bool held)
-    {
-        EngineHost.SetMouse(Camera.main.WorldToScreenPoint(world), held);
-        EngineHost.Step();
-    }
-
     static void Tap(string path) { MapScene.Tap(G(path).position); }
 
-    /// <summary>Opens the page as the map does (scene lock already lifted) and waits out the task alert.</summary>
+    /// <summary>Opens the page (scene lock lifted) and waits for the task alert and the toys.</summary>
     static void Open()
     {
         World.Reset();
         EngineHost.RegisterScene("Toy", BuildScene);
         UnlockManager.instance.SaveMapSceneUnlocked("PlayToys");
-        toys = null;
         MapScene.manager = null;
         Loading.Create("Toy", 0f);
-        GameTipAlertPopController alert = null;
-        World.Until(() => (alert = Object.FindObjectOfType<GameTipAlertPopController>()) != null, 5f, "task alert");
-        Assert.StartsWith("Task 6", alert.text);
+        Alert("Task 6");
         Assert.Equal(CameraStart, view.cameraTrans.position);
         Assert.Equal(State.Start, Cur);
+        ToysLand();
     }
 
     /// <summary>Waits for the camera close-up and for the last toy to land.</summary>
@@ -61,7 +50,7 @@ public class ToysPageTests
         Assert.Equal(1, toy.parent.Cast<Transform>().Count(t => t.gameObject.activeSelf));
     }
 
-    /// <summary>Presses on the tool once it shows, brings it to the toy and swings it there until the bar is full.</summary>
+    /// <summary>Brings the tool, once shown, to the toy and swings it there until the bar is full.</summary>
     static void Rub(string name)
     {
         var tool = G("Tools/" + name);
@@ -69,7 +58,7 @@ public class ToysPageTests
         World.Until(() => tool.gameObject.activeInHierarchy, 3f, name + " shown");
         Vector3 from = tool.position, toy = G("PlayPos").position;
         Pointer(from, true);
-        Assert.True(ui.AnchorTop.FindChild("Progress").gameObject.activeSelf);
+        Assert.True(Bar.parent.gameObject.activeSelf);
         for (int i = 1; i <= 5; i++) Pointer(Vector3.Lerp(from, toy, i / 5f), true);
         for (int i = 0; i < 40 && drag.enabled; i++) Pointer(toy + Vector3.right * (i % 2 == 0 ? 0.5f : -0.5f), true);
         Pointer(toy, false);
@@ -84,7 +73,7 @@ public class ToysPageTests
         Assert.Equal(-60f, ((RectTransform)ui.buttonFinish.transform).anchoredPosition.x);
         Assert.True(view.closeBtn.activeSelf);
         Assert.True(ui.emotionbyBaby.m_curEmotionValue >= 5);
-        Assert.True(view.parentTrans.GetChild(0).GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("select_happy"));
+        Assert.True(Plays(view.parentTrans, "select_happy"));
     }
 
     /// <summary>Taps the close button and waits for the fresh set to land.</summary>
@@ -104,8 +93,7 @@ public class ToysPageTests
     public void BearPlayFillsThreeBarsThenFinishGoesBackToMap()
     {
         Open();
-        ToysLand();
-        Assert.True(view.parentTrans.GetChild(0).GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("toy_breath"));
+        Assert.True(Plays(view.parentTrans, "toy_breath"));
         Tap("Toys/Toy02");
         AtPlaySpot("Toys/Toy02");
         foreach (var (tool, state) in new[] { ("Tool01", State.BearClearAsh), ("Tool02", State.BearClearGarbage), ("Tool03", State.BearCarding) })
@@ -116,10 +104,7 @@ public class ToysPageTests
         }
         Ends();
 
-        Assert.True(MapScene.Click((RectTransform)ui.buttonFinish.transform));
-        Assert.Equal(6, PlayerPrefs.GetInt("MyLv", 0));
-        Assert.Equal(1, PlayerPrefs.GetInt("rateUs", 0));
-        Assert.Equal(GameManager.Instance.newEmotionValue + 1, PlayerPrefs.GetInt("emotionByNew", 0));
+        Finished(ui.buttonFinish, 6);
         World.Until(() => MapScene.manager != null, 5f, "map");
         World.NoExceptions();
     }
@@ -128,7 +113,6 @@ public class ToysPageTests
     public void MusicEndsByItselfCloseDealsAFreshSetAndATappedBlockEnds()
     {
         Open();
-        ToysLand();
         Tap("Toys/Toy04");
         AtPlaySpot("Toys/Toy04");
         Assert.Equal(State.CombinMusicToy, Cur);
@@ -158,7 +142,6 @@ public class ToysPageTests
     public void LockedToysOpenOnlyByAGrantedVideoOrTheFullVersion()
     {
         Open();
-        ToysLand();
         Assert.True(view.lock1.activeSelf && view.lock2.activeSelf);
         Tap("Toys/Toy01");
         var popup = Popup;
@@ -166,17 +149,13 @@ public class ToysPageTests
         popup.OnClickVideo();
         EngineHost.Step();
         Assert.Equal(1, PluginManager.Instance.rewardVideoCount);
-        Assert.True(popup != null && view.lock1.activeSelf);
-        Assert.False(UnlockManager.instance.GetFoodContentUnlockStatus("toys_ball"));
+        Assert.True(popup != null && view.lock1.activeSelf && !UnlockManager.instance.GetFoodContentUnlockStatus("toys_ball"));
         Assert.Equal(State.ToysFlyIn, Cur);
 
         PluginManager.Instance.rewardVideoGranted = true;
         popup.OnClickVideo();
         EngineHost.Step();
-        Assert.True(popup == null);
-        Assert.False(view.lock1.activeSelf);
-        Assert.True(view.lock2.activeSelf);
-        Assert.True(UnlockManager.instance.GetFoodContentUnlockStatus("toys_ball"));
+        Assert.True(popup == null && !view.lock1.activeSelf && view.lock2.activeSelf && UnlockManager.instance.GetFoodContentUnlockStatus("toys_ball"));
         Assert.Equal(State.ToysFlyIn, Cur);
 
         // The balloon: a tool swung away from the toy fills nothing; two bars filled at the toy end it, floating up.
@@ -197,8 +176,7 @@ public class ToysPageTests
 
         // The blocks box: the shop stand-in refuses first, then buying the full version lifts every lock.
         Close();
-        Assert.False(view.lock1.activeSelf);
-        Assert.True(view.lock2.activeSelf);
+        Assert.True(!view.lock1.activeSelf && view.lock2.activeSelf);
         Tap("Toys/Toy03");
         Popup.OnClickBuy();
         EngineHost.Step();
@@ -206,9 +184,7 @@ public class ToysPageTests
         PluginManager.Instance.purchaseSucceeds = true;
         Popup.OnClickBuy();
         EngineHost.Step();
-        Assert.Null(Popup);
-        Assert.False(view.lock2.activeSelf);
-        Assert.True(UnlockManager.instance.IsFullVersion());
+        Assert.True(Popup == null && !view.lock2.activeSelf && UnlockManager.instance.IsFullVersion());
         Tap("Toys/Toy03");
         AtPlaySpot("Toys/Toy03");
         World.NoExceptions();
@@ -216,16 +192,14 @@ public class ToysPageTests
 
     static Transform Box(string name, Transform parent, float x, float y)
     {
-        var go = World.Go(name, parent, new Vector3(x, y, 0));
-        go.AddComponent<BoxCollider2D>();
-        return go.transform;
+        return World.Go(name, parent, new Vector3(x, y, 0)).AddComponent<BoxCollider2D>().transform;
     }
 
-    /// <summary>Plays the editor's part for the scene "Toy": the objects its page looks up.</summary>
+    /// <summary>The scene "Toy": the objects its page looks up.</summary>
     static void BuildScene()
     {
         var canvas = MapScene.Basics().transform;
-        var cam = GameObject.FindGameObjectWithTag("MainCamera").transform;
+        var cam = Camera.main.transform;
         cam.position = CameraStart;
         toys = World.Go("ToysManager").AddComponent<ToysManager>();
         view = toys.ViewController = World.Go("ToysView").AddComponent<ToysViewController>();
@@ -246,37 +220,20 @@ public class ToysPageTests
         var tools = World.Go("Tools", view.games).transform;
         for (int i = 1; i <= 5; i++)
         {
-            var tool = Box("Tool0" + i, tools, 4.5f, 2);
-            tool.gameObject.AddComponent<SpriteDrag>();
-            tool.gameObject.SetActive(false);
+            var tool = Box("Tool0" + i, tools, 4.5f, 2).gameObject;
+            tool.AddComponent<SpriteDrag>();
+            tool.SetActive(false);
         }
         World.Go("PlayPos", view.games, new Vector3(0, 1, 0));
 
         ui = toys.UIController = World.Go("ToysUI", canvas).AddComponent<ToysUIController>();
         ui.AnchorTop = World.Go("AnchorTop", ui.transform).transform;
-        var progress = World.Go("Progress", ui.AnchorTop);
-        progress.AddComponent<Image>();
-        World.Go("Bar", progress.transform).AddComponent<Image>();
-        progress.SetActive(false);
+        var progress = Rect(ui.AnchorTop, "Progress");
+        Rect(progress, "Bar");
+        progress.gameObject.SetActive(false);
         World.Go("ShowPos", ui.AnchorTop);
         World.Go("HidePos", ui.AnchorTop, new Vector3(0, 200, 0));
-        ui.buttonFinish = World.Go("Finish", ui.transform).AddComponent<Image>().gameObject.AddComponent<Button>();
-        ui.buttonFinish.onClick.AddListener(ui.OnClickFinish);
-        ui.buttonFinish.enabled = false;
-        ((RectTransform)ui.buttonFinish.transform).anchoredPosition = new Vector2(60, 0);
-        ui.emotionbyBaby = Meter(ui.transform);
-        ui.emotionObj = (RectTransform)ui.emotionbyBaby.transform;
-    }
-
-    /// <summary>A page's mood meter: the pointer and the ten marks p1..p10.</summary>
-    internal static EmotionProgress Meter(Transform parent)
-    {
-        var mood = World.Go("Emotion", parent).AddComponent<Image>().gameObject.AddComponent<EmotionProgress>();
-        mood.pointer = World.Go("pointer", mood.transform).AddComponent<Image>();
-        var p = Enumerable.Range(1, 10).Select(i => (RectTransform)World.Go("p" + i, mood.transform).AddComponent<Image>().transform).ToArray();
-        for (int i = 0; i < 10; i++) p[i].anchoredPosition = new Vector2(0, 20 * i);
-        mood.p1 = p[0]; mood.p2 = p[1]; mood.p3 = p[2]; mood.p4 = p[3]; mood.p5 = p[4];
-        mood.p6 = p[5]; mood.p7 = p[6]; mood.p8 = p[7]; mood.p9 = p[8]; mood.p10 = p[9];
-        return mood;
+        ui.buttonFinish = Finish(ui.transform, ui.OnClickFinish);
+        ui.emotionObj = (RectTransform)(ui.emotionbyBaby = MapScene.Meter(ui.transform)).gameObject.AddComponent<Image>().transform;
     }
 }

@@ -7,10 +7,7 @@ using UnityEngine;
 
 namespace DG.Tweening.Core
 {
-    /// <summary>
-    /// Made on the first tween (DontDestroyOnLoad). When the engine destroyed it (a reset world), the next tween
-    /// makes a new one and the old tweens are dropped.
-    /// </summary>
+    /// <summary>Made on the first tween; when it is gone (a reset world) the next tween makes a new one.</summary>
     internal class DOTweenComponent : MonoBehaviour
     {
         internal static readonly List<Tween> tweens = new List<Tween>();
@@ -41,8 +38,8 @@ namespace DG.Tweening.Core
             while (t.active) yield return null;
         }
 
-        // A tween first moves in the frame after the one it was made in. A tween whose callback throws is killed;
-        // the others still advance, then the first exception goes on to the engine.
+        // A tween first moves in the frame after its creation. One whose callback throws is killed; the others
+        // still advance, then the first exception goes on to the engine.
         void Update()
         {
             Exception error = null;

@@ -9,7 +9,7 @@ namespace DG.Tweening
     /// <summary>Each shortcut targets its receiver; the snapping arguments are accepted and ignored.</summary>
     public static class ShortcutExtensions
     {
-        public static Tweener DOMove(this Transform t, Vector3 end, float duration, bool snapping = false) { return Vec(t, end, duration, () => t.position, v => t.position = v); }
+        public static Tweener DOMove(this Transform t, Vector3 end, float duration) { return Vec(t, end, duration, () => t.position, v => t.position = v); }
         public static Tweener DOMoveX(this Transform t, float end, float duration) { return Axis(t, 0, end, duration, () => t.position, v => t.position = v); }
         public static Tweener DOMoveY(this Transform t, float end, float duration) { return Axis(t, 1, end, duration, () => t.position, v => t.position = v); }
         public static Tweener DOLocalMove(this Transform t, Vector3 end, float duration, bool snapping = false) { return Vec(t, end, duration, () => t.localPosition, v => t.localPosition = v); }
@@ -23,7 +23,7 @@ namespace DG.Tweening
         public static Tweener DOLocalRotate(this Transform t, Vector3 end, float duration, RotateMode mode = RotateMode.Fast) { return Rot(t, end, duration, mode, () => t.localEulerAngles, v => t.localEulerAngles = v); }
 
         /// <summary>numJumps hops of height jumpPower (local y) while moving to end; a Sequence whose target is t.</summary>
-        public static Sequence DOLocalJump(this Transform t, Vector3 end, float jumpPower, int numJumps, float duration, bool snapping = false)
+        public static Sequence DOLocalJump(this Transform t, Vector3 end, float jumpPower, int numJumps, float duration)
         {
             var seq = DOTween.Sequence();
             seq.target = t;
@@ -40,20 +40,14 @@ namespace DG.Tweening
             return seq;
         }
 
-        public static Tweener DOAnchorPos(this RectTransform t, Vector2 end, float duration, bool snapping = false)
-        {
-            return DOTween.Make(t, duration, () => { var s = t.anchoredPosition; return f => t.anchoredPosition = s + (end - s) * f; });
-        }
+        public static Tweener DOAnchorPos(this RectTransform t, Vector2 end, float duration, bool snapping = false) { return DOTween.Make(t, duration, () => { var s = t.anchoredPosition; return f => t.anchoredPosition = s + (end - s) * f; }); }
         public static Tweener DOAnchorPosX(this RectTransform t, float end, float duration) { return Float(t, end, duration, () => t.anchoredPosition.x, x => t.anchoredPosition = new Vector2(x, t.anchoredPosition.y)); }
         public static Tweener DOAnchorPosY(this RectTransform t, float end, float duration) { return Float(t, end, duration, () => t.anchoredPosition.y, y => t.anchoredPosition = new Vector2(t.anchoredPosition.x, y)); }
 
         public static Tweener DOFade(this Image image, float end, float duration) { return Alpha(image, () => image.color, c => image.color = c, end, duration); }
         public static Tweener DOFade(this SpriteRenderer sr, float end, float duration) { return Alpha(sr, () => sr.color, c => sr.color = c, end, duration); }
 
-        public static Tweener DOHorizontalNormalizedPos(this ScrollRect sr, float end, float duration, bool snapping = false)
-        {
-            return Float(sr, end, duration, () => sr.horizontalNormalizedPosition, x => sr.horizontalNormalizedPosition = x);
-        }
+        public static Tweener DOHorizontalNormalizedPos(this ScrollRect sr, float end, float duration) { return Float(sr, end, duration, () => sr.horizontalNormalizedPosition, x => sr.horizontalNormalizedPosition = x); }
 
         /// <summary>Kills every running tween whose target is c; their OnComplete never fires.</summary>
         public static void DOKill(this Component c)

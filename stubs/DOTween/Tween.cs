@@ -162,6 +162,6 @@ namespace DG.Tweening.Plugins
 
 namespace DG.Tweening.Plugins.Options
 {
-    /// <summary>Nothing from this namespace is used; this type only lets `using DG.Tweening.Plugins.Options;` resolve.</summary>
+    /// <summary>Only lets `using DG.Tweening.Plugins.Options;` resolve.</summary>
     internal static class NamespaceAnchor { }
 }

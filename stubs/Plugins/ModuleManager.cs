@@ -1,6 +1,4 @@
-// Plain stand-in for the ads and analytics module of the native SDK: EnterModule only records what was entered
-// (no ad is shown here). Created on first use as a DontDestroyOnLoad object (fresh after EngineHost.Reset).
-using System.Collections.Generic;
+// Plain stand-in for the ads and analytics module of the native SDK: EnterModule only records the module (no ads).
 using UnityEngine;
 
 public class ModuleManager : MonoBehaviour
@@ -22,14 +20,9 @@ public class ModuleManager : MonoBehaviour
     }
 
     public string currentModule;
-    /// <summary>Whether the last entry asked for ads.</summary>
-    public bool showAds;
-    public List<string> modulesEntered = new List<string>();
 
     public void EnterModule(string moduleId, bool showAds)
     {
         currentModule = moduleId;
-        this.showAds = showAds;
-        modulesEntered.Add(moduleId);
     }
 }

@@ -1,11 +1,6 @@
-// Plain stand-in for the phone's native SDK bridge (store rating, photo saving and sharing, photo permission,
-// rewarded video, ad-removal and full-version purchase). It answers as an unpaid desktop:
-// IsAdRemovedByIAP is false, BuyFullVersion answers false and ShowRewardVideo answers false (no video completes)
-// unless a test itself sets purchaseSucceeds / rewardVideoGranted / IsAdRemovedByIAP. The photo permission is
-// granted (OnPermissionAction(true)), as on a desktop. SaveImage writes the bytes to
-// Application.persistentDataPath/<album>/photo_<n>.jpg and raises OnImageSaveSuccessed (OnImageSaveFailed if the
-// write fails). Sharing has no service here: the request is recorded and OnShareDidFailed is raised.
-// popAlertDialog logs its text. Created on first use as a DontDestroyOnLoad object (fresh after EngineHost.Reset).
+// Plain stand-in for the phone's native SDK bridge. It answers as an unpaid desktop: no ad removal, purchase or video
+// reward unless a test sets IsAdRemovedByIAP / purchaseSucceeds / rewardVideoGranted; the photo permission is granted.
+// SaveImage writes persistentDataPath/<album>/photo_<n>.jpg; sharing has no service here, so it is recorded and fails.
 using System;
 using System.IO;
 using UnityEngine;
@@ -23,20 +18,17 @@ public class PluginManager : MonoBehaviour
                 var go = new GameObject("PluginManager");
                 DontDestroyOnLoad(go);
                 s_instance = go.AddComponent<PluginManager>();
-                s_instance.sharePlugin = new SharePlugin(s_instance);
             }
             return s_instance;
         }
     }
 
     public bool IsAdRemovedByIAP;
-    /// <summary>Test knobs: nothing but a test sets them.</summary>
     public bool rewardVideoGranted, purchaseSucceeds;
-    /// <summary>Record of what was asked.</summary>
     public int rewardVideoCount, purchaseCount, permissionCount;
 
     public InternalSDK internalSDk = new InternalSDK();
-    public SharePlugin sharePlugin;
+    public SharePlugin sharePlugin = new SharePlugin();
 
     public event Action OnImageSaveSuccessed, OnImageSaveFailed, OnShareDidSuccessed, OnShareDidFailed;
     public Action<bool> OnPermissionAction;
@@ -66,30 +58,20 @@ public class PluginManager : MonoBehaviour
     }
 }
 
-/// <summary>Native dialogs and the store page.</summary>
 public class InternalSDK
 {
     public int rateUsCount;
-    public string lastAlert;
 
     public void rateUs() { rateUsCount++; }
 
-    public void popAlertDialog(string text)
-    {
-        lastAlert = text;
-        Debug.Log("Alert: " + text);
-    }
+    public void popAlertDialog(string text) { Debug.Log("Alert: " + text); }
 }
 
-/// <summary>Photo album and social sharing.</summary>
 public class SharePlugin
 {
-    readonly PluginManager m_owner;
     public string lastSavedPath;
     /// <summary>"Facebook|Twitter|Email: text | imagePath" of the last share asked.</summary>
     public string lastShared;
-
-    public SharePlugin(PluginManager owner) { m_owner = owner; }
 
     public void SaveImage(string album, byte[] data, int length)
     {
@@ -102,11 +84,11 @@ public class SharePlugin
             using (var f = File.Create(path)) f.Write(data, 0, length);
             lastSavedPath = path;
         }
-        catch (Exception e) when (e is IOException || e is UnauthorizedAccessException || e is ArgumentException)
+        catch (Exception)
         {
             ok = false;
         }
-        m_owner.Raise(true, ok);
+        PluginManager.Instance.Raise(true, ok);
     }
 
     public void ShareToFacebook(string text, string imagePath) { Share("Facebook: " + text, imagePath); }
@@ -116,6 +98,6 @@ public class SharePlugin
     void Share(string what, string imagePath)
     {
         lastShared = what + " | " + imagePath;
-        m_owner.Raise(false, false);
+        PluginManager.Instance.Raise(false, false);
     }
 }

@@ -1,5 +1,4 @@
-// Replacement for the sprite-tool library's Particle2D emitter: only its EmitterType, the type of
-// Particle2DConfig.emitterType (a .pex-style config: gravity or radial emitter).
+// Replacement for the sprite-tool library's Particle2D emitter: only its EmitterType, used by Particle2DConfig.
 using UnityEngine;
 
 public class Particle2D : MonoBehaviour

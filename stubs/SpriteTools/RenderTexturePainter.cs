@@ -1,11 +1,8 @@
-// Replacement for the sprite-tool library's RenderTexturePainter: a canvas that is painted (or erased with isErase)
-// along DrawingLine(worldPos) strokes, ended by EndDraw. Pixels are the renderer's part and are not drawn: the canvas
-// is a grid of columns x rows cells over canvasSize (local units, centred on this object; Init sets it from
-// sourceTexture at 100 pixels per unit). A cell counts once a brush of radius brushScale * brushRadius (world units)
-// touched it. A canvas with a sourceTexture starts covered (e.g. the dirty tub, cleaned by erasing); one without
-// starts blank (drawn on). The share of cells changed from that start, divided by fullShare and capped at 1, is
-// dispatched as Messenger "EVENT_UIEVENT_SET_PROGRESS" whenever it changes (unless reportProgress is off).
-// If brush is set, the canvas paints at brush while the brush is dragged by its SpriteDrag (e.g. a towel).
+// Replacement for the sprite-tool library's RenderTexturePainter: a canvas painted (or erased with isErase) along
+// DrawingLine strokes. Nothing is drawn: canvasSize (local units, centred; from sourceTexture at 100 px per unit) is a
+// grid of cells that count once the brush touched them. A canvas with a sourceTexture starts covered, one without
+// blank. The share of cells changed (over FULL_SHARE, capped at 1) goes to Messenger "EVENT_UIEVENT_SET_PROGRESS"
+// when it changes. With brush set, it paints at brush while its SpriteDrag drags it.
 using UnityEngine;
 
 public class RenderTexturePainter : MonoBehaviour
@@ -15,11 +12,9 @@ public class RenderTexturePainter : MonoBehaviour
     public float brushScale = 1f;
     public bool isErase;
     public Transform brush;
-    public float brushRadius = 0.5f;
     public Vector2 canvasSize = new Vector2(2f, 2f);
-    public int columns = 10, rows = 10;
-    public float fullShare = 0.9f;
-    public bool reportProgress = true;
+    const float BRUSH_RADIUS = 0.5f, FULL_SHARE = 0.9f;
+    const int COLUMNS = 10, ROWS = 10;
 
     bool[] m_cells;
     bool m_start, m_hasLast;
@@ -30,7 +25,7 @@ public class RenderTexturePainter : MonoBehaviour
     {
         if (sourceTexture != null) canvasSize = new Vector2(sourceTexture.width / 100f, sourceTexture.height / 100f);
         m_start = sourceTexture != null;
-        m_cells = new bool[columns * rows];
+        m_cells = new bool[COLUMNS * ROWS];
         for (int i = 0; i < m_cells.Length; i++) m_cells[i] = m_start;
         m_hasLast = false;
         m_progress = 0f;
@@ -48,9 +43,9 @@ public class RenderTexturePainter : MonoBehaviour
     {
         if (m_cells == null) Init();
         Vector3 p = transform.InverseTransformPoint(worldPos);
-        float r = brushScale * brushRadius / Mathf.Max(1e-4f, Mathf.Abs(transform.lossyScale.x));
+        float r = brushScale * BRUSH_RADIUS / Mathf.Max(1e-4f, Mathf.Abs(transform.lossyScale.x));
         Vector3 from = m_hasLast ? m_last : p;
-        float step = Mathf.Max(1e-3f, Mathf.Min(Mathf.Min(canvasSize.x / columns, canvasSize.y / rows), r > 0f ? r : float.MaxValue) * 0.5f);
+        float step = Mathf.Max(1e-3f, Mathf.Min(Mathf.Min(canvasSize.x / COLUMNS, canvasSize.y / ROWS), r > 0f ? r : float.MaxValue) * 0.5f);
         int n = Mathf.Max(1, Mathf.CeilToInt(new Vector2(p.x - from.x, p.y - from.y).magnitude / step));
         for (int i = 0; i <= n; i++) Stamp(Vector3.Lerp(from, p, i / (float)n), r);
         m_last = p;
@@ -58,10 +53,10 @@ public class RenderTexturePainter : MonoBehaviour
 
         int changed = 0;
         foreach (bool c in m_cells) if (c != m_start) changed++;
-        float progress = Mathf.Min(1f, changed / (float)m_cells.Length / fullShare);
+        float progress = Mathf.Min(1f, changed / (float)m_cells.Length / FULL_SHARE);
         if (progress == m_progress) return;
         m_progress = progress;
-        if (reportProgress) Messenger.DispatchEvent<float>("EVENT_UIEVENT_SET_PROGRESS", progress);
+        Messenger.DispatchEvent<float>("EVENT_UIEVENT_SET_PROGRESS", progress);
     }
 
     public void EndDraw()
@@ -71,16 +66,16 @@ public class RenderTexturePainter : MonoBehaviour
 
     void Stamp(Vector3 q, float r)
     {
-        float cw = canvasSize.x / columns, ch = canvasSize.y / rows;
+        float cw = canvasSize.x / COLUMNS, ch = canvasSize.y / ROWS;
         float x = q.x + canvasSize.x / 2f, y = q.y + canvasSize.y / 2f;
-        int x0 = Mathf.Max(0, Mathf.FloorToInt((x - r) / cw)), x1 = Mathf.Min(columns - 1, Mathf.FloorToInt((x + r) / cw));
-        int y0 = Mathf.Max(0, Mathf.FloorToInt((y - r) / ch)), y1 = Mathf.Min(rows - 1, Mathf.FloorToInt((y + r) / ch));
+        int x0 = Mathf.Max(0, Mathf.FloorToInt((x - r) / cw)), x1 = Mathf.Min(COLUMNS - 1, Mathf.FloorToInt((x + r) / cw));
+        int y0 = Mathf.Max(0, Mathf.FloorToInt((y - r) / ch)), y1 = Mathf.Min(ROWS - 1, Mathf.FloorToInt((y + r) / ch));
         for (int iy = y0; iy <= y1; iy++)
             for (int ix = x0; ix <= x1; ix++)
             {
                 float dx = Mathf.Max(0f, Mathf.Max(ix * cw - x, x - (ix + 1) * cw));
                 float dy = Mathf.Max(0f, Mathf.Max(iy * ch - y, y - (iy + 1) * ch));
-                if (dx * dx + dy * dy <= r * r) m_cells[iy * columns + ix] = !isErase;
+                if (dx * dx + dy * dy <= r * r) m_cells[iy * COLUMNS + ix] = !isErase;
             }
     }
 }

@@ -1,7 +1,6 @@
-// Replacement for the sprite-tool library's SpriteAddBubbleTool (shampoo, bath foam): rubbing, i.e. moving the tool
-// by its SpriteDrag with its acting point inside one of cols, raises progress from 0 to 1 (rubDistance world units
-// of rubbing fill it). Each rise sends OnBubbleToolChange(this) to the scene's receivers (BathManager), and reaching 1
-// sends OnBubbleComplete(this) (BathViewController). progress is the amount of bubbles; SpriteRemoveBubbleTool lowers it.
+// Replacement for the sprite-tool library's SpriteAddBubbleTool (shampoo, bath foam): dragging its acting point inside
+// one of cols raises progress (the bubbles) to 1 over rubDistance world units, sending OnBubbleToolChange(this) to the
+// scene's receivers on each rise and OnBubbleComplete(this) at 1. SpriteRemoveBubbleTool lowers it.
 using UnityEngine;
 
 public class SpriteAddBubbleTool : MonoBehaviour
@@ -14,14 +13,7 @@ public class SpriteAddBubbleTool : MonoBehaviour
 
     void Update()
     {
-        SpriteDrag drag = GetComponent<SpriteDrag>();
-        Vector3 p = SpriteLayerInputManager.ToolPoint(this, drag);
-        bool over = false;
-        if (drag != null && drag.isDragging)
-            foreach (Collider2D c in cols) over |= SpriteLayerInputManager.Contains(c, p);
-        float moved = over && m_rubbing ? new Vector2(p.x - m_last.x, p.y - m_last.y).magnitude : 0f;
-        m_rubbing = over;
-        m_last = p;
+        float moved = SpriteLayerInputManager.Rubbed(this, cols, ref m_rubbing, ref m_last);
         if (moved <= 0f || progress >= 1f) return;
         progress = Mathf.Min(1f, progress + moved / rubDistance);
         SpriteLayerInputManager.SendToReceivers("OnBubbleToolChange", this);

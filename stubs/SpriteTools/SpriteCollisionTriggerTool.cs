@@ -1,6 +1,5 @@
-// Replacement for the sprite-tool library's SpriteCollisionTriggerTool: while enabled and dragged by its SpriteDrag,
-// when this object's position enters one of cols it sends OnToolHover() to the scene's receivers
-// (DiaperViewController), once per entry.
+// Replacement for the sprite-tool library's SpriteCollisionTriggerTool: while dragged, each entry of the dragged point
+// into one of cols sends OnToolHover() to the scene's receivers.
 using UnityEngine;
 
 public class SpriteCollisionTriggerTool : MonoBehaviour

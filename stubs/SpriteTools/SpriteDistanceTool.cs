@@ -1,6 +1,5 @@
-// Replacement for the sprite-tool library's SpriteDistanceTool: when this object, while dragged by its SpriteDrag,
-// comes within distance (x/y) of target, it shows usedSprite (if set) on its SpriteRenderer and sends
-// OnSpriteDistanceToolArrived(this) once to the scene's receivers (BedTimeViewController).
+// Replacement for the sprite-tool library's SpriteDistanceTool: once dragged within distance (x/y) of target, it shows
+// usedSprite (if set) and sends OnSpriteDistanceToolArrived(this) to the scene's receivers, once.
 using UnityEngine;
 
 public class SpriteDistanceTool : MonoBehaviour

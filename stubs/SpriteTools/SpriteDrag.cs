@@ -1,14 +1,13 @@
-// Replacement for the sprite-tool library's SpriteDrag: while enabled, a press (mouse button 0) on this object's
-// Collider2D starts a drag (the topmost draggable under the pointer wins); each pointer move puts dragTarget (or this
-// object) at the pointer in world space, z kept, and raises OnDragAction; the release ends the drag.
+// Replacement for the sprite-tool library's SpriteDrag: while enabled, a press on this object's Collider2D (the
+// topmost draggable wins) starts a drag; each pointer move puts dragTarget (or this object) at the pointer, z kept,
+// and raises OnDragAction; the release ends it.
 using System;
 using UnityEngine;
 
 public class SpriteDrag : MonoBehaviour
 {
-    /// <summary>The transform moved by the drag; this object when null.</summary>
     public Transform dragTarget;
-    /// <summary>The tool's acting point (e.g. a spatula's tip), read by the callers.</summary>
+    /// <summary>The tool's acting point (e.g. a spatula's tip).</summary>
     public Transform triggerPos;
     public bool isDragging;
 

@@ -1,8 +1,7 @@
-// Replacement for the sprite-tool library's SpriteLayerInputManager: reads the pointer (mouse button 0) each frame,
-// finds the topmost object with an enabled Collider2D under it (highest Renderer.sortingOrder on the object, its
-// children or its parents, then the smallest z) and sends OnDown, OnMove, OnUp and OnClick (press and release on the
-// same object) by name with a TouchEvent to every active scene object whose scripts define that method.
-// The other sprite tools reach their receivers the same way (SendToReceivers).
+// Replacement for the sprite-tool library's SpriteLayerInputManager: each frame finds the topmost Collider2D under the
+// pointer (highest sortingOrder of a Renderer on it, its children or parents, then smallest z) and sends OnDown,
+// OnMove, OnUp and OnClick (press and release on one object) with a TouchEvent to every active scene object whose
+// scripts define a method taking it. The other sprite tools reach their receivers the same way (SendToReceivers).
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -12,16 +11,12 @@ public class SpriteLayerInputManager : MonoBehaviour
 {
     public class TouchEvent
     {
-        /// <summary>The object hit at the press (null when the press hit nothing).</summary>
         public GameObject pressObject;
-        /// <summary>The object under the pointer now.</summary>
         public GameObject pointerOnObject;
-        /// <summary>The pointer in world space (z 0).</summary>
         public Vector3 position;
     }
 
-    static readonly Dictionary<KeyValuePair<Type, string>, bool> s_defines = new Dictionary<KeyValuePair<Type, string>, bool>();
-    // Receivers are the scripts whose method takes what is sent (a TouchEvent, a tool, or nothing).
+    static readonly Dictionary<string, bool> s_defines = new Dictionary<string, bool>();
 
     bool m_pressing;
     GameObject m_press;
@@ -64,7 +59,6 @@ public class SpriteLayerInputManager : MonoBehaviour
         return c != null ? c.gameObject : null;
     }
 
-    /// <summary>The pointer in world space, z 0.</summary>
     public static Vector3 PointerWorld()
     {
         Vector3 p = Camera.main.ScreenToWorldPoint(Input.mousePosition);
@@ -72,7 +66,6 @@ public class SpriteLayerInputManager : MonoBehaviour
         return p;
     }
 
-    /// <summary>The topmost enabled collider on an active object that contains p, or null.</summary>
     public static Collider2D Topmost(IEnumerable<Collider2D> cols, Vector3 p)
     {
         Collider2D best = null;
@@ -106,8 +99,7 @@ public class SpriteLayerInputManager : MonoBehaviour
         return r != null ? r.sortingOrder : 0;
     }
 
-    /// <summary>Sends message (with arg, or none when arg is null) once to every active scene object
-    /// that has a script defining it.</summary>
+    /// <summary>Sends message (with arg unless null) once to every active object with a script defining it.</summary>
     public static void SendToReceivers(string message, object arg)
     {
         var done = new HashSet<GameObject>();
@@ -121,7 +113,7 @@ public class SpriteLayerInputManager : MonoBehaviour
 
     static bool Defines(Type type, string message, object arg)
     {
-        var key = new KeyValuePair<Type, string>(type, message + (arg == null ? "" : "(" + arg.GetType().Name));
+        string key = type.AssemblyQualifiedName + "." + message + (arg == null ? "" : "(" + arg.GetType().Name);
         bool found;
         if (!s_defines.TryGetValue(key, out found))
         {
@@ -132,6 +124,20 @@ public class SpriteLayerInputManager : MonoBehaviour
             s_defines[key] = found;
         }
         return found;
+    }
+
+    /// <summary>How far the dragged tool's acting point moved since the last frame while over cols (else 0).</summary>
+    public static float Rubbed(Component tool, Collider2D[] cols, ref bool rubbing, ref Vector3 last)
+    {
+        SpriteDrag drag = tool.GetComponent<SpriteDrag>();
+        Vector3 p = ToolPoint(tool, drag);
+        bool over = false;
+        if (drag != null && drag.isDragging)
+            foreach (Collider2D c in cols) over |= Contains(c, p);
+        float moved = over && rubbing ? new Vector2(p.x - last.x, p.y - last.y).magnitude : 0f;
+        rubbing = over;
+        last = p;
+        return moved;
     }
 
     /// <summary>Where a dragged tool acts: its SpriteDrag's triggerPos, else the moved transform.</summary>

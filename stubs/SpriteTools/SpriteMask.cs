@@ -1,5 +1,4 @@
-// Replacement for the sprite-tool library's SpriteMask (not UnityEngine's): only the clip rectangle (local units)
-// that src/ sets; the clipping itself is the renderer's part.
+// Replacement for the sprite-tool library's SpriteMask: only the clip rectangle src/ sets; nothing is clipped.
 using UnityEngine;
 
 public class SpriteMask : MonoBehaviour

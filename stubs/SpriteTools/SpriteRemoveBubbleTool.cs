@@ -1,8 +1,7 @@
-// Replacement for the sprite-tool library's SpriteRemoveBubbleTool (sprinkler): rubbing, i.e. moving the tool by its
-// SpriteDrag with its acting point inside bubbleTool's cols, lowers bubbleTool.progress (rubDistance world units of
-// rubbing remove a full load). The share removed since this tool met that bubbleTool is reported through
-// onProgress(p); when 99% are gone the rest goes too and onComplete() is called instead, once. (The game's progress
-// bar ends the step by itself when it fills, and onComplete ends it too, so the last report stays below full.)
+// Replacement for the sprite-tool library's SpriteRemoveBubbleTool (sprinkler): dragging its acting point inside
+// bubbleTool's cols lowers bubbleTool.progress (a full load over rubDistance world units). The share removed since it
+// met that bubbleTool goes to onProgress; at 99% the rest goes and onComplete() is called instead, once (a full
+// report would end the step twice, as the game's bar also ends it when full).
 using System;
 using UnityEngine;
 
@@ -26,14 +25,7 @@ public class SpriteRemoveBubbleTool : MonoBehaviour
             m_start = bubbleTool.progress;
             m_done = false;
         }
-        SpriteDrag drag = GetComponent<SpriteDrag>();
-        Vector3 p = SpriteLayerInputManager.ToolPoint(this, drag);
-        bool over = false;
-        if (drag != null && drag.isDragging)
-            foreach (Collider2D c in bubbleTool.cols) over |= SpriteLayerInputManager.Contains(c, p);
-        float moved = over && m_rubbing ? new Vector2(p.x - m_last.x, p.y - m_last.y).magnitude : 0f;
-        m_rubbing = over;
-        m_last = p;
+        float moved = SpriteLayerInputManager.Rubbed(this, bubbleTool.cols, ref m_rubbing, ref m_last);
         if (moved <= 0f || m_done) return;
         bubbleTool.progress = Mathf.Max(0f, bubbleTool.progress - moved / rubDistance);
         float removed = m_start > 0f ? 1f - bubbleTool.progress / m_start : 1f;

@@ -13,18 +13,10 @@ namespace UnityEngine
 
         public GameObject gameObject => m_gameObject;
         public Transform transform => m_gameObject?.m_transform;
-        public string tag { get => m_gameObject.tag; set => m_gameObject.tag = value; }
 
         public T GetComponent<T>() => m_gameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => m_gameObject.GetComponent(type);
-        public T[] GetComponents<T>() => m_gameObject.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => m_gameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => m_gameObject.GetComponentsInChildren<T>(includeInactive);
-        public T GetComponentInParent<T>() => m_gameObject.GetComponentInParent<T>();
-
-        public void SendMessage(string methodName) => m_gameObject.SendMessage(methodName);
-        public void SendMessage(string methodName, object value) => m_gameObject.SendMessage(methodName, value);
-        public void SendMessage(string methodName, object value, SendMessageOptions options) => m_gameObject.SendMessage(methodName, value, options);
         public void SendMessage(string methodName, SendMessageOptions options) => m_gameObject.SendMessage(methodName, options);
 
         internal void DestroyNow()
@@ -51,8 +43,6 @@ namespace UnityEngine
             get => m_enabled;
             set { if (m_enabled == value) return; m_enabled = value; Lifecycle.RefreshComponent(this); }
         }
-
-        public bool isActiveAndEnabled => m_enabled && m_gameObject != null && m_gameObject.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
@@ -71,8 +61,7 @@ namespace UnityEngine
             return Coroutines.Start(this, routine);
         }
 
-        public void StopCoroutine(IEnumerator routine) => Coroutines.Stop(this, routine, null);
-        public void StopCoroutine(Coroutine routine) => Coroutines.Stop(this, null, routine);
+        public void StopCoroutine(Coroutine routine) => Coroutines.Stop(this, routine);
         public void StopAllCoroutines() => Coroutines.StopOwner(this);
 
         /// <summary>Calls the named method of this behaviour (any access, base types too) after the delay.</summary>
@@ -82,9 +71,6 @@ namespace UnityEngine
             if (m == null) { Debug.LogError("Trying to Invoke method: " + GetType().Name + "." + methodName + " couldn't be called."); return; }
             Coroutines.s_invokes.Add(new Coroutines.Invocation { target = this, method = m, due = Time.s_time + time });
         }
-
-        public void CancelInvoke() => Coroutines.s_invokes.RemoveAll(i => i.target == (object)this);
-        public void CancelInvoke(string methodName) => Coroutines.s_invokes.RemoveAll(i => i.target == (object)this && i.method.Name == methodName);
 
         public static void print(object message) => Debug.Log(message);
     }

@@ -6,23 +6,16 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    /// <summary>Base of what a coroutine may yield. A subclass from another part (e.g. DOTween's WaitForCompletion)
-    /// overrides keepWaiting; the coroutine resumes on the first frame where it answers false.</summary>
-    public class YieldInstruction
-    {
-        protected internal virtual bool keepWaiting => false;
-    }
+    public class YieldInstruction { }
 
     public sealed class WaitForSeconds : YieldInstruction
     {
         internal readonly float m_seconds;
-        /// <summary>Waits the given seconds of scaled game time.</summary>
         public WaitForSeconds(float seconds) { m_seconds = seconds; }
     }
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
 
-    /// <summary>Waits while keepWaiting is true.</summary>
     public abstract class CustomYieldInstruction : IEnumerator
     {
         public abstract bool keepWaiting { get; }
@@ -34,13 +27,11 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour m_owner;
-        internal IEnumerator m_root;
         internal readonly Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
         internal bool m_done, m_endOfFrame;
         internal int m_minFrame;
         internal double m_resumeTime;
         internal Coroutine m_waitFor;
-        internal YieldInstruction m_waitOther;
         internal Coroutine() { }
     }
 
@@ -54,7 +45,7 @@ namespace UnityEngine
 
         internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
         {
-            var co = new Coroutine { m_owner = owner, m_root = routine };
+            var co = new Coroutine { m_owner = owner };
             co.m_stack.Push(routine);
             owner.m_hasRoutines = true;
             s_all.Add(co);
@@ -62,10 +53,9 @@ namespace UnityEngine
             return co;
         }
 
-        internal static void Stop(MonoBehaviour owner, IEnumerator routine, Coroutine co)
+        internal static void Stop(MonoBehaviour owner, Coroutine co)
         {
-            foreach (var c in s_all)
-                if (c.m_owner == (object)owner && (c == (object)co || (routine != null && c.m_root == routine))) c.m_done = true;
+            if (co != null && co.m_owner == (object)owner) co.m_done = true;
         }
 
         internal static void StopOwner(MonoBehaviour owner)
@@ -77,7 +67,7 @@ namespace UnityEngine
         /// <summary>Runs the routine up to its next wait.</summary>
         static void Advance(Coroutine co)
         {
-            co.m_waitFor = null; co.m_waitOther = null; co.m_resumeTime = 0; co.m_endOfFrame = false;
+            co.m_waitFor = null; co.m_resumeTime = 0; co.m_endOfFrame = false;
             while (!co.m_done)
             {
                 var e = co.m_stack.Peek();
@@ -99,7 +89,6 @@ namespace UnityEngine
                     case WaitForEndOfFrame _: co.m_endOfFrame = true; return;
                     case Coroutine c: if (c.m_done) continue; co.m_waitFor = c; return;
                     case IEnumerator nested: co.m_stack.Push(nested); continue;
-                    case YieldInstruction other: co.m_waitOther = other; return;
                     default: return;
                 }
             }
@@ -107,7 +96,7 @@ namespace UnityEngine
 
         static bool Ready(Coroutine co) =>
             !co.m_done && !co.m_endOfFrame && Time.s_frame >= co.m_minFrame && co.m_resumeTime <= Time.s_time + Eps
-            && (co.m_waitFor == null || co.m_waitFor.m_done) && (co.m_waitOther == null || !co.m_waitOther.keepWaiting);
+            && (co.m_waitFor == null || co.m_waitFor.m_done);
 
         /// <summary>Frame phase after Update: due Invokes, then coroutines whose wait is over.</summary>
         internal static void RunDue()

@@ -12,7 +12,6 @@ namespace UnityEngine
         const float DefaultDelta = 1f / 30f;
         static string s_tempDir;
 
-        /// <summary>Length of one frame in seconds (default 1/30).</summary>
         public static float deltaTime { get; set; } = DefaultDelta;
         /// <summary>What game code threw inside messages, coroutines, Invoke and SendMessage.</summary>
         public static readonly List<Exception> exceptions = new List<Exception>();
@@ -24,7 +23,6 @@ namespace UnityEngine
         /// <summary>Back to a blank engine (the scene's scripts first get OnDisable/OnDestroy): no objects, scenes, resources, prefs (not read from disk), time 0, no input.</summary>
         public static void Reset()
         {
-            // As when the player quits: the scene's scripts get OnDisable and OnDestroy first.
             foreach (var g in Lifecycle.s_objects.ToArray())
                 if (!g.m_destroyed && !g.IsAsset && g.transform.parent == null) g.DestroyNow();
             foreach (var g in Lifecycle.s_objects)
@@ -35,16 +33,15 @@ namespace UnityEngine
             Lifecycle.s_objects.Clear(); Lifecycle.s_behaviours.Clear(); Lifecycle.s_heldList.Clear();
             Lifecycle.s_pendingDestroy.Clear(); Lifecycle.s_hold = 0;
             Coroutines.Clear();
-            SceneManager.s_scenes.Clear(); SceneManager.s_pending = null; SceneManager.s_active = "";
+            SceneManager.s_scenes.Clear(); SceneManager.s_pending = null;
             Resources.s_assets.Clear();
             Time.s_time = 0; Time.s_frame = 0; deltaTime = DefaultDelta; Time.s_delta = DefaultDelta;
             Input.Clear();
-            Screen.s_w = 1024; Screen.s_h = 768; AudioListener.volume = 1f;
+            SetScreen(1024, 768); AudioListener.volume = 1f;
             Physics2DSim.Reset();
             if (s_tempDir != null && Directory.Exists(s_tempDir)) Directory.Delete(s_tempDir, true);
-            var dir = s_tempDir = Path.Combine(Path.GetTempPath(), "babycare-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            Application.SetPersistentDataPath(dir);
+            Application.persistentDataPath = s_tempDir = Path.Combine(Path.GetTempPath(), "babycare-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(s_tempDir);
             PlayerPrefs.ResetForHost();
             exceptions.Clear();
         }
@@ -85,11 +82,7 @@ namespace UnityEngine
 
         public static void RunFrames(int n) { for (int i = 0; i < n; i++) Step(); }
 
-        public static void RunSeconds(float seconds)
-        {
-            int n = (int)Math.Ceiling(seconds / deltaTime - 1e-4);
-            RunFrames(n);
-        }
+        public static void RunSeconds(float seconds) => RunFrames((int)Math.Ceiling(seconds / deltaTime - 1e-4));
 
         /// <summary>Steps until cond() holds or maxSeconds of game time pass; returns cond().</summary>
         public static bool RunUntil(Func<bool> cond, float maxSeconds = 30f)
@@ -102,13 +95,8 @@ namespace UnityEngine
         /// <summary>Mouse position (screen pixels) and whether button 0 is held; Down/Up edges appear on the next frame.</summary>
         public static void SetMouse(Vector3 screenPos, bool held) { Input.s_mouse = screenPos; Input.s_held = held; }
 
-        public static void SetTouches(params Vector2[] screenPositions)
-        {
-            var t = new Touch[screenPositions.Length];
-            for (int i = 0; i < t.Length; i++) t[i] = new Touch { m_pos = screenPositions[i], m_id = i };
-            Input.s_touches = t;
-        }
+        public static void SetTouches(params Vector2[] screenPositions) => Input.s_touches = Array.ConvertAll(screenPositions, p => new Touch { position = p });
 
-        public static void SetScreen(int width, int height) { Screen.s_w = width; Screen.s_h = height; }
+        public static void SetScreen(int width, int height) { Screen.width = width; Screen.height = height; }
     }
 }

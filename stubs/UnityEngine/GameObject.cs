@@ -11,19 +11,12 @@ namespace UnityEngine
         internal bool m_activeSelf = true, m_assetRoot, m_dontDestroy, m_destroying;
         internal string m_tag = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name)
         {
             this.name = name;
             Lifecycle.s_objects.Add(this);
             m_transform = new Transform();
             Attach(m_transform);
-        }
-
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (var t in components) AddComponent(t);
         }
 
         public Transform transform => m_transform;
@@ -61,12 +54,10 @@ namespace UnityEngine
             if (typeof(RectTransform).IsAssignableFrom(type)) { MakeRect(); return m_transform; }
             for (var bt = type; bt != null && bt != typeof(Component); bt = bt.BaseType)
                 foreach (RequireComponentAttribute a in bt.GetCustomAttributes(typeof(RequireComponentAttribute), false))
-                    foreach (var rt in new[] { a.m_Type0, a.m_Type1, a.m_Type2 })
-                    {
-                        if (rt == null) continue;
-                        if (typeof(RectTransform).IsAssignableFrom(rt)) MakeRect();
-                        else if (!rt.IsAbstract && GetComponent(rt) == null) AddComponent(rt);
-                    }
+                {
+                    if (typeof(RectTransform).IsAssignableFrom(a.m_Type0)) MakeRect();
+                    else if (!a.m_Type0.IsAbstract && GetComponent(a.m_Type0) == null) AddComponent(a.m_Type0);
+                }
             var c = AttachNew(type);
             Lifecycle.RefreshComponent(c);
             return c;
@@ -141,15 +132,6 @@ namespace UnityEngine
                 if (includeInactive || ch.m_gameObject.m_activeSelf) Gather(ch, list, includeInactive);
         }
 
-        public T GetComponentInParent<T>()
-        {
-            for (var t = m_transform; t != null; t = t.m_parent)
-                if (t.m_gameObject.activeInHierarchy) { var c = t.m_gameObject.GetComponent<T>(); if (c != null) return c; }
-            return default(T);
-        }
-
-        public void SendMessage(string methodName) => Lifecycle.SendMessage(this, methodName, null, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, object value) => Lifecycle.SendMessage(this, methodName, value, SendMessageOptions.RequireReceiver);
         public void SendMessage(string methodName, object value, SendMessageOptions options) => Lifecycle.SendMessage(this, methodName, value, options);
         public void SendMessage(string methodName, SendMessageOptions options) => Lifecycle.SendMessage(this, methodName, null, options);
 

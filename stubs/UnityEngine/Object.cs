@@ -30,18 +30,22 @@ namespace UnityEngine
         /// <summary>Destroys the object at the end of the current frame.</summary>
         public static void Destroy(Object obj)
         {
-            if (obj == null) return;
-            if (obj is Transform) { Debug.LogError("Destroying the transform component is not permitted. Use Destroy on the game object instead."); return; }
-            Lifecycle.s_pendingDestroy.Add(obj);
+            if (Destroyable(obj)) Lifecycle.s_pendingDestroy.Add(obj);
         }
 
         public static void DestroyImmediate(Object obj, bool allowDestroyingAssets = false)
         {
-            if (obj == null) return;
-            if (obj is Transform) { Debug.LogError("Destroying the transform component is not permitted. Use Destroy on the game object instead."); return; }
+            if (!Destroyable(obj)) return;
             if (obj is GameObject go) go.DestroyNow();
             else if (obj is Component c) c.DestroyNow();
             else obj.m_destroyed = true;
+        }
+
+        static bool Destroyable(Object obj)
+        {
+            if (obj == null) return false;
+            if (obj is Transform) Debug.LogError("Destroying the transform component is not permitted. Use Destroy on the game object instead.");
+            return !(obj is Transform);
         }
 
         public static void DontDestroyOnLoad(Object target)

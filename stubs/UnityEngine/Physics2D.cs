@@ -1,63 +1,58 @@
 // Stand-in for the Unity engine: 2D colliders (box and polygon) and the trigger enter/exit pass run once a frame.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
-    public class Collider2D : Behaviour
+    public abstract class Collider2D : Behaviour
     {
-        [SerializeField] bool m_IsTrigger;
-        [SerializeField] Vector2 m_Offset;
-
-        public bool isTrigger { get { return m_IsTrigger; } set { m_IsTrigger = value; } }
-        public Vector2 offset { get { return m_Offset; } set { m_Offset = value; } }
-        /// <summary>World-space axis-aligned box around the collider.</summary>
+        public bool isTrigger { get; set; }
         public Bounds bounds { get { return GetBounds(); } }
 
         public bool OverlapPoint(Vector2 point)
         {
-            Vector3 local = transform.InverseTransformPoint(new Vector3(point.x, point.y, transform.position.z));
-            return ContainsLocal(new Vector2(local.x - m_Offset.x, local.y - m_Offset.y));
+            return ContainsLocal(transform.InverseTransformPoint(new Vector3(point.x, point.y, transform.position.z)));
         }
 
-        internal virtual Bounds GetBounds() { return new Bounds(transform.position, Vector3.zero); }
-        internal virtual bool ContainsLocal(Vector2 p) { return false; }
+        internal abstract Bounds GetBounds();
+        internal abstract bool ContainsLocal(Vector2 p);
+
+        /// <summary>World AABB of a local rectangle pushed through the transform.</summary>
+        internal Bounds WorldBox(Vector2 min, Vector2 max)
+        {
+            var t = transform;
+            Vector3 a = t.TransformPoint(min), b = t.TransformPoint(new Vector2(max.x, min.y));
+            Vector3 c = t.TransformPoint(max), d = t.TransformPoint(new Vector2(min.x, max.y));
+            float x0 = Math.Min(Math.Min(a.x, b.x), Math.Min(c.x, d.x)), x1 = Math.Max(Math.Max(a.x, b.x), Math.Max(c.x, d.x));
+            float y0 = Math.Min(Math.Min(a.y, b.y), Math.Min(c.y, d.y)), y1 = Math.Max(Math.Max(a.y, b.y), Math.Max(c.y, d.y));
+            return new Bounds(new Vector3((x0 + x1) / 2f, (y0 + y1) / 2f, t.position.z), new Vector3(x1 - x0, y1 - y0, 0f));
+        }
     }
 
     public class BoxCollider2D : Collider2D
     {
-        [SerializeField] Vector2 m_Size = new Vector2(1f, 1f);
+        public Vector2 size { get; set; } = Vector2.one;
 
-        public Vector2 size { get { return m_Size; } set { m_Size = value; } }
-
-        internal override Bounds GetBounds()
-        {
-            Vector2 o = offset, h = new Vector2(m_Size.x / 2f, m_Size.y / 2f);
-            return Renderer.WorldBox(transform, new Vector2(o.x - h.x, o.y - h.y), new Vector2(o.x + h.x, o.y + h.y));
-        }
-
-        internal override bool ContainsLocal(Vector2 p) { return Math.Abs(p.x) <= m_Size.x / 2f && Math.Abs(p.y) <= m_Size.y / 2f; }
+        internal override Bounds GetBounds() { return WorldBox(size * -0.5f, size * 0.5f); }
+        internal override bool ContainsLocal(Vector2 p) { return Math.Abs(p.x) <= size.x / 2f && Math.Abs(p.y) <= size.y / 2f; }
     }
 
     /// <summary>One closed path of local points (a unit square until points are set).</summary>
     public class PolygonCollider2D : Collider2D
     {
-        [SerializeField] Vector2[] m_Points = { new Vector2(-0.5f, -0.5f), new Vector2(0.5f, -0.5f), new Vector2(0.5f, 0.5f), new Vector2(-0.5f, 0.5f) };
-
-        public Vector2[] points { get { return (Vector2[])m_Points.Clone(); } set { m_Points = value == null ? new Vector2[0] : (Vector2[])value.Clone(); } }
+        Vector2[] m_Points = { new Vector2(-0.5f, -0.5f), new Vector2(0.5f, -0.5f), new Vector2(0.5f, 0.5f), new Vector2(-0.5f, 0.5f) };
+        public Vector2[] points { get { return m_Points; } set { m_Points = value; } }
 
         internal override Bounds GetBounds()
         {
-            if (m_Points.Length == 0) return base.GetBounds();
             Vector2 min = m_Points[0], max = m_Points[0];
             foreach (var p in m_Points)
             {
                 min = new Vector2(Math.Min(min.x, p.x), Math.Min(min.y, p.y));
                 max = new Vector2(Math.Max(max.x, p.x), Math.Max(max.y, p.y));
             }
-            return Renderer.WorldBox(transform, min + offset, max + offset);
+            return WorldBox(min, max);
         }
 
         internal override bool ContainsLocal(Vector2 p)
@@ -80,13 +75,7 @@ namespace UnityEngine
     /// </summary>
     internal static class Physics2DSim
     {
-        sealed class PairComparer : IEqualityComparer<(Collider2D, Collider2D)>
-        {
-            public bool Equals((Collider2D, Collider2D) x, (Collider2D, Collider2D) y) { return ReferenceEquals(x.Item1, y.Item1) && ReferenceEquals(x.Item2, y.Item2); }
-            public int GetHashCode((Collider2D, Collider2D) p) { return RuntimeHelpers.GetHashCode(p.Item1) * 31 + RuntimeHelpers.GetHashCode(p.Item2); }
-        }
-
-        static HashSet<(Collider2D, Collider2D)> s_Touching = new HashSet<(Collider2D, Collider2D)>(new PairComparer());
+        static HashSet<(Collider2D, Collider2D)> s_Touching = new HashSet<(Collider2D, Collider2D)>();
         static readonly Dictionary<Type, bool> s_Receives = new Dictionary<Type, bool>();
 
         internal static void Reset() { s_Touching.Clear(); }
@@ -96,18 +85,17 @@ namespace UnityEngine
             var all = new List<Collider2D>();
             foreach (var c in Object.FindObjectsOfType<Collider2D>())
                 if (c.enabled && c.gameObject.activeInHierarchy) all.Add(c);
-            var recv = new bool[all.Count];
-            var box = new Bounds?[all.Count];
-            for (int i = 0; i < all.Count; i++) recv[i] = Receives(all[i].gameObject);
-            var now = new HashSet<(Collider2D, Collider2D)>(new PairComparer());
+            var recv = all.ConvertAll(c => Receives(c.gameObject));
+            var box = all.ConvertAll(c => c.bounds);
+            var now = new HashSet<(Collider2D, Collider2D)>();
             for (int i = 0; i < all.Count; i++)
                 for (int j = i + 1; j < all.Count; j++)
                 {
                     Collider2D a = all[i], b = all[j];
                     if (!(a.isTrigger || b.isTrigger) || !(recv[i] || recv[j]) || a.gameObject == b.gameObject) continue;
-                    Bounds bi = (box[i] ?? (box[i] = a.bounds)).Value, bj = (box[j] ?? (box[j] = b.bounds)).Value;
+                    Bounds bi = box[i], bj = box[j];
                     if (bi.min.x <= bj.max.x && bj.min.x <= bi.max.x && bi.min.y <= bj.max.y && bj.min.y <= bi.max.y)
-                        now.Add(Order(a, b));
+                        now.Add(RuntimeHelpers.GetHashCode(a) <= RuntimeHelpers.GetHashCode(b) ? (a, b) : (b, a));
                 }
             var events = new List<(Collider2D, Collider2D, string)>();
             foreach (var p in now)
@@ -122,11 +110,6 @@ namespace UnityEngine
             }
         }
 
-        static (Collider2D, Collider2D) Order(Collider2D a, Collider2D b)
-        {
-            return RuntimeHelpers.GetHashCode(a) <= RuntimeHelpers.GetHashCode(b) ? (a, b) : (b, a);
-        }
-
         static void Send(Collider2D to, Collider2D other, string message)
         {
             if (to != null && other != null && to.gameObject.activeInHierarchy)
@@ -138,17 +121,13 @@ namespace UnityEngine
             foreach (var mb in go.GetComponents<MonoBehaviour>())
             {
                 Type t = mb.GetType();
-                bool r;
-                if (!s_Receives.TryGetValue(t, out r))
-                {
-                    for (Type k = t; k != null && k != typeof(MonoBehaviour) && !r; k = k.BaseType)
-                        r = k.GetMethod("OnTriggerEnter2D", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) != null
-                         || k.GetMethod("OnTriggerExit2D", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) != null;
-                    s_Receives[t] = r;
-                }
+                if (!s_Receives.TryGetValue(t, out bool r))
+                    s_Receives[t] = r = Defines(t, "OnTriggerEnter2D") || Defines(t, "OnTriggerExit2D");
                 if (r) return true;
             }
             return false;
         }
+
+        static bool Defines(Type t, string name) => Lifecycle.FindMethod(t, name, true) != null || Lifecycle.FindMethod(t, name, false) != null;
     }
 }

@@ -31,12 +31,9 @@ namespace UnityEngine
             }
         }
 
-        public static int GetInt(string key) { return GetInt(key, 0); }
-        public static int GetInt(string key, int defaultValue) { int v; return Values.TryGetValue(key, out v) ? v : defaultValue; }
+        public static int GetInt(string key, int defaultValue = 0) { return Values.TryGetValue(key, out int v) ? v : defaultValue; }
         public static void SetInt(string key, int value) { Values[key] = value; }
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
-        public static void DeleteKey(string key) { Values.Remove(key); }
-        public static void DeleteAll() { Values.Clear(); }
 
         /// <summary>Writes "key\tvalue" lines and traces "prefs" as "key=value, ..." (keys in ordinal order).</summary>
         public static void Save()

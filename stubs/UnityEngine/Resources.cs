@@ -21,7 +21,5 @@ namespace UnityEngine
             EngineHost.Emit("resource", r != null ? path : path + " (missing)");
             return r;
         }
-
-        public static Object Load(string path) => Load<Object>(path);
     }
 }

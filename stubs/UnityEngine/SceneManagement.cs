@@ -4,16 +4,10 @@ using System.Collections.Generic;
 
 namespace UnityEngine.SceneManagement
 {
-    public struct Scene
-    {
-        internal string m_name;
-        public string name => m_name;
-    }
-
     public static class SceneManager
     {
         internal static readonly Dictionary<string, Action> s_scenes = new Dictionary<string, Action>();
-        internal static string s_pending, s_active = "";
+        internal static string s_pending;
 
         /// <summary>At the end of the frame: destroys what is not DontDestroyOnLoad and builds the registered scene.</summary>
         public static void LoadScene(string sceneName)
@@ -29,15 +23,12 @@ namespace UnityEngine.SceneManagement
             s_pending = sceneName;
         }
 
-        public static Scene GetActiveScene() => new Scene { m_name = s_active };
-
         internal static void LoadPending()
         {
             string name = s_pending;
             s_pending = null;
             foreach (var g in Lifecycle.s_objects.ToArray())
                 if (!g.m_destroyed && g.m_transform.m_parent == null && !g.m_assetRoot && !g.m_dontDestroy) Object.DestroyImmediate(g);
-            s_active = name;
             EngineHost.BuildScene(s_scenes[name]);
             EngineHost.Emit("scene", "loaded " + name);
         }

@@ -6,11 +6,7 @@ namespace UnityEngine
 {
     public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
 
-    public enum RuntimePlatform
-    {
-        OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8,
-        Android = 11, LinuxPlayer = 13, LinuxEditor = 16
-    }
+    public enum RuntimePlatform { OSXEditor = 0, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
 
     public static class Time
     {
@@ -25,9 +21,7 @@ namespace UnityEngine
 
     public struct Touch
     {
-        internal Vector2 m_pos; internal int m_id;
-        public Vector2 position => m_pos;
-        public int fingerId => m_id;
+        public Vector2 position { get; internal set; }
     }
 
     public static class Input
@@ -41,7 +35,6 @@ namespace UnityEngine
         public static bool GetMouseButtonUp(int button) => button == 0 && s_up;
         public static int touchCount => s_touches.Length;
         public static Touch[] touches => (Touch[])s_touches.Clone();
-        public static Touch GetTouch(int index) => s_touches[index];
         public static bool multiTouchEnabled { get; set; } = true;
         internal static void Edges() { s_down = s_held && !s_prevHeld; s_up = !s_held && s_prevHeld; s_prevHeld = s_held; }
         internal static void Clear() { s_mouse = Vector3.zero; s_held = s_prevHeld = s_down = s_up = false; s_touches = new Touch[0]; multiTouchEnabled = true; }
@@ -49,25 +42,21 @@ namespace UnityEngine
 
     public static class Screen
     {
-        internal static int s_w = 1024, s_h = 768;
-        public static int width => s_w;
-        public static int height => s_h;
+        public static int width { get; internal set; } = 1024;
+        public static int height { get; internal set; } = 768;
     }
 
     public static class Application
     {
-        static string s_persistent = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "BabyCare");
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
         public static string dataPath => AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
-        public static string persistentDataPath => s_persistent;
+        public static string persistentDataPath { get; internal set; } = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "BabyCare");
         public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
-        internal static void SetPersistentDataPath(string path) { s_persistent = path; }
     }
 
     public static class Debug
     {
         public static void Log(object message) => Write("", message);
-        public static void LogWarning(object message) => Write("Warning: ", message);
         public static void LogError(object message) => Write("Error: ", message);
         /// <summary>The console gets the stack trace too; the trace only the first line.</summary>
         public static void LogException(Exception exception) => Write("Exception: ", exception.GetType().FullName + ": " + exception.Message, exception.StackTrace);

@@ -42,7 +42,6 @@ namespace UnityEngine
         static float Norm(float f) { f %= 360f; return f < 0 ? f + 360f : f; }
 
         public Transform parent { get => m_parent; set => SetParent(value, true); }
-        public Transform root { get { var t = this; while (t.m_parent != null) t = t.m_parent; return t; } }
         public int childCount => m_children.Count;
         public Transform GetChild(int index) => m_children[index];
 
@@ -72,7 +71,7 @@ namespace UnityEngine
         }
 
         /// <summary>Follows a "a/b/c" path through direct children; null when a segment has no match.</summary>
-        public Transform Find(string name)
+        public Transform FindChild(string name)
         {
             var cur = this;
             foreach (var seg in name.Split('/'))
@@ -85,10 +84,7 @@ namespace UnityEngine
             return cur;
         }
 
-        public Transform FindChild(string name) => Find(name);
-
         public void SetAsFirstSibling() { if (m_parent != null) { m_parent.m_children.Remove(this); m_parent.m_children.Insert(0, this); } }
-        public void SetAsLastSibling() { if (m_parent != null) { m_parent.m_children.Remove(this); m_parent.m_children.Add(this); } }
 
         public Vector3 localPosition { get => m_lp; set => m_lp = value; }
         public Vector3 position
@@ -106,7 +102,6 @@ namespace UnityEngine
         }
 
         public void Rotate(float xAngle, float yAngle, float zAngle) => m_le += new Vector3(xAngle, yAngle, zAngle);
-        public void Rotate(Vector3 eulers) => m_le += eulers;
         public Vector3 TransformPoint(Vector3 position) => World.Apply(position);
         public Vector3 InverseTransformPoint(Vector3 position) => World.InvApply(position);
 
@@ -120,6 +115,5 @@ namespace UnityEngine
         /// <summary>The local position's x/y (anchors and pivot are not modelled).</summary>
         public Vector2 anchoredPosition { get => new Vector2(m_lp.x, m_lp.y); set => m_lp = new Vector3(value.x, value.y, m_lp.z); }
         public Vector2 sizeDelta { get => m_sizeDelta; set => m_sizeDelta = value; }
-        public Rect rect => new Rect(-m_sizeDelta.x / 2, -m_sizeDelta.y / 2, m_sizeDelta.x, m_sizeDelta.y);
     }
 }

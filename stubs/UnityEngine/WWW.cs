@@ -11,31 +11,26 @@ namespace UnityEngine
 
         public WWW(string url)
         {
-            this.url = url;
             m_Path = url != null && url.StartsWith("file://", StringComparison.OrdinalIgnoreCase) ? url.Substring(7) : url;
             if (m_Path != null && File.Exists(m_Path)) m_Bytes = File.ReadAllBytes(m_Path);
             else error = "file not found: " + m_Path;
         }
 
-        public string url { get; private set; }
         public bool isDone { get { return true; } }
-        public float progress { get { return 1f; } }
         /// <summary>Null on success.</summary>
         public string error { get; private set; }
-        public byte[] bytes { get { return m_Bytes ?? new byte[0]; } }
-        public override bool keepWaiting { get { return !isDone; } }
+        public override bool keepWaiting { get { return false; } }
 
         /// <summary>A new texture sized from the PNG header (0x0 if none), named after the file.</summary>
-        public Texture2D texture
+        public Texture2D textureNonReadable
         {
             get
             {
-                int w, h;
-                Texture2D.PngSize(m_Bytes, out w, out h);
-                return new Texture2D(w, h) { name = Path.GetFileNameWithoutExtension(m_Path ?? "") };
+                var t = Texture2D.FromPng(m_Bytes);
+                t.name = Path.GetFileNameWithoutExtension(m_Path ?? "");
+                return t;
             }
         }
-        public Texture2D textureNonReadable { get { return texture; } }
 
         public void Dispose() { m_Bytes = null; }
     }

@@ -6,18 +6,15 @@ namespace UnityEngine.UI
 {
     public class ScrollRect : UIBehaviour
     {
-        [SerializeField] RectTransform m_Content;
-        [SerializeField] float m_HorizontalNormalizedPosition;
+        float m_HorizontalNormalizedPosition;
 
-        public RectTransform content { get { return m_Content; } set { m_Content = value; } }
+        public RectTransform content { get; set; }
         /// <summary>Stored and clamped to 0..1 (the content is not moved).</summary>
         public float horizontalNormalizedPosition { get { return m_HorizontalNormalizedPosition; } set { m_HorizontalNormalizedPosition = Math.Clamp(value, 0f, 1f); } }
     }
 
     public class AspectRatioFitter : UIBehaviour
     {
-        [SerializeField] float m_AspectRatio = 1f;
-
-        public float aspectRatio { get { return m_AspectRatio; } set { m_AspectRatio = value; } }
+        public float aspectRatio { get; set; } = 1f;
     }
 }
