@@ -4,6 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Bone2D;
 using Xunit;
+using static World;
 using Step = BathManager.BathStep;
 
 /// <summary>
@@ -207,32 +208,6 @@ public class BathPageTests
             Assert.Equal(granted == 0, ui.LockDurk.activeSelf);
             EngineHost.Step();
         }
-    }
-
-    /// <summary>Finds or creates each object along path under root; an x or y other than 0 places the last one.</summary>
-    internal static Transform P(Transform root, string path, float x = 0, float y = 0)
-    {
-        foreach (var name in path.Split('/')) root = root.FindChild(name) ?? World.Go(name, root).transform;
-        if (x != 0 || y != 0) root.localPosition = new Vector3(x, y, 0);
-        return root;
-    }
-
-    internal static T Add<T>(Transform root, string path, float x = 0, float y = 0) where T : Component
-    {
-        return P(root, path, x, y).gameObject.AddComponent<T>();
-    }
-
-    internal static GameObject Off(Transform root, string path) { var go = P(root, path).gameObject; go.SetActive(false); return go; }
-
-    /// <summary>An icon as the editor wires it: its Button calls ToolIconButton.OnClick, which calls click.</summary>
-    internal static RectTransform Icon(Transform root, string path, System.Action<GameObject> click, float x = 0, float y = 0)
-    {
-        var b = Add<Image>(root, path, x, y).gameObject.AddComponent<Button>();
-        var icon = b.gameObject.AddComponent<ToolIconButton>();
-        b.onClick.AddListener(icon.OnClick);
-        icon.onClick.AddListener(() => click(b.gameObject));
-        Add<Image>(b.transform, "Icon");
-        return (RectTransform)b.transform;
     }
 
     /// <summary>Plays the editor's part for the scene "Bath": the objects its page looks up.</summary>

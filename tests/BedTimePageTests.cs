@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Bone2D;
 using Xunit;
-using static DressupPageTests;
+using static World;
 
 /// <summary>The BedTime page (LV4): limbs and blanket dragged in, bed items changed, the crying baby's diaper change, Finish.</summary>
 public class BedTimePageTests

@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using static BathPageTests;
+using static World;
 
 /// <summary>
 /// The diaper-change page (scene "care", LV5): the four steps, the pen and eraser, pants, patterns
@@ -290,7 +290,7 @@ public class CarePageTests
         {
             var list = lists[i];
             list.sizeDelta = new Vector2(900, 100);
-            Icon(ui.firstIconBar, items[i], go => ui.ShowSecondIconBar(list), -4 + 1.5f * i, -3.5f).sizeDelta = Vector2.one;
+            Icon(ui.firstIconBar, items[i], go => ui.ShowSecondIconBar(list), false, -4 + 1.5f * i, -3.5f).sizeDelta = Vector2.one;
             for (int n = 1; n <= (i == 0 ? 9 : 3); n++)
                 Icon(list, items[i] + "_" + n, i == 0 ? view.ChangePenColor : (System.Action<GameObject>)view.ChangeBabyPart);
         }

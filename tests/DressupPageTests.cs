@@ -4,6 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Bone2D;
 using Xunit;
+using static World;
 
 /// <summary>The Dress-up page (LV3): clothes flying on, the mood rolls, locked icons, Finish saving the dressed baby.</summary>
 public class DressupPageTests
@@ -192,19 +193,6 @@ public class DressupPageTests
         }));
     }
 
-    /// <summary>An icon as the editor wires it: its Button calls ToolIconButton.OnClick, which calls click.</summary>
-    internal static RectTransform Icon(Transform parent, string name, System.Action<GameObject> click, bool locked = false)
-    {
-        var b = Rect(parent, name).gameObject.AddComponent<Button>();
-        var icon = b.gameObject.AddComponent<ToolIconButton>();
-        b.onClick.AddListener(icon.OnClick);
-        icon.onClick.AddListener(() => click(b.gameObject));
-        Rect(b.transform, "Icon");
-        icon.isLocked = locked;
-        if (locked) World.Go("lock", b.transform);
-        return (RectTransform)b.transform;
-    }
-
     static RectTransform Icons(string part, System.Action<GameObject> change)
     {
         var list = Rect(ui.transform, part);
@@ -260,43 +248,4 @@ public class DressupPageTests
         ui.emotionObj = (RectTransform)(ui.emotionbyBaby = MapScene.Meter(ui.transform)).gameObject.AddComponent<Image>().transform;
     }
 
-    internal static bool Plays(Transform t, string state) { return t.GetComponentInChildren<Animator>(true).GetCurrentAnimatorStateInfo(0).IsName(state); }
-
-    internal static RectTransform Rect(Transform parent, string name, float x = 0, float y = 0)
-    {
-        return (RectTransform)World.Go(name, parent, new Vector3(x, y, 0)).AddComponent<Image>().transform;
-    }
-
-    internal static GameTipAlertPopController Alert(string task)
-    {
-        GameTipAlertPopController alert = null;
-        World.Until(() => (alert = Object.FindObjectOfType<GameTipAlertPopController>()) != null, 10f, "task alert");
-        Assert.StartsWith(task, alert.text);
-        return alert;
-    }
-
-    internal static void Pointer(Vector3 world, bool held)
-    {
-        EngineHost.SetMouse(Camera.main.WorldToScreenPoint(world), held);
-        EngineHost.Step();
-    }
-
-    /// <summary>Taps Finish on a cheered-up baby: level, a win for the rate prompt and mood + 1 (at most 9) are saved.</summary>
-    internal static void Finished(Button finish, int level)
-    {
-        int mood = GameManager.Instance.newEmotionValue;
-        Assert.True(MapScene.Click((RectTransform)finish.transform));
-        Assert.Equal(level, PlayerPrefs.GetInt("MyLv", 0));
-        Assert.Equal(1, PlayerPrefs.GetInt("rateUs", 0));
-        Assert.Equal(System.Math.Min(mood + 1, 9), PlayerPrefs.GetInt("emotionByNew", 0));
-    }
-
-    /// <summary>A page's Finish button: off and out at the right edge until the page slides it in.</summary>
-    internal static Button Finish(Transform ui, UnityEngine.Events.UnityAction click)
-    {
-        var button = Rect(ui, "Finish", 60).gameObject.AddComponent<Button>();
-        button.onClick.AddListener(click);
-        button.enabled = false;
-        return button;
-    }
 }

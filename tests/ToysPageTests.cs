@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using static DressupPageTests;
+using static World;
 using State = ScenarioState;
 
 /// <summary>The Toys page (LV6): each toy's play and ending, the locked toys' unlocks, a fresh set on close, Finish.</summary>
