@@ -12,7 +12,7 @@ namespace UnityEngine
             get
             {
                 foreach (var cam in FindObjectsOfType<Camera>())
-                    if (cam.enabled && cam.gameObject.activeInHierarchy && cam.gameObject.tag == "MainCamera") return cam;
+                    if (cam.enabled && cam.gameObject.tag == "MainCamera") return cam;
                 return null;
             }
         }

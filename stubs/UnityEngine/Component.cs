@@ -24,7 +24,7 @@ namespace UnityEngine
             if (m_destroyed) return;
             if (this is MonoBehaviour b)
             {
-                if (b.m_onEnableSent) { b.m_onEnableSent = false; Lifecycle.Call(b, "OnDisable"); }
+                Lifecycle.SendDisable(b);
                 if (b.m_awoken) Lifecycle.Call(b, "OnDestroy");
                 Coroutines.StopOwner(b);
             }
@@ -130,7 +130,8 @@ namespace UnityEngine
             {
                 if (!(c is MonoBehaviour b) || b.m_destroyed) continue;
                 var m = FindMethod(b.GetType(), name, true);
-                if (m != null && !(arg == null ? !m.GetParameters()[0].ParameterType.IsValueType : m.GetParameters()[0].ParameterType.IsInstanceOfType(arg))) m = null;
+                var p = m?.GetParameters()[0].ParameterType;
+                if (p != null && (arg == null ? p.IsValueType : !p.IsInstanceOfType(arg))) m = null;
                 if (m != null) { found = true; Invoke(m, b, new[] { arg }); continue; }
                 m = FindMethod(b.GetType(), name, false);
                 if (m != null) { found = true; Invoke(m, b, null); }
@@ -164,8 +165,14 @@ namespace UnityEngine
             }
             bool want = live && b.m_enabled;
             if (want && !b.m_onEnableSent) { b.m_onEnableSent = true; Call(b, "OnEnable"); }
-            else if (!want && b.m_onEnableSent) { b.m_onEnableSent = false; Call(b, "OnDisable"); }
+            else if (!want) SendDisable(b);
             if (b.m_hasRoutines && !g.activeInHierarchy) Coroutines.StopOwner(b);
+        }
+
+        /// <summary>OnDisable to a script that had OnEnable.</summary>
+        internal static void SendDisable(MonoBehaviour b)
+        {
+            if (b.m_onEnableSent) { b.m_onEnableSent = false; Call(b, "OnDisable"); }
         }
 
         internal static void Refresh(GameObject root)
@@ -207,8 +214,7 @@ namespace UnityEngine
             {
                 var b = s_behaviours[i];
                 if (b.m_destroyed || !b.m_started || !b.m_onEnableSent) continue;
-                var m = FindMethod(b.GetType(), message, false);
-                if (m != null) Invoke(m, b, null);
+                Call(b, message);
             }
         }
 

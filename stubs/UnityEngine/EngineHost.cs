@@ -35,7 +35,7 @@ namespace UnityEngine
             Coroutines.Clear();
             SceneManager.s_scenes.Clear(); SceneManager.s_pending = null;
             Resources.s_assets.Clear();
-            Time.s_time = 0; Time.s_frame = 0; deltaTime = DefaultDelta; Time.s_delta = DefaultDelta;
+            Time.s_time = 0; Time.s_frame = 0; deltaTime = DefaultDelta;
             Input.Clear();
             SetScreen(1024, 768); AudioListener.volume = 1f;
             Physics2DSim.Reset();
@@ -66,7 +66,6 @@ namespace UnityEngine
         public static void Step()
         {
             Time.s_frame++;
-            Time.s_delta = deltaTime;
             Time.s_time += deltaTime;
             Input.Edges();
             Lifecycle.RunStarts();

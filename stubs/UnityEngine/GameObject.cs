@@ -54,10 +54,7 @@ namespace UnityEngine
             if (typeof(RectTransform).IsAssignableFrom(type)) { MakeRect(); return m_transform; }
             for (var bt = type; bt != null && bt != typeof(Component); bt = bt.BaseType)
                 foreach (RequireComponentAttribute a in bt.GetCustomAttributes(typeof(RequireComponentAttribute), false))
-                {
-                    if (typeof(RectTransform).IsAssignableFrom(a.m_Type0)) MakeRect();
-                    else if (!a.m_Type0.IsAbstract && GetComponent(a.m_Type0) == null) AddComponent(a.m_Type0);
-                }
+                    if (!a.m_Type0.IsAbstract && GetComponent(a.m_Type0) == null) AddComponent(a.m_Type0);
             var c = AttachNew(type);
             Lifecycle.RefreshComponent(c);
             return c;
@@ -158,7 +155,7 @@ namespace UnityEngine
             foreach (var g in tree) g.m_destroying = true;
             foreach (var g in tree)
                 foreach (var c in g.m_components.ToArray())
-                    if (c is MonoBehaviour b && b.m_onEnableSent && !b.m_destroyed) { b.m_onEnableSent = false; Lifecycle.Call(b, "OnDisable"); }
+                    if (c is MonoBehaviour b && !b.m_destroyed) Lifecycle.SendDisable(b);
             foreach (var g in tree)
                 foreach (var c in g.m_components.ToArray())
                     if (c is MonoBehaviour b && b.m_awoken && !b.m_destroyed) Lifecycle.Call(b, "OnDestroy");

@@ -67,7 +67,7 @@ namespace UnityEngine
 
         static IEnumerable<T> Find<T>() where T : Object
         {
-            foreach (var go in Lifecycle.s_objects.ToArray())
+            foreach (var go in Lifecycle.s_objects)
             {
                 if (go.m_destroyed || !go.activeInHierarchy || go.IsAsset) continue;
                 if (go is T g) yield return g;

@@ -38,11 +38,10 @@ namespace UnityEngine
         internal override bool ContainsLocal(Vector2 p) { return Math.Abs(p.x) <= size.x / 2f && Math.Abs(p.y) <= size.y / 2f; }
     }
 
-    /// <summary>One closed path of local points (a unit square until points are set).</summary>
+    /// <summary>One closed path of local points: the unit square.</summary>
     public class PolygonCollider2D : Collider2D
     {
         Vector2[] m_Points = { new Vector2(-0.5f, -0.5f), new Vector2(0.5f, -0.5f), new Vector2(0.5f, 0.5f), new Vector2(-0.5f, 0.5f) };
-        public Vector2[] points { get { return m_Points; } set { m_Points = value; } }
 
         internal override Bounds GetBounds()
         {
@@ -84,7 +83,7 @@ namespace UnityEngine
         {
             var all = new List<Collider2D>();
             foreach (var c in Object.FindObjectsOfType<Collider2D>())
-                if (c.enabled && c.gameObject.activeInHierarchy) all.Add(c);
+                if (c.enabled) all.Add(c);
             var recv = all.ConvertAll(c => Receives(c.gameObject));
             var box = all.ConvertAll(c => c.bounds);
             var now = new HashSet<(Collider2D, Collider2D)>();

@@ -11,11 +11,10 @@ namespace UnityEngine
     public static class Time
     {
         internal static double s_time;
-        internal static float s_delta = 1f / 30f;
         internal static int s_frame;
         /// <summary>Seconds of (scaled) game time at the start of this frame.</summary>
         public static float time => (float)s_time;
-        public static float deltaTime => s_delta;
+        public static float deltaTime => EngineHost.deltaTime;
         public static int frameCount => s_frame;
     }
 
