@@ -134,19 +134,6 @@ public class BedTimePageTests
         }
     }
 
-    /// <summary>Finds or creates each object along path under root.</summary>
-    static Transform P(Transform root, string path, float x = 0, float y = 0)
-    {
-        foreach (var name in path.Split('/')) root = root.FindChild(name) ?? World.Go(name, root).transform;
-        root.localPosition = new Vector3(x, y, root.localPosition.z);
-        return root;
-    }
-
-    static T Add<T>(Transform root, string path, float x = 0, float y = 0) where T : Component
-    {
-        return P(root, path, x, y).gameObject.AddComponent<T>();
-    }
-
     static BoxCollider2D Box(Transform t, float w = 1, float h = 1)
     {
         var c = t.gameObject.AddComponent<BoxCollider2D>();
@@ -169,13 +156,9 @@ public class BedTimePageTests
     /// <summary>The baby prefab with the five IK bones, and the crying voices.</summary>
     static void RegisterAssets()
     {
-        EngineHost.RegisterResource("blackboy", MapScene.Prefab("blackboy", go =>
-        {
-            go.AddComponent<Armature>();
-            go.AddComponent<Animator>();
-            foreach (var bone in new[] { "root/leg_l/foreleg_l", "root/leg_r/foreleg_r", "root/hip/body/arm_l", "root/hip/body/arm_r", "root/hip/body/face" })
-                Add<BoneIK>(go.transform, bone);
-        }));
+        var baby = Resources.Load<GameObject>("blackboy").transform;
+        foreach (var bone in new[] { "root/leg_l/foreleg_l", "root/leg_r/foreleg_r", "root/hip/body/arm_l", "root/hip/body/arm_r", "root/hip/body/face" })
+            Add<BoneIK>(baby, bone);
         for (int i = 1; i <= 3; i++)
             EngineHost.RegisterResource("Voices/upset_" + i, AudioClip.Create("upset_" + i, 44100, 1, 44100, false));
     }

@@ -16,15 +16,8 @@ public class CarePageTests
     static CareForUiController ui;
     static readonly List<float> painted = new List<float>();
 
-    static void Pointer(Vector3 world, bool held)
-    {
-        EngineHost.SetMouse(Camera.main.WorldToScreenPoint(world), held);
-        EngineHost.Step();
-    }
-
     static void Tap(GameObject go) { MapScene.Tap(go.transform.position); }
     static void Click(Transform list, string icon) { Assert.True(MapScene.Click((RectTransform)list.FindChild(icon)), icon); }
-    static bool Playing(Transform baby, string state) { return baby.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName(state); }
 
     static void Touches(float x0, float y0, float x1, float y1)
     {
@@ -59,9 +52,7 @@ public class CarePageTests
         UnlockManager.instance.SaveMapSceneUnlocked("CareFor");
         MapScene.manager = null;
         Loading.Create("care", 0f);
-        GameTipAlertPopController alert = null;
-        World.Until(() => (alert = Object.FindObjectOfType<GameTipAlertPopController>()) != null, 5f, "task alert");
-        Assert.StartsWith("Task 5", alert.text);
+        var alert = Alert("Task 5");
         Assert.Equal("dailycare1.0_core_baby_disperchange", ModuleManager.Instance.currentModule);
         World.Until(() => alert == null && ui.emotionObj.anchoredPosition == ui.m_emotionPos, 6f, "alert gone, mood meter in");
     }
@@ -72,12 +63,12 @@ public class CarePageTests
         Open();
         PlayerPrefs.SetInt("MyLv", 4);
         var baby = view.parentTrans.GetChild(0);
-        Assert.True(Playing(baby, "diapers_crying"));
+        Assert.True(Plays(baby, "diapers_crying"));
 
         // Step 1: the diaper comes off, the towel flies in and scrubbing the mess with it fills the bar.
         Tap(view.step1);
         Assert.False(view.step1.activeSelf);
-        Assert.True(Playing(baby, "diapers_off"));
+        Assert.True(Plays(baby, "diapers_off"));
         World.Until(() => view.arrow.gameObject.activeSelf, 8f, "towel in");
         Assert.True(view.shit.activeSelf && ui.AnchorTop.FindChild("Progress").gameObject.activeSelf);
         var towel = view.towel.transform;
@@ -92,12 +83,12 @@ public class CarePageTests
 
         // Step 2: the new diaper goes on; steps 3 and 4 close its two tabs and bring the icon bar in.
         Tap(view.step2);
-        Assert.True(Playing(baby, "diapers_on"));
+        Assert.True(Plays(baby, "diapers_on"));
         World.Until(() => view.step3.activeSelf && view.step4.activeSelf, 7f, "tabs shown");
         Tap(view.step3);
         Tap(view.step4);
         World.Until(() => ui.uiBar.anchoredPosition.y == 0, 5f, "icon bar in");
-        Assert.True(view.l3obj.activeSelf && view.r3obj.activeSelf && Playing(baby, "diapers_happyclean"));
+        Assert.True(view.l3obj.activeSelf && view.r3obj.activeSelf && Plays(baby, "diapers_happyclean"));
         Assert.False(baby.FindChild("root/ass/pants_04/pants_04").gameObject.activeSelf);
 
         // The pen zooms in and paints into the baby's diaper; not over a button; the eraser takes it off.
@@ -276,9 +267,7 @@ public class CarePageTests
 
         care.uiController = ui = World.Go("CareUI", canvas).AddComponent<CareForUiController>();
         var u = ui.transform;
-        ui.buttonFinish = UI(u, "Finish", 60, 300).gameObject.AddComponent<Button>();
-        ui.buttonFinish.onClick.AddListener(ui.OnClickFinish);
-        ui.buttonFinish.enabled = false;
+        ui.buttonFinish = Finish(u, ui.OnClickFinish);
         ui.uiBar = UI(u, "UIBar", 0, -210);
         ui.firstIconBar = UI(ui.uiBar, "FirstBar");
         ui.secondIconBar = UI(u, "SecondBar");

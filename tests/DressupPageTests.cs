@@ -179,18 +179,13 @@ public class DressupPageTests
     /// <summary>A baby prefab with the clothes renderers on "DressUpInfo"; the one-piece starts off.</summary>
     static void RegisterBaby(string name)
     {
-        EngineHost.RegisterResource(name, MapScene.Prefab(name, go =>
-        {
-            go.AddComponent<Armature>();
-            go.AddComponent<Animator>();
-            var info = World.Go("DressUpInfo", go.transform).AddComponent<BodyPart>();
-            System.Func<string, SpriteRenderer> part = n => World.Go(n, info.transform).AddComponent<SpriteRenderer>();
-            info.cloth = part("cloth");
-            info.hip = part("hip");
-            info.onepiece = part("onepiece");
-            info.onepiece.gameObject.SetActive(false);
-            info.shoes = new[] { part("shoeL"), part("shoeR") };
-        }));
+        var info = World.Go("DressUpInfo", Resources.Load<GameObject>(name).transform).AddComponent<BodyPart>();
+        System.Func<string, SpriteRenderer> part = n => World.Go(n, info.transform).AddComponent<SpriteRenderer>();
+        info.cloth = part("cloth");
+        info.hip = part("hip");
+        info.onepiece = part("onepiece");
+        info.onepiece.gameObject.SetActive(false);
+        info.shoes = new[] { part("shoeL"), part("shoeR") };
     }
 
     static RectTransform Icons(string part, System.Action<GameObject> change)

@@ -4,6 +4,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static World;
 using Step = FeedManager.FeedStep;
 
 /// <summary>
@@ -133,12 +134,6 @@ public class FeedPageTests
     static void Wait(Func<bool> cond, string what, float seconds = 20f) { World.Until(cond, seconds, what + " (step " + feed.CurrentStep + ")"); }
     static void Wait(Step step, Func<bool> cond, string what, float seconds = 20f) { Wait(() => feed.CurrentStep == step && cond(), what, seconds); }
 
-    static void Pointer(Vector3 world, bool held)
-    {
-        EngineHost.SetMouse(Camera.main.WorldToScreenPoint(world), held);
-        EngineHost.Step();
-    }
-
     static void Tap(string path) { MapScene.Tap(T(path).position); }
 
     /// <summary>Switches a machine on at step and, once it may be, off again.</summary>
@@ -179,8 +174,7 @@ public class FeedPageTests
         P(baby, "root/hip/body/face/mouth_1/mouth_1/bottle_2");
         P(baby, "MousePos");
         Loading.Create("Feed", 0f);
-        GameTipAlertPopController alert = null;
-        World.Until(() => (alert = UnityEngine.Object.FindObjectOfType<GameTipAlertPopController>()) != null, 5f, "task alert");
+        var alert = World.Alert("Task 2");
         Assert.Equal("Task 2 Feed the hungry baby.", alert.text);
         Assert.Equal("dailycare1.0_core_baby_feed", ModuleManager.Instance.currentModule);
         Assert.Equal("blackboy(Clone)", view.parentTrans.GetChild(0).name);

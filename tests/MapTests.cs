@@ -28,10 +28,10 @@ public class MapTests
         Assert.Equal(Vector3.zero, baby.localPosition);
         Assert.Equal(7, Mood);
         Assert.Equal(7, GameManager.Instance.newEmotionValue);
-        Assert.True(baby.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("lv_happy"));
+        Assert.True(World.Plays(baby, "lv_happy"));
         Assert.Equal(Grey, map.m_lv2M.color);
         Assert.Equal(Grey, map.m_lv6S.color);
-        Assert.True(map.playBearTrans.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("toy_bear_unhappy"));
+        Assert.True(World.Plays(map.playBearTrans, "toy_bear_unhappy"));
         World.NoExceptions();
     }
 
