@@ -40,7 +40,7 @@ namespace DG.Tweening
             return seq;
         }
 
-        public static Tweener DOAnchorPos(this RectTransform t, Vector2 end, float duration, bool snapping = false) { return DOTween.Make(t, duration, () => { var s = t.anchoredPosition; return f => t.anchoredPosition = s + (end - s) * f; }); }
+        public static Tweener DOAnchorPos(this RectTransform t, Vector2 end, float duration, bool snapping = false) { return Vec(t, end, duration, () => t.anchoredPosition, v => t.anchoredPosition = v); }
         public static Tweener DOAnchorPosX(this RectTransform t, float end, float duration) { return Float(t, end, duration, () => t.anchoredPosition.x, x => t.anchoredPosition = new Vector2(x, t.anchoredPosition.y)); }
         public static Tweener DOAnchorPosY(this RectTransform t, float end, float duration) { return Float(t, end, duration, () => t.anchoredPosition.y, y => t.anchoredPosition = new Vector2(t.anchoredPosition.x, y)); }
 

@@ -51,10 +51,15 @@ public class PluginManager : MonoBehaviour
         if (onResult != null) onResult(purchaseSucceeds);
     }
 
-    internal void Raise(bool saved, bool ok)
+    internal void ImageSaved(bool ok)
     {
-        Action a = saved ? (ok ? OnImageSaveSuccessed : OnImageSaveFailed) : (ok ? OnShareDidSuccessed : OnShareDidFailed);
+        Action a = ok ? OnImageSaveSuccessed : OnImageSaveFailed;
         if (a != null) a();
+    }
+
+    internal void ShareFailed()
+    {
+        if (OnShareDidFailed != null) OnShareDidFailed();
     }
 }
 
@@ -88,7 +93,7 @@ public class SharePlugin
         {
             ok = false;
         }
-        PluginManager.Instance.Raise(true, ok);
+        PluginManager.Instance.ImageSaved(ok);
     }
 
     public void ShareToFacebook(string text, string imagePath) { Share("Facebook: " + text, imagePath); }
@@ -98,6 +103,6 @@ public class SharePlugin
     void Share(string what, string imagePath)
     {
         lastShared = what + " | " + imagePath;
-        PluginManager.Instance.Raise(false, false);
+        PluginManager.Instance.ShareFailed();
     }
 }

@@ -12,10 +12,7 @@ public class SpriteCollisionTriggerTool : MonoBehaviour
         SpriteDrag drag = GetComponent<SpriteDrag>();
         bool inside = false;
         if (drag != null && drag.isDragging)
-        {
-            Vector3 p = drag.dragTarget != null ? drag.dragTarget.position : transform.position;
-            foreach (Collider2D c in cols) inside |= SpriteLayerInputManager.Contains(c, p);
-        }
+            inside = SpriteLayerInputManager.ContainsAny(cols, drag.Moved.position);
         bool entered = inside && !m_inside;
         m_inside = inside;
         if (entered) SpriteLayerInputManager.SendToReceivers("OnToolHover", null);

@@ -13,7 +13,7 @@ public class SpriteDistanceTool : MonoBehaviour
     {
         SpriteDrag drag = GetComponent<SpriteDrag>();
         if (m_arrived || target == null || drag == null || !drag.isDragging) return;
-        Vector3 d = (drag.dragTarget != null ? drag.dragTarget : transform).position - target.position;
+        Vector3 d = drag.Moved.position - target.position;
         if (d.x * d.x + d.y * d.y > distance * distance) return;
         m_arrived = true;
         SpriteRenderer sr = GetComponentInChildren<SpriteRenderer>();

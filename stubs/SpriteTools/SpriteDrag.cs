@@ -11,6 +11,9 @@ public class SpriteDrag : MonoBehaviour
     public Transform triggerPos;
     public bool isDragging;
 
+    /// <summary>What the drag moves: dragTarget, else this object.</summary>
+    internal Transform Moved { get { return dragTarget != null ? dragTarget : transform; } }
+
     public event Action<SpriteDrag> OnDragAction;
     public event Action<SpriteDrag> OnBeginDragAction;
 
@@ -26,7 +29,7 @@ public class SpriteDrag : MonoBehaviour
             if (OnBeginDragAction != null) OnBeginDragAction(this);
             if (!isDragging || !enabled) return;
         }
-        Transform t = dragTarget != null ? dragTarget : transform;
+        Transform t = Moved;
         p.z = t.position.z;
         if (p == t.position) return;
         t.position = p;

@@ -16,7 +16,7 @@ public class SpriteLayerInputManager : MonoBehaviour
         public Vector3 position;
     }
 
-    static readonly Dictionary<string, bool> s_defines = new Dictionary<string, bool>();
+    static readonly Dictionary<(Type, string, Type), bool> s_defines = new Dictionary<(Type, string, Type), bool>();
 
     bool m_pressing;
     GameObject m_press;
@@ -91,6 +91,12 @@ public class SpriteLayerInputManager : MonoBehaviour
         return c != null && c.enabled && c.gameObject.activeInHierarchy && c.OverlapPoint(new Vector2(p.x, p.y));
     }
 
+    public static bool ContainsAny(Collider2D[] cols, Vector3 p)
+    {
+        foreach (Collider2D c in cols) if (Contains(c, p)) return true;
+        return false;
+    }
+
     static int SortingOrder(Transform t)
     {
         Renderer r = t.GetComponent<Renderer>();
@@ -113,7 +119,7 @@ public class SpriteLayerInputManager : MonoBehaviour
 
     static bool Defines(Type type, string message, object arg)
     {
-        string key = type.AssemblyQualifiedName + "." + message + (arg == null ? "" : "(" + arg.GetType().Name);
+        var key = (type, message, arg?.GetType());
         bool found;
         if (!s_defines.TryGetValue(key, out found))
         {
@@ -131,9 +137,7 @@ public class SpriteLayerInputManager : MonoBehaviour
     {
         SpriteDrag drag = tool.GetComponent<SpriteDrag>();
         Vector3 p = ToolPoint(tool, drag);
-        bool over = false;
-        if (drag != null && drag.isDragging)
-            foreach (Collider2D c in cols) over |= Contains(c, p);
+        bool over = drag != null && drag.isDragging && ContainsAny(cols, p);
         float moved = over && rubbing ? new Vector2(p.x - last.x, p.y - last.y).magnitude : 0f;
         rubbing = over;
         last = p;
@@ -144,7 +148,6 @@ public class SpriteLayerInputManager : MonoBehaviour
     public static Vector3 ToolPoint(Component tool, SpriteDrag drag)
     {
         if (drag != null && drag.triggerPos != null) return drag.triggerPos.position;
-        if (drag != null && drag.dragTarget != null) return drag.dragTarget.position;
-        return tool.transform.position;
+        return drag != null ? drag.Moved.position : tool.transform.position;
     }
 }
