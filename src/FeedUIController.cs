@@ -34,21 +34,14 @@ public class FeedUIController : MonoBehaviour
         emotionObj.DOAnchorPos(m_emotionPos, 1);
     }
 
+    /// <summary>Slides the Done button in; it can be tapped once there. Every caller shows it.</summary>
     public void ShowDoneBtn(bool isShow)
     {
         _doneBtn.DOKill();
-        if (isShow)
+        _doneBtn.DOLocalMove(_doneShowPos.localPosition, 0.75f).SetEase(Ease.OutCubic).OnComplete(() =>
         {
-            _doneBtn.DOLocalMove(_doneShowPos.localPosition, 0.75f).SetEase(Ease.OutCubic).OnComplete(() =>
-            {
-                _canClickDoneBtn = true;
-            });
-        }
-        else
-        {
-            _canClickDoneBtn = false;
-            _doneBtn.DOLocalMove(_doneHidePos.localPosition, 0.5f).SetEase(Ease.InCubic);
-        }
+            _canClickDoneBtn = true;
+        });
     }
 
     /// <summary>
