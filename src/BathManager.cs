@@ -56,7 +56,7 @@ public class BathManager : GamePageManager {
     private WaterState _currentWaterState;
     private float _currentTemperature = -1.0f;
     private float _currentWaterProgress;
-    private float _acceleration = 0.00005f;
+    private float _acceleration = 0.0005f;
     private float _speed;
     private bool _needResetSpeed;
     private bool _shouldImpound;
@@ -110,6 +110,8 @@ public class BathManager : GamePageManager {
                 break;
             case BathStep.SetWaterTemperature:
                 UIController.ShowTapArrow (true, 0);
+                AudioManager.Instance.StopMusicByPath ("Tools/water", 0.5f);
+                ViewController.ShowPouringWater (false);
                 InitForSetWaterTemperature ();
                 break;
             case BathStep.ChangeToy:

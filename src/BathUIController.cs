@@ -68,7 +68,7 @@ public class BathUIController : MonoBehaviour
 
     //箭头
     Dictionary<BathManager.BathStep, Transform> _arrows = new Dictionary<BathManager.BathStep, Transform>();
-    Transform _arrowPos;
+    Vector3 _arrowPos;
     Transform _arrowAtDoneBtn;   //完成按钮提示箭头
 
     Dictionary<BathManager.BathStep, Transform> _2ndPanelItems = new Dictionary<BathManager.BathStep, Transform>();
@@ -173,9 +173,8 @@ public class BathUIController : MonoBehaviour
 
         //箭头
         _arrowAtDoneBtn = AnchorTopRight.FindChild("Arrow");
-        // _arrowPos is the same transform as _arrowAtDoneBtn, so the arrow bounces relative to
-        // wherever it currently sits.
-        _arrowPos = _arrowAtDoneBtn;
+        // The arrow's laid-out spot, so each bounce starts from it again.
+        _arrowPos = _arrowAtDoneBtn.localPosition;
     }
 
 
@@ -390,20 +389,22 @@ public class BathUIController : MonoBehaviour
     {
         // 0.00263 is about 1/380, so this turns the current bar width into a 0–1 fraction; a width
         // of 190 gives about 0.5. Only a larger progress value animates, so the bar never shrinks
-        // until ShowProgress resets it.
+        // until ShowProgress resets it, and a full bar takes no more progress. A new value replaces
+        // the running tween, so only one of them can finish the step.
         float spaceLength = _progressBar.sizeDelta.x * 0.00263f;
 
-        if (progress > spaceLength)
+        if (progress > spaceLength && _progressBar.sizeDelta.x < BAR_FULL_LENGTH - 1)
         {
             if (progress > 1)
             {
                 progress = 1;
             }
+            _progressBar.DOKill();
             DOTween.To((x) =>
             {
                 _progressBar.sizeDelta = new Vector2(x, _progressBar.sizeDelta.y);
                
-            }, _progressBar.sizeDelta.x, progress * BAR_FULL_LENGTH, 0.15f).OnComplete(() =>
+            }, _progressBar.sizeDelta.x, progress * BAR_FULL_LENGTH, 0.15f).SetTarget(_progressBar).OnComplete(() =>
             {
                 // Allowing one unit below full length counts the bar as full despite float
                 // rounding in the tween; only then does the current step finish.
@@ -423,7 +424,7 @@ public class BathUIController : MonoBehaviour
     /// </summary>
     public void ShowPlaceBabyGesture(bool isBoy)
     {
-        ShowDragGesture(true, _gestureBottomPos, _gestureBoyPos);
+        ShowDragGesture(true, _gestureBottomPos, isBoy ? _gestureBoyPos : _gestureGirlPos);
     }
 
     /// <summary>
@@ -431,7 +432,7 @@ public class BathUIController : MonoBehaviour
     /// </summary>
     public void ShowTakeBabyGesture(bool isBoy)
     {
-        ShowHorizontalDragGesture(isBoy, _gestureBoyPos);
+        ShowHorizontalDragGesture(isBoy, isBoy ? _gestureBoyPos : _gestureGirlPos);
     }
 
     /// <summary>
@@ -486,10 +487,10 @@ public class BathUIController : MonoBehaviour
 
     public void ShowArrowAtDoneBtn(bool isShow) {
         if (isShow) {
-            _arrowAtDoneBtn.localPosition = _arrowPos.localPosition;
+            _arrowAtDoneBtn.localPosition = _arrowPos;
             _arrowAtDoneBtn.gameObject.SetActive(true);
 
-            _arrowAtDoneBtn.DOLocalMoveX(_arrowPos.localPosition.x - 15, 1f).SetLoops(-1, LoopType.Yoyo);
+            _arrowAtDoneBtn.DOLocalMoveX(_arrowPos.x - 15, 1f).SetLoops(-1, LoopType.Yoyo);
         }
         else {
             _arrowAtDoneBtn.DOKill();
@@ -678,6 +679,7 @@ public class BathUIController : MonoBehaviour
     /// <param name="isShow"></param>
     public void ShowThermograph(bool isShow)
     {
+        _thermograph.DOKill();
         if (isShow)
         {
             _thermograph.localPosition = _topHidePos.localPosition;

@@ -151,7 +151,7 @@ public class BedTimeUIController : MonoBehaviour {
         WWW www = new WWW(FileUtil.streamingAssetPath + url);
 
         yield return www;
-        if (www.isDone)
+        if (www.isDone && string.IsNullOrEmpty(www.error))
         {
             // The previous texture is destroyed before replacing it, so each load does not leave
             // the old one alive.

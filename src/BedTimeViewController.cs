@@ -400,9 +400,10 @@ public class BedTimeViewController : MonoBehaviour
         {
             if (sr)
             {
-                // Packed sprites share an atlas texture, so only unpacked ones have their texture
-                // and sprite destroyed. Otherwise the reference is just dropped.
-                if (sr.sprite && !sr.sprite.packed && sr.sprite.texture)
+                // Packed sprites share an atlas texture, and cached ones are shared by the page,
+                // so only other unpacked ones have their texture and sprite destroyed. Otherwise
+                // the reference is just dropped.
+                if (sr.sprite && !sr.sprite.packed && sr.sprite.texture && !BasePageManager.cacheSprite.ContainsValue(sr.sprite))
                 {
                     DestroyImmediate(sr.sprite.texture, false);
                     DestroyImmediate(sr.sprite, false);

@@ -116,7 +116,7 @@ public class CareForUiController : MonoBehaviour {
         if (m_isClick)
         {
             StopAllCoroutines();
-            if (CareForManager.Instance.viewController.room.transform.eulerAngles != Vector3.one)
+            if (CareForManager.Instance.viewController.room.transform.localScale != Vector3.one)
             {
                 CareForManager.Instance.viewController.step5.SetActive(false);
 
@@ -379,16 +379,18 @@ public class CareForUiController : MonoBehaviour {
     public void SetProgress(float progress)
     {
         // 0.00263 is about 1/380, so startX is the bar's current fill fraction; the bar only
-        // grows, e.g. width 190 gives 0.5, and lower values are ignored.
+        // grows, e.g. width 190 gives 0.5, and lower values are ignored, as is any value once the
+        // bar is full. A new value replaces the running tween, so only one of them ends the step.
         float startX = m_progressBar.sizeDelta.x * 0.00263f;
-        if (progress > startX)
+        if (progress > startX && m_progressBar.sizeDelta.x < 379)
         {
             if (progress > 1) progress = 1;
+            m_progressBar.DOKill();
 
             DOTween.To(x =>
             {
                 m_progressBar.sizeDelta = new Vector2(x, m_progressBar.sizeDelta.y);
-            }, m_progressBar.sizeDelta.x, progress * BAR_FULL_LENGTH, 0.15f).OnComplete(() =>
+            }, m_progressBar.sizeDelta.x, progress * BAR_FULL_LENGTH, 0.15f).SetTarget(m_progressBar).OnComplete(() =>
             {
                 // 379 leaves room for float error at the full 380 width.
                 if (m_progressBar.sizeDelta.x >= 379)

@@ -255,38 +255,48 @@ public class DressupViewController : MonoBehaviour
 
     public IEnumerator Save()
     {
-        // Earlier saved copies are destroyed so only one pair persists across scene loads.
-        if (GameManager.Instance.savedBoy)
+        // Only the slot of the chosen baby's gender (ids 1 and 3 are boys) is replaced; the other
+        // slot keeps its saved baby. The replaced copy is destroyed so one per slot persists
+        // across scene loads.
+        bool isBoy = GameManager.Instance.curBabyId == 1 || GameManager.Instance.curBabyId == 3;
+        if (isBoy && GameManager.Instance.savedBoy)
         {
             Destroy(GameManager.Instance.savedBoy);
         }
-        if (GameManager.Instance.savedGirl)
+        if (!isBoy && GameManager.Instance.savedGirl)
         {
             Destroy(GameManager.Instance.savedGirl);
         }
 
         // save boy
-        var newBoy = Instantiate(m_obj);
-        // Parked far off-screen and kept across loads. It is deactivated 0.1 s later, after breath
-        // has had a moment to start.
-        newBoy.transform.position = new Vector3(3000, 3000, 0);
-        GameManager.Instance.savedBoy = newBoy;
-        DontDestroyOnLoad(newBoy);
+        GameObject newBoy = null, newGirl = null;
+        if (isBoy)
+        {
+            newBoy = Instantiate(m_obj);
+            // Parked far off-screen and kept across loads. It is deactivated 0.1 s later, after
+            // breath has had a moment to start.
+            newBoy.transform.position = new Vector3(3000, 3000, 0);
+            GameManager.Instance.savedBoy = newBoy;
+            DontDestroyOnLoad(newBoy);
 
-        newBoy.GetComponentInChildren<Animator>().Play("breath");
+            newBoy.GetComponentInChildren<Animator>().Play("breath");
+        }
 
         // save girl
-        var newGirl = Instantiate(m_obj);
-        newGirl.transform.position = new Vector3(3000, 3000, 0);
-        GameManager.Instance.savedGirl = newGirl;
-        DontDestroyOnLoad(newGirl);
+        else
+        {
+            newGirl = Instantiate(m_obj);
+            newGirl.transform.position = new Vector3(3000, 3000, 0);
+            GameManager.Instance.savedGirl = newGirl;
+            DontDestroyOnLoad(newGirl);
 
-        newGirl.GetComponentInChildren<Animator>().Play("breath");
+            newGirl.GetComponentInChildren<Animator>().Play("breath");
+        }
 
         yield return new WaitForSeconds(.1f);
 
-        newBoy.SetActive(false);
-        newGirl.SetActive(false);
+        if (newBoy) newBoy.SetActive(false);
+        if (newGirl) newGirl.SetActive(false);
     }
 
     void OnEnable()

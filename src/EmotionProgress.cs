@@ -75,6 +75,7 @@ public class EmotionProgress : MonoBehaviour
         if (value >= 0 && m_pointerList != null && value < m_pointerList.Count)
         {
             Vector3 target = m_pointerList[value];
+            pointer.transform.DOKill();
             pointer.transform.position = target;
         }
     }
@@ -174,6 +175,7 @@ public class EmotionProgress : MonoBehaviour
             {
                 Vector3 target = m_pointerList[rnd1];
                 m_curEmotionValue = rnd1;
+                pointer.transform.DOKill();
                 pointer.transform.DOMoveY(target.y, endValue).OnComplete(()=> 
                 {
                 });
@@ -192,6 +194,7 @@ public class EmotionProgress : MonoBehaviour
             if (rnd1 >= 0 && m_pointerList != null && rnd1 < m_pointerList.Count)
             {
                 Vector3 target = m_pointerList[rnd1];
+                pointer.transform.DOKill();
                 pointer.transform.DOMoveY(target.y, endValue).OnComplete(() =>
                 {
                     m_curEmotionValue = rnd1;
@@ -214,6 +217,7 @@ public class EmotionProgress : MonoBehaviour
                 if(rnd1 != m_curEmotionValue)
                 if (rnd1 >= 0 && m_pointerList != null && rnd1 < m_pointerList.Count)
                 {
+                    pointer.transform.DOKill();
                     pointer.transform.DOMoveY(m_pointerList[rnd1].y, rnd1).OnComplete(()=> 
                     {
                         m_curEmotionValue = rnd1;

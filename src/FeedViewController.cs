@@ -1197,6 +1197,7 @@ public class FeedViewController : MonoBehaviour
             case 0:
 
                 ResetBottleDrag(_boyBottle);
+                target = _boyBottle.position;
                 break;
             case 1:
             case 2:
@@ -2527,7 +2528,6 @@ public class FeedViewController : MonoBehaviour
         else
         {
             FeedManager.Instance.UIController.emotionbyBaby.SubValue();
-            sb.Append(isBoy ? "boy" : "girl");
             sb.Append("eat_2");
            boy.GetComponent<Animator>().Play(sb.ToString());
             sb.Length = 0;
@@ -2542,6 +2542,7 @@ public class FeedViewController : MonoBehaviour
             {
                 ShowGruelBowl(false, null);
                 ShowSpoon(false, null);
+                Destroy(spoon.FindChild("gruel").gameObject);
                 _currentStatue = 0;
                 FeedManager.Instance.CurrentStepDone(2f);
             }

@@ -37,7 +37,7 @@ public class PantsAboutPart : MonoBehaviour {
                 pants.material = mat;
             }
         }
-        if (null != txes)
+        if (null != stickers)
         {
             // m_vOld is the sticker template's position. New stickers start there.
             m_vOld = stickers.transform.localPosition;

@@ -147,6 +147,7 @@ public class PhotoPopUp : MonoBehaviour {
 
     public void OnClickDown ()
     {
+        if (m_bytes == null) return;
         AudioManager.Instance.PlaySoundEffect("UI/button_common");
         // Saving waits for the permission result. A refusal is reported only on Android; elsewhere
         // it stays silent.

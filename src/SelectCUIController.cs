@@ -59,6 +59,7 @@ public class SelectCUIController : MonoBehaviour {
         SetEnabled(btnRateus.transform, false);
         SetEnabled(btnReset.transform, false);
         SetEnabled(btnHome.transform, false);
+        SetEnabled(btnMusicOff.transform, false);
     }
 
     //传进动画速度

@@ -197,6 +197,7 @@ public class SelectLvManager : GamePageManager {
     {
         // The delay lets the voice line and the bounce play before Loading is created.
         yield return new WaitForSeconds (1f);
+        if (FindObjectOfType<Loading>() != null) yield break;
 		Loading loading = (Loading)Instantiate (Resources.Load <Loading>("Loading"));
         loading.nextScene = sceneName;
     }
@@ -214,7 +215,7 @@ public class SelectLvManager : GamePageManager {
             float times = (int)(System.DateTime.Now.Ticks * 0.0000001f / 60f);
             // With no saved time, the default is now, so the difference is 0.
             int historyTimes = PlayerPrefs.GetInt("emotionTime", (int)times);
-            int jianTimes = Mathf.Abs((int)times - historyTimes) % 5 / 10;
+            int jianTimes = Mathf.Abs((int)times - historyTimes) / 5 / 10;
             emotionValue -= jianTimes;
             // Any value at or below the minimum is forced to 0.
             if (emotionValue <= GameManager.Instance.NEW_EMOTION_MIN_VALUE)

@@ -115,13 +115,15 @@ public class ToysUIController : MonoBehaviour
     public void SetProgress(float progress)
     {
         // 0.00263 is about 1/380, turning the current width back into a 0–1 fraction (190 → 0.5).
-        // Smaller values are ignored, so the bar only grows.
+        // Smaller values are ignored, so the bar only grows, and a full bar takes no more. A new
+        // value replaces the running tween, so only one of them counts the tool as done.
         float curProgress = m_progressBar.sizeDelta.x * 0.00263f;
-        if (progress > curProgress)
+        if (progress > curProgress && m_progressBar.sizeDelta.x < 379)
         {
             if (progress > 1)
                 progress = 1;
-            DOTween.To((float x) => { m_progressBar.sizeDelta = new Vector2(x, m_progressBar.sizeDelta.y); }, m_progressBar.sizeDelta.x, progress * BAR_FULL_LENGTH, 0.15f).OnComplete(() =>
+            m_progressBar.DOKill();
+            DOTween.To((float x) => { m_progressBar.sizeDelta = new Vector2(x, m_progressBar.sizeDelta.y); }, m_progressBar.sizeDelta.x, progress * BAR_FULL_LENGTH, 0.15f).SetTarget(m_progressBar).OnComplete(() =>
             {
                 // 379 rather than 380 leaves room for float rounding at the end of the tween.
                 if (m_progressBar.sizeDelta.x >= 379)

@@ -196,6 +196,21 @@ public class BathPageTests
     }
 
     [Fact]
+    public void AFullBarEndsItsStepOnce()
+    {
+        Open();
+        // Two full readings close together, then one more on the full bar, as a towel still rubbing sends them.
+        for (int i = 0; i < 3; i++)
+        {
+            Messenger.DispatchEvent<float>("EVENT_UIEVENT_SET_PROGRESS", 1f);
+            if (i > 0) Frames(30);
+        }
+        UntilStep(Step.ChangeTub);
+        Frames(60);
+        Assert.Equal(Step.ChangeTub, bath.CurrentStep);
+    }
+
+    [Fact]
     public void DurkToysStayLockedUntilTheVideoIsWatched()
     {
         Open();

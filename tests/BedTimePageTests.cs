@@ -79,7 +79,8 @@ public class BedTimePageTests
             Click(icons, bar + "_1");
             World.Until(() => sr.sprite != null && sr.sprite != before, 2f, bar + " changed");
             Assert.Equal(bar.ToLower() + (bar == "Blanket" ? "1" : "") + "_1", sr.sprite.name);
-            Assert.True(before == null); // the old picture is freed
+            // The old picture is freed, unless it is the page's cached one, which stays for later loads.
+            Assert.Equal(BasePageManager.cacheSprite.ContainsValue(before), before != null);
         }
         Click(first, "Toy");
         Click(ui.bedToyIcons, "Toy_1");

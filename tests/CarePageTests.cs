@@ -80,6 +80,11 @@ public class CarePageTests
         Pointer(mess, false);
         Assert.True(view.step2.activeSelf && !view.towel.activeSelf && view.arrow == null);
         Assert.True(((RectTransform)ui.AnchorTop.FindChild("Progress/Bar")).sizeDelta.x >= 379);
+        // A reading that comes once the bar is full ends the step no more.
+        World.traces.Clear();
+        Messenger.DispatchEvent<float>("EVENT_UIEVENT_SET_PROGRESS", 1f);
+        EngineHost.RunSeconds(0.3f);
+        Assert.DoesNotContain(World.traces, t => t.Contains("Tools/particle"));
 
         // Step 2: the new diaper goes on; steps 3 and 4 close its two tabs and bring the icon bar in.
         Tap(view.step2);

@@ -61,6 +61,8 @@ public class DressupPageTests
         var old = new GameObject("old save");
         Object.DontDestroyOnLoad(old);
         GameManager.Instance.savedBoy = old;
+        var girl = GameManager.Instance.savedGirl = new GameObject("girl save");
+        Object.DontDestroyOnLoad(girl);
 
         Change("bbIc02", "Onepiece_1");
         Assert.Single(ui.secondContent.Cast<Transform>());
@@ -86,13 +88,13 @@ public class DressupPageTests
         World.Until(() => ui.uiBar.anchoredPosition.y == -210f, 1.5f, "bars hidden");
         World.Until(() => MapScene.manager != null, 5f, "map");
         Assert.True(old == null);
-        foreach (var saved in new[] { GameManager.Instance.savedBoy, GameManager.Instance.savedGirl })
-        {
-            Assert.False(saved.activeSelf);
-            Assert.Equal(new Vector3(3000, 3000, 0), saved.transform.position);
-            Assert.True(Plays(saved.transform, "breath"));
-            Assert.Equal("Dressup/Boy/Hip/hip_1.png", saved.GetComponentInChildren<BodyPart>(true).hip.sprite.name);
-        }
+        // The boy's slot takes the dressed boy; the girl's keeps its own save.
+        var saved = GameManager.Instance.savedBoy;
+        Assert.False(saved.activeSelf);
+        Assert.Equal(new Vector3(3000, 3000, 0), saved.transform.position);
+        Assert.True(Plays(saved.transform, "breath"));
+        Assert.Equal("Dressup/Boy/Hip/hip_1.png", saved.GetComponentInChildren<BodyPart>(true).hip.sprite.name);
+        Assert.True(girl != null && girl == GameManager.Instance.savedGirl);
         World.NoExceptions();
     }
 

@@ -190,6 +190,35 @@ public class FeedPageTests
         Wait(Step.ChooseFood, () => choice.gameObject.activeSelf && choice.localPosition == Vector3.zero, "choice shown");
     }
 
+    /// <summary>Picks the gruel and runs its chain: vegetable, cooking, mixing, pouring, then the spoon to the mouth.</summary>
+    static void FeedGruel()
+    {
+        MapScene.Tap(Choice("Gruel").position);
+        Wait(Step.ChooseVegetable, () => Col("~G/vegetable/v0/CookPart") && At("~G/vegetable", "~G/VegetablePos"), "vegetables tappable");
+        Tap("~G/vegetable/v0/CookPart");
+        Wait(Step.CookVegetable, () => T("~G/v0(Clone)") != null && T("~G/v0(Clone)").position == T("~G/chosedPos").position
+            && Drag("~G/Spatula") && Col("~G/Spatula"), "spatula draggable");
+        DragTo("~G/Spatula", () => T("~G/v0(Clone)").position);
+        Wait(() => Drag("~G/Spatula") && T("~G/Spatula").childCount == 2, "spatula loaded");
+        DragTo("~G/Spatula", "~G/PotAndHeater/SpatulaPos");
+        OnOff(Step.CookVegetable, "~G/PotAndHeater/Heater/HeaterSwitch");
+        Wait(Step.FillGruelMixer, () => Col("~G/Mixer/lid"), "gruel lid tappable");
+        Tap("~G/Mixer/lid");
+        Wait(() => Drag("~G/Spatula") && Col("~G/Spatula") && At("~G/Spatula", "~G/SpatulaPos"), "spatula draggable to the pot");
+        DragTo("~G/Spatula", "~G/PotAndHeater/SpatulaPos2");
+        Wait(() => Drag("~G/Spatula") && T("~G/Spatula").childCount == 2, "spatula loaded from the pot");
+        DragTo("~G/Spatula", "~G/Mixer/SpatulaPos");
+        Wait(() => Drag("~G/Mixer/lid"), "gruel lid draggable");
+        DragTo("~G/Mixer/lid", "~G/Mixer/lidUpPos");
+        OnOff(Step.MixGruel, "~G/Mixer/MixerSwitch");
+        Wait(Step.PourGruel, () => Drag("~G/Mixer"), "mixer draggable");
+        DragTo("~G/Mixer", "~G/Bowl/MixerPos");
+        Wait(Step.EatGruel, () => Drag("~G/Spoon"), "spoon draggable");
+        DragTo("~G/Spoon", "~G/Bowl/SpoonPos");
+        Wait(() => Drag("~G/Spoon"), "spoon loaded");
+        DragTo("~G/Spoon", Mouth);
+    }
+
     [Fact]
     public void ChosenFoodRunsItsChainToFeedingAndDoneReturnsToTheMap()
     {
@@ -236,30 +265,7 @@ public class FeedPageTests
         Assert.Null(UnityEngine.Object.FindObjectOfType<Loading>());
 
         // The second feed always pleases the baby: the gruel chain ends with the mood at 5 or more.
-        MapScene.Tap(Choice("Gruel").position);
-        Wait(Step.ChooseVegetable, () => Col("~G/vegetable/v0/CookPart") && At("~G/vegetable", "~G/VegetablePos"), "vegetables tappable");
-        Tap("~G/vegetable/v0/CookPart");
-        Wait(Step.CookVegetable, () => T("~G/v0(Clone)") != null && T("~G/v0(Clone)").position == T("~G/chosedPos").position
-            && Drag("~G/Spatula") && Col("~G/Spatula"), "spatula draggable");
-        DragTo("~G/Spatula", () => T("~G/v0(Clone)").position);
-        Wait(() => Drag("~G/Spatula") && T("~G/Spatula").childCount == 2, "spatula loaded");
-        DragTo("~G/Spatula", "~G/PotAndHeater/SpatulaPos");
-        OnOff(Step.CookVegetable, "~G/PotAndHeater/Heater/HeaterSwitch");
-        Wait(Step.FillGruelMixer, () => Col("~G/Mixer/lid"), "gruel lid tappable");
-        Tap("~G/Mixer/lid");
-        Wait(() => Drag("~G/Spatula") && Col("~G/Spatula") && At("~G/Spatula", "~G/SpatulaPos"), "spatula draggable to the pot");
-        DragTo("~G/Spatula", "~G/PotAndHeater/SpatulaPos2");
-        Wait(() => Drag("~G/Spatula") && T("~G/Spatula").childCount == 2, "spatula loaded from the pot");
-        DragTo("~G/Spatula", "~G/Mixer/SpatulaPos");
-        Wait(() => Drag("~G/Mixer/lid"), "gruel lid draggable");
-        DragTo("~G/Mixer/lid", "~G/Mixer/lidUpPos");
-        OnOff(Step.MixGruel, "~G/Mixer/MixerSwitch");
-        Wait(Step.PourGruel, () => Drag("~G/Mixer"), "mixer draggable");
-        DragTo("~G/Mixer", "~G/Bowl/MixerPos");
-        Wait(Step.EatGruel, () => Drag("~G/Spoon"), "spoon draggable");
-        DragTo("~G/Spoon", "~G/Bowl/SpoonPos");
-        Wait(() => Drag("~G/Spoon"), "spoon loaded");
-        DragTo("~G/Spoon", Mouth);
+        FeedGruel();
         Assert.InRange(ui.emotionbyBaby.m_curEmotionValue, 5, 8);
         WaitChoice();
 
@@ -270,6 +276,19 @@ public class FeedPageTests
         Assert.Equal(1, PlayerPrefs.GetInt("emotionByNew", 0));
         Assert.Equal(1, PlayerPrefs.GetInt("rateUs", 0));
         World.Until(() => ModuleManager.Instance.currentModule == "dailycare1.0_map", 5f, "map entered");
+        World.NoExceptions();
+    }
+
+    [Fact]
+    public void ADislikedGruelMakesTheBabyAngryAndEndsTheFeed()
+    {
+        Open();
+        // Fixes the like-or-not roll of this first feed to "not".
+        UnityEngine.Random.InitState(2);
+        World.traces.Clear();
+        FeedGruel();
+        Assert.Contains("anim: blackboy(Clone): eat_2", World.traces);
+        WaitChoice();
         World.NoExceptions();
     }
 

@@ -73,7 +73,7 @@ public class MapTests
     [Fact]
     public void TapOnOpenLevelLoadsItsSceneAndLockedLevelDoesNothing()
     {
-        var map = OpenMap(0);
+        var map = OpenMap(1);
         var voice = AudioClip.Create("map bath", 1000, 1, 1000, false);
         EngineHost.RegisterResource("VO/map/map bath", voice);
         World.traces.Clear();
@@ -84,10 +84,13 @@ public class MapTests
 
         MapScene.Tap(MapScene.levels[1].position);
         Assert.Contains("audio: map bath", World.traces);
+        // A second level tapped during the wait loads nothing more.
+        MapScene.Tap(MapScene.levels[2].position);
         EngineHost.RunSeconds(0.8f);
         Assert.Null(Object.FindObjectOfType<Loading>());
         World.Until(() => Object.FindObjectOfType<Loading>() != null, 1f, "Loading created");
-        Assert.Equal("Bath", Object.FindObjectOfType<Loading>().nextScene);
+        EngineHost.RunSeconds(0.1f);
+        Assert.Equal("Bath", Assert.Single(Object.FindObjectsOfType<Loading>()).nextScene);
         World.Until(() => World.traces.Contains("scene: Scene 'Bath' is not available here"), 3f, "Bath asked");
     }
 
@@ -106,6 +109,33 @@ public class MapTests
         var pointer = MapScene.manager.selectLvUiController.emotionProgress.pointer.transform;
         World.Until(() => Mathf.Abs(pointer.position.y - MapScene.manager.selectLvUiController.emotionProgress.p6.position.y) < 0.01f, 3f, "pointer moved");
         World.NoExceptions();
+    }
+
+    [Fact]
+    public void MoodPointerStopsOnTheStoredMoodWhenANewMoveCutsInAndDecaysWithTimeAway()
+    {
+        var m = OpenMap(0, 9).selectLvUiController.emotionProgress;
+        var marks = new[] { m.p1, m.p2, m.p3, m.p4, m.p5, m.p6, m.p7, m.p8, m.p9, m.p10 };
+        // A nine-second fall is cut short by a jump, and then by a happy move.
+        m.valueSubByAwalys(9);
+        m.ValueByAwalys(7);
+        EngineHost.RunSeconds(9.5f);
+        Assert.Equal(marks[7].position.y, m.pointer.transform.position.y, 2);
+        m.ValueByAwalys(9);
+        m.valueSubByAwalys(9);
+        m.GoToHappy();
+        EngineHost.RunSeconds(9.5f);
+        Assert.InRange(m.m_curEmotionValue, 5, 8);
+        Assert.Equal(marks[m.m_curEmotionValue].position.y, m.pointer.transform.position.y, 2);
+
+        // The first entry of a session loses a point for each 50 minutes since the saved time.
+        int now = (int)(System.DateTime.Now.Ticks * 0.0000001f / 60f);
+        World.Reset();
+        PlayerPrefs.SetInt("emotionByNew", 5);
+        PlayerPrefs.SetInt("emotionTime", now - 120);
+        Loading.Create("SelectLv", 0f);
+        World.Until(() => ModuleManager.Instance.currentModule == "dailycare1.0_map", 5f, "map entered");
+        Assert.Equal(3, Mood);
     }
 
     [Fact]

@@ -63,6 +63,8 @@ public class ToysPageTests
         for (int i = 0; i < 40 && drag.enabled; i++) Pointer(toy + Vector3.right * (i % 2 == 0 ? 0.5f : -0.5f), true);
         Pointer(toy, false);
         World.Until(() => Bar.sizeDelta.x >= 379, 1f, name + " bar full");
+        // A reading that comes once the bar is full counts nothing more.
+        Messenger.DispatchEvent<float>("EVENT_UIEVENT_SET_PROGRESS", 1f);
         World.Until(() => !tool.gameObject.activeSelf, 2f, name + " put away");
     }
 
