@@ -718,6 +718,7 @@ public class BathUIController : MonoBehaviour
     public void ShowScale(bool isShow)
     {
         Transform scale = _scalePointer.parent;
+        scale.DOKill();
         if (isShow)
         {
             scale.localPosition = _scaleHidePos;
