@@ -263,7 +263,8 @@ public class BathManager : GamePageManager {
     void OnDown (SpriteLayerInputManager.TouchEvent evt) {
         switch (_currentStep) {
             case BathStep.TakeBady:
-                if (!_isDragging) {
+                // A press after the first drag has moved the room does not lift the baby again.
+                if (!_isDragging && isMoveTarget) {
                     _isDragging = true;
                     _lastPosition = evt.position;
                     _isBoy = true;

@@ -374,6 +374,7 @@ public class BathUIController : MonoBehaviour
             PlayerPrefs.SetInt("MyLv", 1);
         }
 
+        _canClickDoneBtn = false;
         _doneBtn.DOLocalMove(_doneHidePos.localPosition, 1);
         Loading.Create("SelectLv", 1.5f);
     }

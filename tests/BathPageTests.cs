@@ -172,7 +172,11 @@ public class BathPageTests
         var lift = boy.position;
         for (int i = 0; i <= 5; i++) Pointer(lift + Vector3.right * 0.3f * i, true);
         Pointer(lift, false);
+        Until(() => boy.parent == view.Character, 3f, "baby on the bed");
+        Tap(boy);
         UntilStep(Step.Packbady, 5f);
+        // A press while the hands go leaves the baby on the bed, so packing starts with it at its spot.
+        Assert.True((boy.position - view.transform.FindChild("PackPos/boy").position).magnitude < 0.01f);
 
         // Each tap on the flap that can be folded now (the one given a collider) folds it; the third ends the bath.
         var pieces = view.transform.FindChild("ZoomZone/Blanket/1/blanket/root");
@@ -188,6 +192,7 @@ public class BathPageTests
 
         Frames(30);
         Assert.True(MapScene.Click((RectTransform)ui.AnchorTopRight.FindChild("Done")));
+        MapScene.Click((RectTransform)ui.AnchorTopRight.FindChild("Done"));
         Until(() => MapScene.manager != null, 5f, "map");
         Assert.Equal(1, PlayerPrefs.GetInt("MyLv", 0));
         Assert.Equal(1, PlayerPrefs.GetInt("rateUs", 0));
