@@ -1731,6 +1731,7 @@ public class FeedViewController : MonoBehaviour
         else
         {
             _currentStatue = 0;
+            bottle.GetComponent<SpriteDrag>().OnDragAction -= DragMilkBottleCheck;
             // The tool is disabled and flown out only when the delayed step-done callback runs.
             FeedManager.Instance.CurrentStepDone(delay, ()=>
             {
@@ -1819,6 +1820,7 @@ public class FeedViewController : MonoBehaviour
         else
         {
             _currentStatue = 0;
+            cup.GetComponent<SpriteDrag>().OnDragAction -= DragCupCheck;
             FeedManager.Instance.CurrentStepDone(delay, () =>
             {
                 _boyCup.GetComponent<SpriteDrag>().enabled = false;
@@ -2542,6 +2544,7 @@ public class FeedViewController : MonoBehaviour
             {
                 ShowGruelBowl(false, null);
                 ShowSpoon(false, null);
+                spoon.GetComponent<SpriteDrag>().OnDragAction -= DragGruelToBabyCheck;
                 Destroy(spoon.FindChild("gruel").gameObject);
                 _currentStatue = 0;
                 FeedManager.Instance.CurrentStepDone(2f);

@@ -190,7 +190,7 @@ public class FeedPageTests
         Wait(Step.ChooseFood, () => choice.gameObject.activeSelf && choice.localPosition == Vector3.zero, "choice shown");
     }
 
-    /// <summary>Picks the gruel and runs its chain: vegetable, cooking, mixing, pouring, then the spoon to the mouth.</summary>
+    /// <summary>Picks the gruel and runs its chain: vegetable, cooking, mixing and pouring, until the spoon can scoop.</summary>
     static void FeedGruel()
     {
         MapScene.Tap(Choice("Gruel").position);
@@ -214,15 +214,19 @@ public class FeedPageTests
         Wait(Step.PourGruel, () => Drag("~G/Mixer"), "mixer draggable");
         DragTo("~G/Mixer", "~G/Bowl/MixerPos");
         Wait(Step.EatGruel, () => Drag("~G/Spoon"), "spoon draggable");
+    }
+
+    /// <summary>Scoops the gruel from the bowl and takes the spoon to the mouth.</summary>
+    static void Spoon()
+    {
         DragTo("~G/Spoon", "~G/Bowl/SpoonPos");
         Wait(() => Drag("~G/Spoon"), "spoon loaded");
         DragTo("~G/Spoon", Mouth);
     }
 
-    [Fact]
-    public void ChosenFoodRunsItsChainToFeedingAndDoneReturnsToTheMap()
+    /// <summary>Picks the milk and makes it: cap, powder, water, shaking, hot water, until the bottle can go to the bowl.</summary>
+    static void MakeMilk()
     {
-        Open();
         MapScene.Tap(Choice("MilkPowder").position);
         Wait(Step.OpenBottleCap, () => Col("~B/Cap"), "cap tappable");
         Tap("~B/Cap");
@@ -247,14 +251,27 @@ public class FeedPageTests
         Wait(Step.BoilMilk, () => Drag("~M/Kettle") && At("~M/Kettle", "~M/CanShowPos"), "kettle draggable");
         DragTo("~M/Kettle", "~M/Bowl/PourPos");
         Wait(() => Drag("~B"), "bottle draggable to the bowl");
+    }
+
+    /// <summary>Cools the bottle in the bowl, takes it back and to the mouth.</summary>
+    static void FinishMilk()
+    {
         DragTo("~B", "~M/Bowl");
         Wait(() => T("hand").gameObject.activeSelf, "take-out prompt", 10f);
         Tap("~B");
         Wait(() => Drag("~B"), "bottle draggable back");
         DragTo("~B", "~M/Bottle/BoyPos");
         Wait(Step.DrinkMilk, () => Drag("~B"), "bottle feedable");
-        World.traces.Clear();
         DragTo("~B", Mouth);
+    }
+
+    [Fact]
+    public void ChosenFoodRunsItsChainToFeedingAndDoneReturnsToTheMap()
+    {
+        Open();
+        MakeMilk();
+        World.traces.Clear();
+        FinishMilk();
         Assert.Contains(World.traces, t => t == "anim: blackboy(Clone): eat_bottle" || t == "anim: blackboy(Clone): eat_2");
         WaitChoice();
         Assert.False(T("~M/Bottle").gameObject.activeSelf);
@@ -266,6 +283,7 @@ public class FeedPageTests
 
         // The second feed always pleases the baby: the gruel chain ends with the mood at 5 or more.
         FeedGruel();
+        Spoon();
         Assert.InRange(ui.emotionbyBaby.m_curEmotionValue, 5, 8);
         WaitChoice();
 
@@ -280,14 +298,43 @@ public class FeedPageTests
     }
 
     [Fact]
-    public void ADislikedGruelMakesTheBabyAngryAndEndsTheFeed()
+    public void ADislikedMilkEndsTheFeedAndTheNextBottleCoolsBeforeTheMouth()
+    {
+        Open();
+        // Fixes the like-or-not roll of this first feed to "not".
+        UnityEngine.Random.InitState(2);
+        MakeMilk();
+        World.traces.Clear();
+        FinishMilk();
+        Assert.Contains("anim: blackboy(Clone): eat_2", World.traces);
+        WaitChoice();
+
+        MakeMilk();
+        DragTo("~B", Mouth);
+        EngineHost.RunSeconds(5f);
+        Assert.Equal(Step.BoilMilk, feed.CurrentStep);
+        Assert.True(T("~B").gameObject.activeSelf);
+        World.NoExceptions();
+    }
+
+    [Fact]
+    public void ADislikedGruelMakesTheBabyAngryAndEndsTheFeedAndTheNextWaitsForAScoop()
     {
         Open();
         // Fixes the like-or-not roll of this first feed to "not".
         UnityEngine.Random.InitState(2);
         World.traces.Clear();
         FeedGruel();
+        Spoon();
         Assert.Contains("anim: blackboy(Clone): eat_2", World.traces);
+        WaitChoice();
+
+        // In the next gruel, the spoon taken to the mouth before it scoops feeds nothing.
+        FeedGruel();
+        DragTo("~G/Spoon", Mouth);
+        EngineHost.RunSeconds(1f);
+        Assert.Equal(Step.EatGruel, feed.CurrentStep);
+        Spoon();
         WaitChoice();
         World.NoExceptions();
     }
