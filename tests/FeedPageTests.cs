@@ -297,43 +297,39 @@ public class FeedPageTests
         World.NoExceptions();
     }
 
-    [Fact]
-    public void ADislikedMilkEndsTheFeedAndTheNextBottleCoolsBeforeTheMouth()
+    /// <summary>
+    /// A first feed rolled to "not" makes the baby angry and ends the food; in its next round the tool
+    /// taken to the mouth before it is ready feeds nothing and waits in that step.
+    /// </summary>
+    static void DislikedThenEarlyAtTheMouth(Action make, Action finish, string tool, Step waiting)
     {
         Open();
-        // Fixes the like-or-not roll of this first feed to "not".
         UnityEngine.Random.InitState(2);
-        MakeMilk();
         World.traces.Clear();
-        FinishMilk();
+        make();
+        finish();
         Assert.Contains("anim: blackboy(Clone): eat_2", World.traces);
         WaitChoice();
 
-        MakeMilk();
-        DragTo("~B", Mouth);
+        make();
+        DragTo(tool, Mouth);
         EngineHost.RunSeconds(5f);
-        Assert.Equal(Step.BoilMilk, feed.CurrentStep);
-        Assert.True(T("~B").gameObject.activeSelf);
+        Assert.Equal(waiting, feed.CurrentStep);
+        Assert.True(T(tool).gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void ADislikedMilkEndsTheFeedAndTheNextBottleCoolsBeforeTheMouth()
+    {
+        DislikedThenEarlyAtTheMouth(MakeMilk, FinishMilk, "~B", Step.BoilMilk);
         World.NoExceptions();
     }
 
     [Fact]
     public void ADislikedGruelMakesTheBabyAngryAndEndsTheFeedAndTheNextWaitsForAScoop()
     {
-        Open();
-        // Fixes the like-or-not roll of this first feed to "not".
-        UnityEngine.Random.InitState(2);
-        World.traces.Clear();
-        FeedGruel();
-        Spoon();
-        Assert.Contains("anim: blackboy(Clone): eat_2", World.traces);
-        WaitChoice();
-
-        // In the next gruel, the spoon taken to the mouth before it scoops feeds nothing.
-        FeedGruel();
-        DragTo("~G/Spoon", Mouth);
-        EngineHost.RunSeconds(1f);
-        Assert.Equal(Step.EatGruel, feed.CurrentStep);
+        DislikedThenEarlyAtTheMouth(FeedGruel, Spoon, "~G/Spoon", Step.EatGruel);
+        // Scooped, the same spoon feeds the baby.
         Spoon();
         WaitChoice();
         World.NoExceptions();
